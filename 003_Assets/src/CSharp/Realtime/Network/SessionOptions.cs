@@ -1,0 +1,11 @@
+namespace Configuration
+{
+    internal class SessionOptions
+    {
+        public int attemptCount;
+        public bool isEnabled;
+        public bool isPending;
+        public bool isSecure;
+        public int timeoutMs;
+    }
+}

@@ -1,0 +1,304 @@
+using System;
+
+namespace Evaluation {
+	internal partial class ConstantFolder {
+		private partial class IConstantDispatcher : ArgumentBase
+		{
+			public override bool IsLessOrEqualInt(IConstantValue a)
+			{
+				if (a.IsReference())
+				{
+					a = a.Resolve();
+				}
+				if (a.IsInt32Operand())
+				{
+					if (IntPtr.Size == 8)
+					{
+						return this.AsInt64().Payload.Signed <= ((Int32Operand)a).AsInt64().Payload.Signed;
+					}
+					return this.AsInt32().Value.Signed <= ((Int32Operand)a).Value.Signed;
+				}
+				if (!a.IsNativeOperand())
+				{
+					throw new ConstantOperationException();
+				}
+				if (IntPtr.Size == 8)
+				{
+					return this.AsInt64().Payload.Signed <= ((IConstantDispatcher)a).AsInt64().Payload.Signed;
+				}
+				return this.AsInt32().Value.Signed <= ((IConstantDispatcher)a).AsInt32().Value.Signed;
+			}
+
+			public override bool IsLessOrEqualUInt(IConstantValue a)
+			{
+				if (a.IsReference())
+				{
+					a = a.Resolve();
+				}
+				if (a.IsInt32Operand())
+				{
+					if (IntPtr.Size == 8)
+					{
+						return this.AsInt64().Payload.Unsigned <= ((Int32Operand)a).AsInt64().Payload.Unsigned;
+					}
+					return this.AsInt32().Value.Unsigned <= ((Int32Operand)a).Value.Unsigned;
+				}
+				if (!a.IsNativeOperand())
+				{
+					throw new ConstantOperationException();
+				}
+				if (IntPtr.Size == 8)
+				{
+					return this.AsInt64().Payload.Unsigned <= ((IConstantDispatcher)a).AsInt64().Payload.Unsigned;
+				}
+				return this.AsInt32().Value.Unsigned <= ((IConstantDispatcher)a).AsInt32().Value.Unsigned;
+			}
+
+			public override bool IsLessThanInt(IConstantValue a)
+			{
+				if (a.IsReference())
+				{
+					a = a.Resolve();
+				}
+				if (a.IsInt32Operand())
+				{
+					if (IntPtr.Size == 8)
+					{
+						return this.AsInt64().Payload.Signed < ((Int32Operand)a).AsInt64().Payload.Signed;
+					}
+					return this.AsInt32().Value.Signed < ((Int32Operand)a).Value.Signed;
+				}
+				if (!a.IsNativeOperand())
+				{
+					throw new ConstantOperationException();
+				}
+				if (IntPtr.Size == 8)
+				{
+					return this.AsInt64().Payload.Signed < ((IConstantDispatcher)a).AsInt64().Payload.Signed;
+				}
+				return this.AsInt32().Value.Signed < ((IConstantDispatcher)a).AsInt32().Value.Signed;
+			}
+
+			public override bool IsLessThanUInt(IConstantValue a)
+			{
+				if (a.IsReference())
+				{
+					a = a.Resolve();
+				}
+				if (a.IsInt32Operand())
+				{
+					if (IntPtr.Size == 8)
+					{
+						return this.AsInt64().Payload.Unsigned < ((Int32Operand)a).AsInt64().Payload.Unsigned;
+					}
+					return this.AsInt32().Value.Unsigned < ((Int32Operand)a).Value.Unsigned;
+				}
+				if (!a.IsNativeOperand())
+				{
+					throw new ConstantOperationException();
+				}
+				if (IntPtr.Size == 8)
+				{
+					return this.AsInt64().Payload.Unsigned < ((IConstantDispatcher)a).AsInt64().Payload.Unsigned;
+				}
+				return this.AsInt32().Value.Unsigned < ((IConstantDispatcher)a).AsInt32().Value.Unsigned;
+			}
+		}
+		private abstract class ArgumentBase : IConstantValue {
+			public abstract bool IsZero();
+public abstract bool IsNonZero();
+public abstract IConstantValue ConvertTo(ConstantKind p0);
+public abstract Int32Operand AsBoolean();
+public abstract Int32Operand AsSByte();
+public abstract Int32Operand AsByte();
+public abstract Int32Operand AsInt16();
+public abstract Int32Operand AsUInt16();
+public abstract Int32Operand AsInt32();
+public abstract Int32Operand AsUInt32();
+public abstract Int64Operand AsInt64();
+public abstract Int64Operand AsUInt64();
+public abstract Int32Operand AsSByteDirect();
+public abstract Int32Operand AsInt16Direct();
+public abstract Int32Operand AsInt32Direct();
+public abstract Int64Operand AsInt64Direct();
+public abstract Int32Operand AsByteDirect();
+public abstract Int32Operand AsUInt16Direct();
+public abstract Int32Operand AsUInt32Direct();
+public abstract Int64Operand AsUInt64Direct();
+public abstract Int32Operand AsSByteChecked();
+public abstract Int32Operand AsSByteStrict();
+public abstract Int32Operand AsInt16Checked();
+public abstract Int32Operand AsInt16Strict();
+public abstract Int32Operand AsInt32Checked();
+public abstract Int32Operand AsInt32Wrapped();
+public abstract Int64Operand AsInt64Checked();
+public abstract Int64Operand AsInt64Strict();
+public abstract Int32Operand AsUInt32Checked();
+public abstract Int32Operand AsUInt16Checked();
+public abstract Int32Operand AsByteChecked();
+public abstract Int32Operand AsSByteWrapped();
+public abstract Int32Operand AsInt16Wrapped();
+public abstract Int32Operand AsUInt16Wrapped();
+public abstract Int64Operand AsInt64Wrapped();
+public abstract Int64Operand AsUInt64Wrapped();
+public abstract DoubleValue AsSingle();
+public abstract DoubleValue AsDouble();
+public abstract DoubleValue AsReal();
+public abstract IConstantDispatcher ToIntComparer();
+public abstract IConstantDispatcher ToUIntComparer();
+public abstract IConstantDispatcher ToLongComparer();
+public abstract IConstantDispatcher ToULongComparer();
+public abstract IConstantDispatcher ToShortComparer();
+public abstract IConstantDispatcher ToDoubleComparer();
+public abstract IConstantValue OnesComplement();
+public abstract IConstantValue Add(IConstantValue p0);
+public abstract IConstantValue Subtract(IConstantValue p0);
+public abstract IConstantValue Multiply(IConstantValue p0);
+public abstract IConstantValue Divide(IConstantValue p0);
+public abstract IConstantValue Remainder(IConstantValue p0);
+public abstract IConstantValue BitwiseAnd(IConstantValue p0);
+public abstract IConstantValue BitwiseOr(IConstantValue p0);
+public abstract IConstantValue BitwiseXor(IConstantValue p0);
+public abstract IConstantValue ShiftLeft(IConstantValue p0);
+public abstract IConstantValue ShiftRight(IConstantValue p0);
+public abstract IConstantValue Modulo(IConstantValue p0);
+public abstract IConstantValue Power(IConstantValue p0);
+public abstract IConstantValue Negate(IConstantValue p0);
+public abstract IConstantValue UnaryPlus(IConstantValue p0);
+public abstract IConstantValue LogicalNot(IConstantValue p0);
+public abstract IConstantValue Increment();
+public abstract IConstantValue Decrement(IConstantValue p0);
+public abstract ArgumentBase Clone();
+public abstract IConstantValue Maximum(IConstantValue p0);
+public abstract IConstantValue Minimum(IConstantValue p0);
+public abstract IConstantValue RoundTo(IConstantValue p0);
+public abstract bool IsEqualTo(IConstantValue p0);
+public abstract bool IsNotEqualTo(IConstantValue p0);
+public abstract bool IsGreaterThan(IConstantValue p0);
+public abstract bool IsGreaterOrEqual(IConstantValue p0);
+public abstract bool IsLessOrEqualInt(IConstantValue p0);
+public abstract bool IsLessOrEqualUInt(IConstantValue p0);
+public abstract bool IsLessThanInt(IConstantValue p0);
+public abstract bool IsLessThanUInt(IConstantValue p0);
+internal override bool IsNumericValue() => true;
+			protected ArgumentBase() { }
+		}
+		private partial class DoubleValue : ArgumentBase {
+			public double Number;
+			public ConstantKind Kind;
+			internal override void CopyFrom(IConstantValue a) {
+Number = ((DoubleValue)a).Number;
+Kind = ((DoubleValue)a).Kind;
+}
+internal override void AssignFrom(IConstantValue a) => CopyFrom(a);
+			public DoubleValue(double a) {
+State = ConstantState.Numeric;
+Kind = ConstantKind.Double;
+Number = a;
+}
+			public DoubleValue(DoubleValue a) {
+State = a.State;
+Kind = a.Kind;
+Number = a.Number;
+}
+            public override ArgumentBase Clone() => new DoubleValue((DoubleValue)this);
+			public DoubleValue(double a, ConstantKind b) {
+State = ConstantState.Numeric;
+Number = a;
+Kind = b;
+}
+			public DoubleValue(float a) {
+State = ConstantState.Numeric;
+Number = a;
+Kind = ConstantKind.Single;
+}
+			public DoubleValue(float a, ConstantKind b) {
+State = ConstantState.Numeric;
+Number = a;
+Kind = b;
+}
+			public override bool IsZero()
+			{
+				return Number == 0;
+			}
+
+			public override bool IsNonZero()
+			{
+				return !IsZero();
+			}
+
+			public override string ToString()
+			{
+				return Number.ToString();
+			}
+
+			public override IConstantValue ConvertTo(ConstantKind a)
+			{
+				switch (a)
+				{
+				    case ConstantKind.Single:
+					    return AsSingle();
+				    case ConstantKind.Double:
+					    return AsDouble();
+				    case ConstantKind.Boolean:
+					    return AsBoolean();
+				    case ConstantKind.SByte:
+					    return AsSByte();
+				    case ConstantKind.Byte:
+					    return AsByte();
+				    case ConstantKind.Int16:
+					    return AsInt16();
+				    case ConstantKind.UInt16:
+					    return AsUInt16();
+				    case ConstantKind.Int32:
+					    return AsInt32();
+				    case ConstantKind.UInt32:
+					    return AsUInt32();
+				    case ConstantKind.Int64:
+					    return AsInt64();
+				    case ConstantKind.UInt64:
+					    return AsUInt64();
+				    default:
+					    throw new Exception(ErrorCode.InvalidConversion.ToString());
+				}
+			}
+
+			internal override object ToRuntimeValue(Type a)
+			{
+				if (a != null && a.IsByRef)
+					a = a.GetElementType();
+				if (a == typeof(float))
+					return (float)Number;
+				if (a == typeof(double))
+					return Number;
+				if ((a == null || a == typeof(object)) && Kind == ConstantKind.Single)
+					return (float)Number;
+				return Number;
+			}
+
+            public override Int32Operand AsBoolean() => new Int32Operand(IsNonZero() ? 1 : 0);
+			internal override bool IsTruthy() => IsNonZero();
+            public override Int32Operand AsSByte() { return new Int32Operand((int)unchecked((sbyte)Number), ConstantKind.SByte); }
+            public override Int32Operand AsByte() { return new Int32Operand((uint)(byte)Number, ConstantKind.Byte); }
+            public override Int32Operand AsInt16() { return new Int32Operand((int)unchecked((short)Number), ConstantKind.Int16); }
+            public override Int32Operand AsUInt16() { return new Int32Operand((uint)(ushort)Number, ConstantKind.UInt16); }
+            public override Int32Operand AsInt32() { return new Int32Operand((int)unchecked((int)Number), ConstantKind.Int32); }
+            public override Int32Operand AsUInt32() { return new Int32Operand(unchecked((uint)Number), ConstantKind.UInt32); }
+            public override Int64Operand AsInt64() { return new Int64Operand((long)Number, ConstantKind.Int64); }
+            public override Int64Operand AsUInt64() { return new Int64Operand((ulong)Number, ConstantKind.UInt64); }
+            public override Int32Operand AsSByteDirect() => AsSByte();
+            public override Int32Operand AsInt16Direct() => AsInt16();
+            public override Int32Operand AsInt32Direct() => AsInt32();
+            public override Int64Operand AsInt64Direct() => AsInt64();
+            public override Int32Operand AsByteDirect() => AsByte();
+            public override Int32Operand AsUInt16Direct() => AsUInt16();
+            public override Int32Operand AsUInt32Direct() => AsUInt32();
+            public override Int64Operand AsUInt64Direct() => AsUInt64();
+            public override Int32Operand AsSByteChecked() => new Int32Operand((int)checked((sbyte)Number), ConstantKind.SByte);
+            public override Int32Operand AsSByteStrict() => new Int32Operand((int)checked((sbyte)Number), ConstantKind.SByte);
+            public override Int32Operand AsInt16Checked() => new Int32Operand((int)checked((short)Number), ConstantKind.Int16);
+            public override Int32Operand AsInt16Strict() => new Int32Operand((int)checked((short)Number), ConstantKind.Int16);
+            public override Int32Operand AsInt32Checked() => new Int32Operand((int)checked((int)Number), ConstantKind.Int32);
+		}
+	}
+}

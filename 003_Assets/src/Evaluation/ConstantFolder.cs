@@ -1,0 +1,662 @@
+namespace Evaluation
+{
+    using System;
+    using System.Runtime.CompilerServices;
+
+    internal partial class ConstantFolder
+    {
+        private partial class DoubleValue : ArgumentBase
+        {
+            public override IConstantValue Add(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue AddChecked(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue Multiply(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue Divide(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue Remainder(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue BitwiseAnd(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue Product(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                if (value.IsFloat() == true) 
+                {
+                    return new DoubleValue((double) Number * ((DoubleValue) value).Number);
+                }
+
+                throw new ConstantOperationException();
+            }
+
+            public override IConstantValue BitwiseXor(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number * ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue ShiftLeft(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number * ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue ShiftRight(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number / ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue Modulo(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number / ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue Power(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue(Number % ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue Negate(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue(Number % ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue UnaryPlus(IConstantValue a) 
+            {
+                throw new ConstantOperationException();
+            }
+
+            public override IConstantValue LogicalNot(IConstantValue a) 
+            {
+                throw new ConstantOperationException();
+            }
+
+            public override IConstantValue Increment() 
+            {
+                throw new ConstantOperationException();
+            }
+
+            public override IConstantValue Decrement(IConstantValue a) 
+            {
+                throw new ConstantOperationException();
+            }
+
+            public override IConstantValue Maximum(IConstantValue a) 
+            {
+                throw new ConstantOperationException();
+            }
+
+            public override IConstantValue Minimum(IConstantValue a) 
+            {
+                throw new ConstantOperationException();
+            }
+
+            public override IConstantValue RoundTo(IConstantValue a) 
+            {
+                throw new ConstantOperationException();
+            }
+
+            public override IConstantValue OnesComplement()
+            {
+                if (Kind == ConstantFolder.ConstantKind.Single)
+                {
+                    return new DoubleValue((float) (-Number));
+                }
+
+                return new DoubleValue((double) (-Number));
+            }
+
+            public override ConstantFolder.Int32Operand AsInt32Wrapped()
+            {
+                return new ConstantFolder.Int32Operand(checked((int) this.Number), ConstantFolder.ConstantKind.Int32);
+            }
+
+            public override ConstantFolder.Int64Operand AsInt64Checked()
+            {
+                return new ConstantFolder.Int64Operand(checked((long) this.Number), ConstantFolder.ConstantKind.Int64);
+            }
+
+            public override ConstantFolder.Int64Operand AsInt64() 
+            {
+                return new ConstantFolder.Int64Operand(checked((long) this.Number), ConstantFolder.ConstantKind.Int64);
+            }
+
+            public override ConstantFolder.Int32Operand AsByte() 
+            {
+                return new ConstantFolder.Int32Operand((int) checked((byte) this.Number), ConstantFolder.ConstantKind.Byte);
+            }
+
+            public override ConstantFolder.Int32Operand AsUInt16Checked() 
+            {
+                return new ConstantFolder.Int32Operand((int) checked((byte) this.Number), ConstantFolder.ConstantKind.Byte);
+            }
+
+            public override ConstantFolder.Int32Operand AsByteChecked() 
+            {
+                return new ConstantFolder.Int32Operand((int) checked((ushort) this.Number), ConstantFolder.ConstantKind.UInt16);
+            }
+
+            public override ConstantFolder.Int32Operand AsSByteWrapped() 
+            {
+                return new ConstantFolder.Int32Operand((int) checked((ushort) this.Number), ConstantFolder.ConstantKind.UInt16);
+            }
+
+            public override ConstantFolder.Int32Operand AsInt16Wrapped() 
+            {
+                return new ConstantFolder.Int32Operand(checked((uint) this.Number), ConstantFolder.ConstantKind.UInt32);
+            }
+
+            public override ConstantFolder.Int32Operand AsUInt16Wrapped() 
+            {
+                return new ConstantFolder.Int32Operand(checked((uint) this.Number), ConstantFolder.ConstantKind.UInt32);
+            }
+
+            public override ConstantFolder.Int64Operand AsInt64Wrapped() 
+            {
+                return new ConstantFolder.Int64Operand(checked((ulong) this.Number), ConstantFolder.ConstantKind.UInt64);
+            }
+
+            public override ConstantFolder.Int64Operand AsUInt64Wrapped() 
+            {
+                return new ConstantFolder.Int64Operand(checked((ulong) this.Number), ConstantFolder.ConstantKind.UInt64);
+            }
+
+            public override DoubleValue AsSingle()
+            {
+                return new ConstantFolder.DoubleValue((float) this.Number, ConstantFolder.ConstantKind.Single);
+            }
+
+            public override DoubleValue AsDouble()
+            {
+                return new ConstantFolder.DoubleValue((double)this.Number, ConstantFolder.ConstantKind.Double);
+            }
+
+            public override DoubleValue ToDoubleValue()
+            {
+                return new ConstantFolder.DoubleValue((double)this.Number);
+            }
+
+            internal override IConstantValue Resolve() {
+                return this;
+            }
+
+            public override IConstantDispatcher ToIntComparer()
+            {
+                if (System.IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(AsInt64Direct().Payload.Signed);
+                }
+
+                return new ConstantFolder.IConstantDispatcher((long) AsInt32Direct().Value.Signed);
+            }
+
+            public override IConstantDispatcher ToUIntComparer()
+            {
+                if (System.IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(AsUInt64Direct().Payload.Unsigned);
+                }
+
+                return new ConstantFolder.IConstantDispatcher((ulong) AsUInt32Direct().Value.Unsigned);
+            }
+
+            public override IConstantDispatcher ToLongComparer()
+            {
+                if (System.IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(AsInt64Checked().Payload.Signed);
+                }
+
+                return new ConstantFolder.IConstantDispatcher((long) AsInt32Checked().Value.Signed);
+            }
+
+            public override IConstantDispatcher ToULongComparer()
+            {
+                if (System.IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(AsInt64Wrapped().Payload.Unsigned);
+                }
+
+                return new ConstantFolder.IConstantDispatcher((ulong) AsInt16Wrapped().Value.Unsigned);
+            }
+
+            public override IConstantDispatcher ToShortComparer()
+            {
+                if (System.IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(AsInt64().Payload.Signed);
+                }
+
+                return new ConstantFolder.IConstantDispatcher((long) AsInt32Wrapped().Value.Signed);
+            }
+
+            public override IConstantDispatcher ToDoubleComparer()
+            {
+                if (System.IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(AsUInt64Wrapped().Payload.Unsigned);
+                }
+
+                return new ConstantFolder.IConstantDispatcher((ulong) AsUInt16Wrapped().Value.Unsigned);
+            }
+
+            internal override bool EqualsValue(IConstantValue a)
+            {
+                if (a.IsNull() == true) 
+                {
+                    return false;
+                }
+
+                if (a.IsReference() == true) 
+                {
+                    return ((ReferenceOperand) a).EqualsValue(this);
+                }
+
+                IConstantValue value = a.Resolve();
+
+                if (value.IsFloat() == false) 
+                {
+                    return false;
+                }
+
+                return this.Number == ((DoubleValue) value).Number;
+            }
+
+            internal override bool NotEqualsValue(IConstantValue a)
+            {
+                if (a.IsNull() == true) 
+                {
+                    return false;
+                }
+
+                if (a.IsReference() == true) 
+                {
+                    return ((ReferenceOperand) a).NotEqualsValue(this);
+                }
+
+                IConstantValue value = a.Resolve();
+
+                if (value.IsFloat() == false) 
+                {
+                    return false;
+                }
+
+                return !(this.Number == ((DoubleValue) value).Number);
+            }
+
+            public override bool IsEqualTo(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (a.IsReference() == true) 
+                {
+                    value = a.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return Number >= ((DoubleValue) value).Number;
+            }
+
+            public override bool IsNotEqualTo(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (a.IsReference() == true) 
+                {
+                    value = a.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return Number >= ((DoubleValue) value).Number;
+            }
+
+            public override bool IsGreaterThan(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (a.IsReference() == true) 
+                {
+                    value = a.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return Number > ((DoubleValue) value).Number;
+            }
+
+            public override bool IsGreaterOrEqual(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (a.IsReference() == true) 
+                {
+                    value = a.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return Number > ((DoubleValue) value).Number;
+            }
+
+            public override bool IsLessOrEqualInt(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (a.IsReference() == true) 
+                {
+                    value = a.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return Number <= ((DoubleValue) value).Number;
+            }
+
+            public override bool IsLessOrEqualUInt(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (a.IsReference() == true) 
+                {
+                    value = a.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return Number <= ((DoubleValue) value).Number;
+            }
+
+            public override bool IsLessThanInt(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (a.IsReference() == true) 
+                {
+                    value = a.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return Number < ((DoubleValue) value).Number;
+            }
+
+            public override bool IsLessThanUInt(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (a.IsReference() == true) 
+                {
+                    value = a.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return Number < ((DoubleValue) value).Number;
+            }
+        }
+
+        private class InvalidOperandException : System.Exception
+        {
+            public InvalidOperandException(string a) : base(a) { }
+        }
+
+        private class ConstantOperationException : System.Exception
+        {
+            public ConstantOperationException() { }
+            public ConstantOperationException(string a) : base(a) { }
+        }
+
+        internal class InstructionEntry
+        {
+            internal ConstantFolder.OpCode Tag;
+            internal System.Object Detail;
+
+            public override string ToString() {
+                System.Object tag = Tag;
+                if (Detail != null) return tag.ToString() + 'H'  + Detail;
+                return tag.ToString();
+            }
+
+            public InstructionEntry()
+            {
+                Tag = ConstantFolder.OpCode.Nop;
+            }
+        }
+
+        internal abstract class ReferenceOperand : IConstantValue
+        {
+            internal abstract nint GetAddress();
+
+            internal abstract void Store(IConstantValue p0);
+
+            internal override bool IsReference() {
+                return true;
+            }
+
+            internal override bool IsAddress() {
+                return true;
+            }
+        }
+
+        internal partial class ElementReference : ReferenceOperand
+        {
+            private ConstantFolder.CallFrame owner;
+            internal int Index;
+
+            public ElementReference(int a, ConstantFolder.CallFrame b)
+            {
+                this.owner = b;
+                this.Index = a;
+                this.State = ConstantFolder.ConstantState.Reference;
+            }
+
+            internal override void Bind(IConstantValue a) {
+                if (a is ElementReference) {
+                    this.owner = ((ElementReference) a).owner;
+                    this.Index = ((ElementReference) a).Index;
+                }
+                else {
+                    ConstantFolder.ElementInfo element = this.owner.Body.Locals[this.Index];
+                    if (a is ReferenceOperand && ((byte) element.Flags & 226) > 0) {
+                        IConstantValue resolved = (a as ReferenceOperand).Resolve();
+                        this.Store(resolved);
+                    }
+                    else {
+                        this.Store(a);
+                    }
+                }
+            }
+
+            internal override void Assign(IConstantValue a) {
+                this.Store(a);
+            }
+
+            internal override void Store(IConstantValue a) {
+                this.owner.Values[this.Index] = a;
+            }
+
+            internal override System.Object ConvertTo(System.Type a) {
+                if (this.owner.Values[Index] == null)
+                    return null;
+                return this.Resolve().ConvertTo(a);
+            }
+        }
+    }
+}

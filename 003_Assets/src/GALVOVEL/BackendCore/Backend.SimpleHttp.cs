@@ -1,0 +1,146 @@
+using GALVOVEL;
+using App.Sessions;
+using App.Signing;
+using Auth;
+using RequestHelpers;
+using SignatureKinds;
+using Transport;
+using System;
+using System.Collections.Generic;
+
+namespace Messages
+{
+    internal class ApiRequest
+    {
+        internal string RequestPath;
+        internal string HttpMethod;
+        internal HttpMethod2 SigningAlgorithm;
+        internal Dictionary<string, string> Headers;
+        internal string RawBody;
+        internal DateTime CreatedAt;
+        internal GalvovelReturnObject Error;
+        internal string Signature;
+        internal string ClientDate;
+        internal RequestType SigningKind;
+        internal string SigningPayload;
+        internal byte[] BodyBytes;
+        internal string SigningKey;
+
+        public ApiRequest(SessionKey header, object[] param = null)
+        {
+            Headers = new Dictionary<string, string>();
+            RawBody = string.Empty;
+            Error = null;
+            Signature = string.Empty;
+            ClientDate = RequestHelper.UtcTimestamp();
+            SigningKind = RequestType.None;
+            SigningPayload = string.Empty;
+            BodyBytes = null;
+            SigningKey = string.Empty;
+
+            if (param != null)
+            {
+                RequestPath = string.Format(header.ResolveKey(), param);
+            }
+            else
+            {
+                RequestPath = header.ResolveKey();
+            }
+
+            HttpMethod = header.Label;
+            SigningAlgorithm = header.Context;
+            CreatedAt = DateTime.Now;
+        }
+
+        public void SetHeader(string key, string value)
+        {
+            if (key.StartsWith("signature"))
+            {
+                Signature = value;
+            }
+
+            if (key.StartsWith("client_date"))
+            {
+                ClientDate = value;
+            }
+
+            if (Headers.ContainsKey(key))
+            {
+                Headers[key] = value;
+            }
+            else
+            {
+                Headers.Add(key, value);
+            }
+        }
+
+        /// <summary>
+        /// 응답에 대한 오류 설정하기
+        /// </summary>
+        public void SetError(int statusCode, string errorCode, string message)
+        {
+            Error = new GalvovelReturnObject()
+            {
+                ErrorCode = errorCode,
+                Message = message,
+                StatusCode = statusCode
+            };
+        }
+
+        public void SetSigning(RequestType withClientDate, string bodyParameter)
+        {
+            SigningKind = withClientDate;
+            SigningPayload = bodyParameter;
+
+            ComputeSignature();
+        }
+
+        public void SetSignatureV3(string gameauth, string bodyParameter)
+        {
+            SigningKey = gameauth;
+            SetSigning(RequestType.WithGameAuthTokenSignatureV3, bodyParameter);
+        }
+
+        public void ComputeSignature()
+        {
+            switch (SigningKind)
+            {
+                case RequestType.None:
+                    break;
+                case RequestType.With:
+                    SetHeader("signature", RequestSigner.BuildSignedQuery(RequestPath, SigningAlgorithm, SigningPayload, ClientDate));
+                    break;
+                case RequestType.WithOut:
+                    SetHeader("signature", RequestSigner.BuildSignature(RequestPath, SigningAlgorithm, SigningPayload));
+                    break;
+                case RequestType.Function:
+                    SetHeader("signature", RequestSigner.BuildAuthenticatedQuery(RequestPath, SigningAlgorithm, SigningPayload, ClientDate));
+                    break;
+                case RequestType.WithSignatureV3:
+                    SetHeader("signature_v3", RequestSigner.BuildKeyedQueryWithAction(RequestHelper.GetSecretKey(), SigningAlgorithm, RequestPath, SigningPayload, ClientDate));
+                    break;
+                case RequestType.WithGameAuthTokenSignatureV3:
+                    SetHeader("signature_v3", RequestSigner.BuildKeyedQueryWithAction(RequestHelper.GetSecretKey(), SigningAlgorithm, SigningKey, SigningPayload, ClientDate));
+                    break;
+                default:
+                    throw new ArgumentOutOfRangeException("signatureType", SigningKind, null);
+            }
+        }
+
+        public void RefreshHeaders()
+        {
+            if (Headers.ContainsKey("client_date"))
+            {
+                SetHeader("client_date", RequestHelper.UtcTimestamp());
+            }
+
+            if (Headers.ContainsKey("access_token"))
+            {
+                SetHeader("access_token", TokenStore.accessToken);
+            }
+
+            ComputeSignature();
+        }
+        
+    }
+}

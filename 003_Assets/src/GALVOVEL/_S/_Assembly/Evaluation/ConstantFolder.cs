@@ -1,0 +1,269 @@
+using System;
+using System.Runtime;
+using System.Runtime.CompilerServices;
+
+namespace Evaluation {
+    internal partial class ConstantFolder {
+        partial class Int64Operand : ArgumentBase
+        {
+            public override bool IsLessOrEqualUInt(IConstantValue a) { if(a.IsIndirect()) a = a.Resolve(); if(a.IsInt64()) return Payload.Unsigned<=((Int64Operand)a).Payload.Unsigned; throw new ConstantOperationException(); }
+            public override bool IsLessThanInt(IConstantValue a) { if(a.IsIndirect()) a = a.Resolve(); if(a.IsInt64()) return Payload.Signed<((Int64Operand)a).Payload.Signed; throw new ConstantOperationException(); }
+            public override bool IsLessThanUInt(IConstantValue a) { if(a.IsIndirect()) a = a.Resolve(); if(a.IsInt64()) return Payload.Unsigned<((Int64Operand)a).Payload.Unsigned; throw new ConstantOperationException(); }
+        }
+        partial class IConstantDispatcher : ArgumentBase
+        {
+            public ArgumentBase Inner;
+            public ConstantKind Kind;
+            internal void CopyFrom(IConstantValue a)
+            {
+                if(a.IsNativeInt())
+                {
+                    Inner = ((IConstantDispatcher)a).Inner;
+                    Kind = ((IConstantDispatcher)a).Kind;
+                }else
+                    WriteValue(a);
+            }
+            internal override unsafe void WriteValue(IConstantValue a)
+            {
+                if(a.IsNativeInt())
+                {
+                    if(IntPtr.Size==8)
+                    {nint a1=new IntPtr(((Int64Operand)Inner).Payload.Signed);IntPtr a2=new IntPtr(((Int64Operand)((IConstantDispatcher)a).Inner).Payload.Signed);*(long*)(nint)a1 = a2.ToInt64();}
+                    else
+                    {nint a1=new IntPtr(((Int32Operand)Inner).Value.Signed);IntPtr a2=new IntPtr(((Int32Operand)((IConstantDispatcher)a).Inner).Value.Signed);*(int*)(nint)a1= a2.ToInt32();}
+                }else
+                {
+                    object p = a.ReadAs(null);
+                    if(p==null)
+                        return;
+                    nint ptr;
+                    if(IntPtr.Size==8)
+                        ptr=new IntPtr(((Int64Operand)Inner).Payload.Signed);
+                    else
+                        ptr=new IntPtr(((Int32Operand)Inner).Value.Signed);
+                    Type pt=p.GetType();
+                    if(pt==typeof(string))
+                    ;
+                    else if(pt==typeof(byte))
+                        *(byte*)(nint)ptr=(byte)p;
+                    else if(pt==typeof(sbyte))
+                        *(sbyte*)(nint)ptr=(sbyte)p;
+                    else if(pt==typeof(short))
+                        *(short*)(nint)ptr=(short)p;
+                    else if(pt==typeof(ushort))
+                        *(ushort*)(nint)ptr=(ushort)p;
+                    else if(pt==typeof(int))
+                        *(int*)(nint)ptr=(int)p;
+                    else if(pt==typeof(uint))
+                        *(int*)(nint)ptr=(int)(uint)p;
+                    else if(pt==typeof(long))
+                        *(long*)(nint)ptr=(long)p;
+                    else if(pt==typeof(ulong))
+                        *(long*)(nint)ptr=(long)(ulong)p;
+                    else if(pt==typeof(float))
+                        *(float*)(nint)ptr=(float)p;
+                    else if(pt==typeof(double))
+                        *(double*)(nint)ptr=(double)p;
+                    else if(pt==typeof(bool))
+                        *(bool*)(nint)ptr=(bool)p;
+                    else if(pt==typeof(nint))
+                        *(nint*)(nint)ptr=(nint)p;
+                    else if(pt==typeof(nuint))
+                        *(nint*)(nint)ptr=(nint)(nuint)p;
+                    else if(pt==typeof(char))
+                        *(char*)(nint)ptr=(char)p;
+                    else throw new ConstantOperationException();
+                }
+            }
+            internal override void WriteAnyValue(IConstantValue a)=>WriteValue(a);
+            public IConstantDispatcher(IntPtr a):base()
+            {
+                State=ConstantState.NativeInt;
+                if(IntPtr.Size==8)
+                {
+                    Inner = new Int64Operand(a.ToInt64());
+                    Kind=ConstantKind.NativeInt;
+                }else
+                {
+                    Inner = new Int32Operand(a.ToInt32());
+                    Kind=ConstantKind.NativeInt;
+                }
+            }
+            public IConstantDispatcher(UIntPtr a):base()
+            {
+                State=ConstantState.NativeInt;
+                if(IntPtr.Size==8)
+                {
+                    Inner = new Int64Operand(a.ToUInt64());
+                    Kind=ConstantKind.NativeInt;
+                }else
+                {
+                    Inner = new Int32Operand(a.ToUInt32());
+                    Kind=ConstantKind.NativeInt;
+                }
+            }
+            public IConstantDispatcher():base()
+            {
+                State=ConstantState.NativeInt;
+                if(IntPtr.Size==8)
+                {
+                    Inner = new Int64Operand(0);
+                    Kind=ConstantKind.NativeInt;
+                }else
+                {
+                    Inner = new Int32Operand(0);
+                    Kind=ConstantKind.NativeInt;
+                }
+            }
+            public override ArgumentBase Clone()=>new IConstantDispatcher(){Inner=Inner.Clone(), Kind=Kind};
+            public IConstantDispatcher(long a):base()
+            {
+                State=ConstantState.NativeInt;
+                if(IntPtr.Size==8)
+                {
+                    Inner = new Int64Operand(a);
+                    Kind=ConstantKind.NativeInt;
+                }else
+                {
+                    Inner = new Int32Operand((int)a);
+                    Kind=ConstantKind.NativeInt;
+                }
+            }
+            public IConstantDispatcher(long a, ConstantKind b):base()
+            {
+                State=ConstantState.NativeInt;
+                if(IntPtr.Size==8)
+                {
+                    Inner = new Int64Operand(a);
+                    Kind=b;
+                }else
+                {
+                    Inner = new Int32Operand((int)a);
+                    Kind=b;
+                }
+            }
+            public IConstantDispatcher(ulong a):base()
+            {
+                State=ConstantState.NativeUInt;
+                if(IntPtr.Size==8)
+                {
+                    Inner = new Int64Operand(a);
+                    Kind=ConstantKind.NativeUInt;
+                }else
+                {
+                    Inner = new Int32Operand((uint)a);
+                    Kind=ConstantKind.NativeUInt;
+                }
+            }
+            public IConstantDispatcher(ulong a, ConstantKind b):base()
+            {
+                State=ConstantState.NativeUInt;
+                if(IntPtr.Size==8)
+                {
+                    Inner = new Int64Operand(a);
+                    Kind=b;
+                }else
+                {
+                    Inner = new Int32Operand((uint)a);
+                    Kind=b;
+                }
+            }
+            public override bool IsZero()=>Inner.IsZero();
+            public override bool IsNonZero()=>!IsZero();
+            internal override bool IsUnsignedCheck()=>IsNonZero();
+            internal override bool IsDirect()=>true;
+            public override IConstantValue ConvertTo(ConstantKind a)
+            {
+                switch(a)
+                {
+                case ConstantKind.NativeInt: return this;
+                case ConstantKind.NativeUInt: return this;
+                case ConstantKind.Boolean: return AsBoolean();
+                case ConstantKind.SByte: return AsSByte();
+                case ConstantKind.Byte: return AsByte();
+                case ConstantKind.Int16: return AsInt16();
+                case ConstantKind.UInt16: return AsUInt16();
+                case ConstantKind.Int32: return AsInt32();
+                case ConstantKind.UInt32: return AsUInt32();
+                case ConstantKind.Int64: return AsInt64();
+                case ConstantKind.UInt64: return AsUInt64();
+                case ConstantKind.Reference: return Clone();
+                default: throw new Exception(ErrorCode.UnsupportedConversion.ToString());
+                }
+            }
+            internal nint GetAddress()
+            {
+                if(IntPtr.Size==8)return new IntPtr(((Int64Operand)Inner).Payload.Signed);
+                return new IntPtr(((Int32Operand)Inner).Value.Signed);
+            }
+            internal override object ReadAs(System.Type a)
+            {
+                if(a!=null && a.IsByRef)a=a.GetElementType();
+                if(a==typeof(nint))
+                {
+                    if(IntPtr.Size==8)return new IntPtr(((Int64Operand)Inner).Payload.Signed);
+                    return new IntPtr(((Int32Operand)Inner).Value.Signed);
+                }else if(a==typeof(nuint))
+                {
+                    if(IntPtr.Size==8)return new UIntPtr(((Int64Operand)Inner).Payload.Unsigned);
+                    return new UIntPtr(((Int32Operand)Inner).Value.Unsigned);
+                }else if(a==null || a==typeof(object))
+                {
+                    if(IntPtr.Size==8)
+                    {
+                        if(Kind==ConstantKind.NativeInt) return new IntPtr(((Int64Operand)Inner).Payload.Signed);
+                        return new UIntPtr(((Int64Operand)Inner).Payload.Unsigned);
+                    }else{
+                        if(Kind==ConstantKind.NativeInt) return new IntPtr(((Int32Operand)Inner).Value.Signed);
+                        return new UIntPtr(((Int32Operand)Inner).Value.Unsigned);
+                    }
+                }
+                throw new ConstantOperationException();
+            }
+            public override Int32Operand AsBoolean()=>Inner.AsBoolean();
+            public override Int32Operand AsSByte()=>Inner.AsSByte();
+            public override Int32Operand AsByte()=>Inner.AsByte();
+            public override Int32Operand AsInt16()=>Inner.AsInt16();
+            public override Int32Operand AsUInt16()=>Inner.AsUInt16();
+            public override Int32Operand AsInt32()=>Inner.AsInt32();
+            public override Int32Operand AsUInt32()=>Inner.AsUInt32();
+            public override Int64Operand AsInt64()=>Inner.AsInt64();
+            public override Int64Operand AsUInt64()=>Inner.AsUInt64();
+            public override Int32Operand AsSByteDirect()=>AsSByte();
+            public override Int32Operand AsInt16Direct()=>AsInt16();
+            public override Int32Operand AsInt32Direct()=>AsInt32();
+            public override Int64Operand AsInt64Direct()=>AsInt64();
+            public override Int32Operand AsByteDirect()=>AsByte();
+            public override Int32Operand AsUInt16Direct()=>AsUInt16();
+            public override Int32Operand AsUInt32Direct()=>AsUInt32();
+            public override Int64Operand AsUInt64Direct()=>AsUInt64();
+            public override Int32Operand AsSByteChecked()=>Inner.AsSByteChecked();
+            public override Int32Operand AsSByteStrict()=>Inner.AsSByteStrict();
+            public override Int32Operand AsInt16Checked()=>Inner.AsInt16Checked();
+            public override Int32Operand AsInt16Strict()=>Inner.AsInt16Strict();
+            public override Int32Operand AsInt32Checked()=>Inner.AsInt32Checked();
+            public override Int32Operand AsInt32Wrapped()=>Inner.AsInt32Wrapped();
+            public override Int64Operand AsInt64Checked()=>Inner.AsInt64Checked();
+            public override Int64Operand AsInt64Strict()=>Inner.AsInt64Strict();
+            public override Int32Operand AsInt32Strict()=>Inner.AsInt32Strict();
+            public override Int32Operand AsUInt16Checked()=>Inner.AsUInt16Checked();
+            public override Int32Operand AsByteChecked()=>Inner.AsByteChecked();
+            public override Int32Operand AsSByteWrapped()=>Inner.AsSByteWrapped();
+            public override Int32Operand AsInt16Wrapped()=>Inner.AsInt16Wrapped();
+            public override Int32Operand AsUInt16Wrapped()=>Inner.AsUInt16Wrapped();
+            public override Int64Operand AsInt64Wrapped()=>Inner.AsInt64Wrapped();
+            public override Int64Operand AsUInt64Wrapped()=>Inner.AsUInt64Wrapped();
+            public override DoubleValue AsSingle()=>Inner.AsSingle();
+            public override DoubleValue AsDouble()=>Inner.AsDouble();
+            public override DoubleValue AsDoubleUnsigned()=>Inner.AsDoubleUnsigned();
+            public override IConstantDispatcher ToIntComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Direct().Payload.Signed);return new IConstantDispatcher((long)AsInt32Direct().Value.Signed);}
+            public override IConstantDispatcher ToUIntComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsUInt64Direct().Payload.Unsigned);return new IConstantDispatcher((ulong)AsUInt32Direct().Value.Unsigned);}
+            public override IConstantDispatcher ToLongComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Checked().Payload.Signed);return new IConstantDispatcher((long)AsInt32Checked().Value.Signed);}
+            public override IConstantDispatcher ToULongComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Wrapped().Payload.Unsigned);return new IConstantDispatcher((ulong)AsInt16Wrapped().Value.Unsigned);}
+            public override IConstantDispatcher ToShortComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Strict().Payload.Signed);return new IConstantDispatcher((long)AsInt32Wrapped().Value.Signed);}
+            public override IConstantDispatcher ToDoubleComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsUInt64Wrapped().Payload.Unsigned);return new IConstantDispatcher((ulong)AsUInt16Wrapped().Value.Unsigned);}
+            public override IConstantValue OnesComplement(){if(IntPtr.Size==8) return new IConstantDispatcher(-((Int64Operand)Inner).Payload.Signed);return new IConstantDispatcher((long)(-((Int32Operand)Inner).Value.Signed));}
+            public override IConstantValue Add(IConstantValue a){if(a.IsIndirect()) a = a.Resolve(); if(a.IsInt32()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((Int32Operand)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((Int32Operand)a).Value.Signed));}if(a.IsNativeInt()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((IConstantDispatcher)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((IConstantDispatcher)a).AsInt32().Value.Signed));}else throw new ConstantOperationException();}
+        }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Diagnostics;
+
+namespace GALVOVEL.Realtime
+{
+	public class RecentChatLogsInfo
+	{
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private string _nickname;
+		[DebuggerBrowsable(DebuggerBrowsableState.Never)] private string _message;
+
+		public string NickName { get => _nickname; private set => _nickname = value; }
+		public string Message { get => _message; internal set => _message = value; }
+		
+		internal RecentChatLogsInfo()
+		{
+			_nickname = string.Empty;
+			_message = string.Empty;
+		}
+
+		internal RecentChatLogsInfo(string _nickname, string _message)
+		{
+			this._nickname = string.Empty;
+			this._message = string.Empty;
+			
+			this.NickName = _nickname;
+			this.Message = _message;
+		}
+
+		public override string ToString()
+		{
+			return string.Format("NickName: {0}, Message: {1}", NickName, Message);
+		}
+	}
+}

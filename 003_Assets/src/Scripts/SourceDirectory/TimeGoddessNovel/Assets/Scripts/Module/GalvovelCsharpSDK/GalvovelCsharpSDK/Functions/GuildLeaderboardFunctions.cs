@@ -1,0 +1,935 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Text;
+using GALVOVEL.LitJson;
+using GALVOVEL;
+using App.Sessions;
+using Messages;
+using RequestFactories;
+
+namespace GALVOVEL.Functions
+{
+	public class GuildLeaderboardFunctions : Utils.Singleton<GuildLeaderboardFunctions>
+    {
+        public class GalvovelGuildLeaderboardTableItem
+        {
+            public string rankType;                     // 리더보드 종류
+            public string date;                         // 타입이 daily나 day 일때 지정된 날짜
+            public string uuid;                         // 유저 index 이고 리더보드 id 
+            public string order;                        // 순서
+            public bool isReset;                        // 데일리 랭킹이 리셋됬는지 여부
+            public string title;                        // 제목
+            public string table;                        // 테이블 명
+            public string column;                       // 항목 명
+            public DateTime rankStartDateAndTime;       // 랭킹 시작일
+            public DateTime rankEndDateAndTime;         // 랭킹 끝일
+
+            public string extraDataColumn;              // 서브 리더보드 정렬을 위한 참고 칼럼
+            public string extraDataType;                // 서브 리더보드 정렬 순서 (asc / desc)
+
+            public override string ToString()
+            {
+                var stringBuilder = new StringBuilder();
+                stringBuilder.AppendLine("rankType: " + rankType);
+                stringBuilder.AppendLine("date: " + date);
+                stringBuilder.AppendLine("uuid: " + uuid);
+                stringBuilder.AppendLine("order: " + order);
+                stringBuilder.AppendLine($"isReset: {isReset}");
+                stringBuilder.AppendLine("title: " + title);
+                stringBuilder.AppendLine("table: " + table);
+                stringBuilder.AppendLine("column: " + column);
+                if (rankStartDateAndTime != DateTime.MinValue)
+                {
+                    stringBuilder.AppendLine($"rankStartDateAndTime: {rankStartDateAndTime}");
+                    stringBuilder.AppendLine($"rankEndDateAndTime: {rankEndDateAndTime}");
+                }
+                if (extraDataColumn != null)
+                {
+                    stringBuilder.AppendLine("extraDataColumn: " + extraDataColumn);
+                    stringBuilder.AppendLine("extraDataType: " + extraDataType);
+                }
+                return stringBuilder.ToString();
+            }
+        }
+
+        public class GalvovelGuildLeaderboardTableReturnObject : GalvovelReturnObject
+        {
+            /// <summary>
+            /// 길드 리더보드 테이블 목록을 가져옵니다.
+            /// </summary>
+            /// <returns></returns>
+            public List<GalvovelGuildLeaderboardTableItem> GetReturnValueByGuildLeaderboardTableList()
+            {
+                List<GalvovelGuildLeaderboardTableItem> list = new List<GalvovelGuildLeaderboardTableItem>();
+
+                try
+                {
+                    if (!IsSuccess())
+                    {
+                        return list;
+                    }
+
+                    if (this.GetReturnValuetoJSON().ContainsKey("row"))
+                    {
+                        list.Add(SetGuildLeaderboardTableItem(this.GetFlattenJSON()["row"]));
+                    }
+                    else
+                    {
+                        foreach (JsonData rowElement in FlattenRows())
+                        {
+                            list.Add(SetGuildLeaderboardTableItem(rowElement));
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine("GetGuildLeaderboardTableList : " + e.Message);
+                }
+
+                return list;
+            }
+
+            /// <summary>
+            /// JsonData를 받아 길드 리더보드 테이블 객체를 만든 후 반환합니다.
+            /// </summary>
+            /// <param name="rowElement">JsonData</param>
+            /// <returns>길드 리더보드 테이블</returns>
+            private GalvovelGuildLeaderboardTableItem SetGuildLeaderboardTableItem(JsonData rowElement)
+            {
+                var GalvovelGuildLeaderboardItem = new GalvovelGuildLeaderboardTableItem();
+                GalvovelGuildLeaderboardItem.rankType = rowElement["rankType"].ToString();
+                GalvovelGuildLeaderboardItem.date = rowElement["date"].ToString();
+                GalvovelGuildLeaderboardItem.uuid = rowElement["uuid"].ToString();
+                GalvovelGuildLeaderboardItem.order = rowElement["order"].ToString();
+                GalvovelGuildLeaderboardItem.isReset = rowElement["isReset"].ToString() == "true" ? true : false;
+                GalvovelGuildLeaderboardItem.title = rowElement["title"].ToString();
+                GalvovelGuildLeaderboardItem.table = rowElement["table"].ToString();
+                GalvovelGuildLeaderboardItem.column = rowElement["column"].ToString();
+                if(rowElement.ContainsKey("rankStartDateAndTime"))
+                {
+                    GalvovelGuildLeaderboardItem.rankStartDateAndTime = DateTime.Parse(rowElement["rankStartDateAndTime"].ToString());
+                    GalvovelGuildLeaderboardItem.rankEndDateAndTime = DateTime.Parse(rowElement["rankEndDateAndTime"].ToString());
+                }
+                if (rowElement.ContainsKey("extraDataColumn"))
+                {
+                    GalvovelGuildLeaderboardItem.extraDataColumn = rowElement["extraDataColumn"].ToString();
+                    GalvovelGuildLeaderboardItem.extraDataType = rowElement["extraDataType"].ToString();
+                }
+
+                return GalvovelGuildLeaderboardItem;
+            }
+        }
+
+        public class GalvovelGuildLeaderboardItem
+        {
+            public string guildInDate;
+            public string guildName;
+            public string score;
+            public string index;
+            public string rank;
+            public string totalCount;
+
+            public override string ToString()
+            {
+                var stringBuilder = new StringBuilder();
+                stringBuilder.AppendLine("guildInDate: " + guildInDate);
+                stringBuilder.AppendLine("guildName: " + guildName);
+                stringBuilder.AppendLine("score: " + score);
+                stringBuilder.AppendLine("index: " + index);
+                stringBuilder.AppendLine("rank: " + rank);
+                stringBuilder.AppendLine("totalCount: " + totalCount);
+                return stringBuilder.ToString();
+            }
+        }
+
+        public class GalvovelGuildLeaderboardReturnObject : GalvovelReturnObject
+        {
+            List<GalvovelGuildLeaderboardItem> mGuildLeaderboardList = null;
+
+            /// <summary>
+            /// 길드 리더보드 목록을 가져옵니다.
+            /// </summary>
+            /// <returns></returns>
+            public List<GalvovelGuildLeaderboardItem> GetReturnValueByGuildLeaderboardList()
+            {
+                try
+                {
+                    if (!IsSuccess())
+                    {
+                        return mGuildLeaderboardList;
+                    }
+
+                    if (mGuildLeaderboardList != null)
+                    {
+                        return mGuildLeaderboardList;
+                    }
+
+                    mGuildLeaderboardList = new List<GalvovelGuildLeaderboardItem>();
+
+                    var totalCount = this.GetFlattenJSON()["totalCount"].ToString();
+                    var list = FlattenRows();
+
+                    if (list == null)
+                    {
+                        return mGuildLeaderboardList;
+                    }
+
+                    for (int i = 0; i < list.Count; ++i)
+                    {
+                        var galvovelGuildLeaderboardItem = new GalvovelGuildLeaderboardItem();
+                        var rowElement = list[i];
+
+                        galvovelGuildLeaderboardItem.guildInDate = rowElement["guildInDate"].ToString();
+                        galvovelGuildLeaderboardItem.guildName = rowElement["guildName"].ToString();
+                        galvovelGuildLeaderboardItem.score = rowElement["score"].ToString();
+                        galvovelGuildLeaderboardItem.index = rowElement["index"].ToString();
+                        galvovelGuildLeaderboardItem.rank = rowElement["rank"].ToString();
+                        galvovelGuildLeaderboardItem.totalCount = totalCount;
+
+                        mGuildLeaderboardList.Add(galvovelGuildLeaderboardItem);
+                    }
+                }
+                catch (Exception exception)
+                {
+                    Diagnostics2.Logger.LogError(exception.Message);
+                }
+
+                return mGuildLeaderboardList;
+            }
+        }
+
+        public class GalvovelGuildLeaderboardRewardItem
+        {
+            public int startRank;                                       // 보상 시작 순위
+            public int endRank;                                         // 보상 끝 순위
+            public int rewardItemCount;                                 // 보상 갯수
+            public string rewardChartName;                              // 보상 테이블
+            public Dictionary<string, string> rewardItems;             // 보상 key value값
+
+            public override string ToString()
+            {
+                var stringBuilder = new StringBuilder();
+                stringBuilder.AppendLine($"startRank : {startRank}");
+                stringBuilder.AppendLine($"endRank : {endRank}");
+                stringBuilder.AppendLine($"rewardItemCount : {rewardItemCount}");
+                stringBuilder.AppendLine("rewardChartName : " + rewardChartName);
+                foreach (var rewardItem in rewardItems)
+                {
+                    stringBuilder.AppendLine("reward : " + rewardItem.Key + " : " + rewardItem.Value);
+                }
+                return stringBuilder.ToString();
+            }
+
+            public GalvovelGuildLeaderboardRewardItem()
+            {
+                startRank = 0;
+                endRank = 0;
+                rewardItemCount = 0;
+                rewardChartName = null;
+                rewardItems = new Dictionary<string, string>();
+            }
+        }
+
+        public class GalvovelGuildLeaderboardRewardReturnObject : GalvovelReturnObject
+        {
+            /// <summary>
+            /// 길드 리더보드의 보상 목록을 가져옵니다.
+            /// </summary>
+            /// <returns></returns>
+            public List<GalvovelGuildLeaderboardRewardItem> GetReturnValueByGuildLeaderboardRewardList()
+            {
+                List<GalvovelGuildLeaderboardRewardItem> rewardList = new List<GalvovelGuildLeaderboardRewardItem>();
+
+                try
+                {
+                    if (!IsSuccess())
+                    {
+                        return rewardList;
+                    }
+
+                    JsonData rows = FlattenRows();
+                    for (int i = 0; i < rows.Count; i++)
+                    {
+                        var rewardItem = new GalvovelGuildLeaderboardRewardItem();
+
+                        rewardItem.rewardItemCount = int.Parse(rows[i]["rewardItemCount"].ToString());
+                        rewardItem.startRank = int.Parse(rows[i]["startRank"].ToString());
+                        rewardItem.endRank = int.Parse(rows[i]["endRank"].ToString());
+                        rewardItem.rewardChartName = rows[i]["rewardChartName"].ToString();
+
+                        foreach (string key in rows[i]["rewardItems"].Keys)
+                        {
+                            rewardItem.rewardItems.Add(key, rows[i]["rewardItems"][key].ToString());
+                        }
+
+                        rewardList.Add(rewardItem);
+                    }
+                }
+                catch (Exception exception)
+                {
+                    Diagnostics2.Logger.LogError(exception.Message);
+                }
+
+                return rewardList;
+            }
+        }
+
+        public class GalvovelPastGuildLeaderboardItem
+        {
+            public string guildName;
+            public string guildInDate;
+            public string score;
+            public string rank;
+
+            public override string ToString()
+            {
+                var stringBuilder = new StringBuilder();
+                stringBuilder.AppendLine("guildName : " + guildName);
+                stringBuilder.AppendLine("guildInDate : " + guildInDate);
+                stringBuilder.AppendLine("score : " + score);
+                stringBuilder.AppendLine("rank : " + rank);
+                return stringBuilder.ToString();
+            }
+        }
+
+        public class GalvovelGuildPastLeaderboardReturnObject : GalvovelReturnObject
+        {
+            /// <summary>
+            /// 최근 지난 순위를 불러옵니다.
+            /// </summary>
+            public List<GalvovelPastGuildLeaderboardItem> GetReturnValueByPastLeaderboardList()
+            {
+                List<GalvovelPastGuildLeaderboardItem> GuildLeaderboardList = new List<GalvovelPastGuildLeaderboardItem>();
+
+                try
+                {
+                    if (!IsSuccess())
+                    {
+                        return GuildLeaderboardList;
+                    }
+
+                    foreach (JsonData rowElement in Rows())
+                    {
+                        var galvovelPastGuildLeaderboardItem = new GalvovelPastGuildLeaderboardItem();
+                        galvovelPastGuildLeaderboardItem.guildName = rowElement.ContainsKey("guildName") ? rowElement["guildName"].ToString() : "Deleted Guild";
+                        galvovelPastGuildLeaderboardItem.guildInDate = rowElement.ContainsKey("guildInDate") ? rowElement["guildInDate"].ToString() : string.Empty;
+                        galvovelPastGuildLeaderboardItem.score = rowElement["score"].ToString();
+                        galvovelPastGuildLeaderboardItem.rank = rowElement["rank"].ToString();
+
+                        GuildLeaderboardList.Add(galvovelPastGuildLeaderboardItem);
+                    }
+                }
+                catch (Exception exception)
+                {
+                    Diagnostics2.Logger.LogError(exception.Message);
+                }
+
+                return GuildLeaderboardList;
+            }
+        }
+
+        /// <summary>
+        /// 길드 리더보드 테이블 목록을 가져옵니다. 비동기
+        /// </summary>
+        /// <param name="callback"> 콜백 함수 </param>
+        public void GetAllLeaderboards(Galvovel.GalvovelCallback<GalvovelGuildLeaderboardTableReturnObject> callback)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetAllGuildLeaderboards, null);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 리더보드 테이블 목록을 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardTableReturnObject GetAllLeaderboards()
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetAllGuildLeaderboards, null);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardTableReturnObject>(param, true);
+        }
+
+        private ApiRequest SetGetLeaderboard(string uuid, int limit, int offset)
+        {
+            SessionKey path = ApiRoutes.ApiEndpoints.GetGuildLeaderboard;
+            try
+            {
+                if (limit > 50)
+                {
+                    limit = 50;
+                } 
+                else if(limit <= 0)
+                {
+                    limit = 10;
+                }
+
+                if (offset < 0)
+                {
+                    offset = 0;
+                }
+
+                return RequestBuilder.CreateAuthenticatedRequest(path, uuid, limit, offset);
+            }
+            catch (Exception e)
+            {
+                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+            }
+        }
+
+        /// <summary>
+        /// 길드 리더보드 리스트를 가져옵니다. 비동기
+        /// </summary>
+        public void GetLeaderboard(string uuid, int limit, int offset, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = SetGetLeaderboard(uuid, limit, offset);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 리더보드 리스트를 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetLeaderboard(string uuid, int limit, int offset)
+        {
+            var param = SetGetLeaderboard(uuid, limit, offset);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 길드 리더보드 리스트를 가져옵니다. 비동기
+        /// </summary>
+        public void GetLeaderboard(string uuid, int limit, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = SetGetLeaderboard(uuid, limit, 0);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 리더보드 리스트를 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetLeaderboard(string uuid, int limit)
+        {
+            var param = SetGetLeaderboard(uuid, limit, 0);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 길드 리더보드 리스트를 가져옵니다. 비동기
+        /// </summary>
+        public void GetLeaderboard(string uuid, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = SetGetLeaderboard(uuid, 10, 0);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 리더보드 리스트를 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetLeaderboard(string uuid)
+        {
+            var param = SetGetLeaderboard(uuid, 10, 0);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 유저 길드 리더보드에서 점수로 길드를 찾아 가져옵니다. 비동기
+        /// </summary>
+        public void GetLeaderboardByScore(string uuid, int score, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
+
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 유저 길드 리더보드에서 점수로 길드를 찾아 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, int score)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
+
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 유저 길드 리더보드에서 점수로 길드를 찾아 가져옵니다. 비동기
+        /// </summary>
+        public void GetLeaderboardByScore(string uuid, long score, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 유저 길드 리더보드에서 점수로 길드를 찾아 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, long score)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 유저 길드 리더보드에서 점수로 길드를 찾아 가져옵니다. 비동기
+        /// </summary>
+        public void GetLeaderboardByScore(string uuid, float score, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 유저 길드 리더보드에서 점수로 길드를 찾아 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, float score)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 유저 길드 리더보드에서 점수로 길드를 찾아 가져옵니다. 비동기
+        /// </summary>
+        public void GetLeaderboardByScore(string uuid, double score, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 유저 길드 리더보드에서 점수로 길드를 찾아 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, double score)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 길드 리더보드의 보상 목록을 가져옵니다. 비동기
+        /// </summary>
+        public void GetLeaderboardReward(string uuid, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardRewardReturnObject> callback)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardReward, uuid);
+
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 리더보드의 보상 목록을 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardRewardReturnObject GetLeaderboardReward(string uuid)
+        {
+            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardReward, uuid);
+
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardRewardReturnObject>(param, true);
+        }
+
+        private ApiRequest SetGetMyLeaderboard(string uuid, int gap)
+        {
+            SessionKey path = ApiRoutes.ApiEndpoints.GetMyGuildLeaderboard;
+            try
+            {
+                if (gap < 0)
+                {
+                    gap = 0;
+                }
+                else if(gap > 100)
+                {
+                    gap = 100;
+                }
+
+                return RequestBuilder.CreateAuthenticatedRequest(path, uuid, gap);
+            }
+            catch (Exception e)
+            {
+                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+            }
+        }
+
+        /// <summary>
+        /// 유저의 길드 리더보드의 정보를 가져옵니다. <br/>
+        /// gap은 0 이상 100 이하로 맞춰지며 100을 초과 할 경우 100을 gap으로 사용합니다.<br/>
+        /// 비동기
+        /// </summary>
+        public void GetMyLeaderboard(string uuid, int gap, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = SetGetMyLeaderboard(uuid, gap);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 유저의 길드 리더보드의 정보를 가져옵니다. <br/>
+        /// gap은 0 이상 100 이하로 맞춰지며 100을 초과 할 경우 100을 gap으로 사용합니다.<br/>
+        /// 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetMyLeaderboard(string uuid, int gap)
+        {
+            var param = SetGetMyLeaderboard(uuid, gap);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 유저의 길드 리더보드의 정보를 가져옵니다. <br/>
+        /// 비동기
+        /// </summary>
+        public void GetMyLeaderboard(string uuid, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = SetGetMyLeaderboard(uuid, 0);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 유저의 길드 리더보드의 정보를 가져옵니다. <br/>
+        /// 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetMyLeaderboard(string uuid)
+        {
+            var param = SetGetMyLeaderboard(uuid, 0);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        private ApiRequest SetGetOtherGuildLeaderboardPlace(string uuid, string guildInDate, int gap)
+        {
+            SessionKey path = ApiRoutes.ApiEndpoints.GetOtherGuildLeaderboard;
+            try
+            {
+                if (string.IsNullOrEmpty(uuid))
+                {
+                    throw new Exception("uuid is null or empty");
+                }
+
+                if (string.IsNullOrEmpty(guildInDate))
+                {
+                    throw new Exception("guildInDate is null or empty");
+                }
+
+                if (gap < 0)
+                {
+                    gap = 0;
+                }
+                else if(gap > 100)
+                {
+                    gap = 100;
+                }
+
+                return RequestBuilder.CreateAuthenticatedRequest(path, uuid, guildInDate, gap);
+            }
+            catch (Exception e)
+            {
+                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+            }
+        }
+
+        /// <summary>
+        /// 다른 길드의 길드 리더보드 정보를 가져옵니다. 비동기
+        /// </summary>
+        public void GetOtherGuildLeaderboardPlace(string uuid, string guildInDate, int gap, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
+        {
+            var param = SetGetOtherGuildLeaderboardPlace(uuid, guildInDate, gap);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 다른 길드의 길드 리더보드 정보를 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildLeaderboardReturnObject GetOtherGuildLeaderboardPlace(string uuid, string guildInDate, int gap)
+        {
+            var param = SetGetOtherGuildLeaderboardPlace(uuid, guildInDate, gap);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+        }
+
+        private ApiRequest SetGetLeaderboardReward(string uuid, int limit, int offset)
+        {
+            SessionKey path = ApiRoutes.ApiEndpoints.GetGuildPastLeaderboard;
+            try
+            {
+                if (string.IsNullOrEmpty(uuid))
+                {
+                    throw new Exception("uuid is null or empty");
+                }
+
+                if (limit < 0)
+                {
+                    limit = 0;
+                }
+                else if(limit > 100)
+                {
+                    limit = 100;
+                }
+
+                if (offset < 0)
+                {
+                    offset = 0;
+                }
+
+                return RequestBuilder.CreateAuthenticatedRequest(path, uuid, limit, offset);
+            }
+            catch (Exception e)
+            {
+                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+            }
+        }
+
+        /// <summary>
+        /// 길드 지난 리더보드 리스트를 가져옵니다. 비동기
+        /// </summary>
+        public void GetLeaderboardReward(string uuid, int limit, int offset, Galvovel.GalvovelCallback<GalvovelGuildPastLeaderboardReturnObject> callback)
+        {
+            var param = SetGetLeaderboardReward(uuid, limit, offset);
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 지난 리더보드 리스트를 가져옵니다. 동기
+        /// </summary>
+        public GalvovelGuildPastLeaderboardReturnObject GetLeaderboardReward(string uuid, int limit = 10, int offset = 0)
+        {
+            var param = SetGetLeaderboardReward(uuid, limit, offset);
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelGuildPastLeaderboardReturnObject>(param, true);
+        }
+
+        private ApiRequest SetUpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, string metaValue)
+        {
+            SessionKey path = ApiRoutes.ApiEndpoints.UpdateGuildInfoAndRefreshLeaderboard;
+            try
+            {
+                if (string.IsNullOrEmpty(uuid))
+                {
+                    throw new Exception("uuid is null or empty");
+                }
+
+                Param param = new Param();
+                param.Add("table", "meta");
+                param.Add("params", new Param().Add(metaKey, metaValue));
+
+                return RequestBuilder.CreateTypedRequest<SortedList>(path, new Param().Add("rankData", param).GetValue(), uuid);
+            }
+            catch (Exception e)
+            {
+                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+            }
+        }
+
+        /// <summary>
+        /// 길드 정보를 업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, int metaValue, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        {
+            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString());
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 정보를 업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public GalvovelReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, int metaValue)
+        {
+            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString());
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 길드 정보를 업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, long metaValue, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        {
+            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString());
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 정보를 업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public GalvovelReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, long metaValue)
+        {
+            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString());
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 길드 정보를 업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, float metaValue, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        {
+            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture));
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 정보를 업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public GalvovelReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, float metaValue)
+        {
+            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture));
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 길드 정보를 업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, double metaValue, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        {
+            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture));
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 정보를 업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public GalvovelReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, double metaValue)
+        {
+            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture));
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+        }
+
+        private ApiRequest SetUpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, string value)
+        {
+            SessionKey path = ApiRoutes.ApiEndpoints.UpdateMyGuildCurrencyAndRefreshLeaderboard;
+            try
+            {
+                if (string.IsNullOrEmpty(uuid))
+                {
+                    throw new Exception("uuid is null or empty");
+                }
+
+                Param param = new Param();
+                param.Add("table", "goods");
+
+                Param paramEx = new Param();
+
+                if (goodsUse == GoodsUse.Give)
+                {
+                    param.Add("type", "donate");
+                    paramEx.Add(goodsType.ToString(), value);
+                }
+                else
+                {
+                    param.Add("type", "use");
+                    paramEx.Add(goodsType.ToString(), "-" + value);
+                }
+
+                param.Add("params", paramEx);
+
+                return RequestBuilder.CreateTypedRequest<SortedList>(path, new Param().Add("rankData", param).GetValue(), uuid);
+            }
+            catch (Exception e)
+            {
+                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+            }
+        }
+
+        /// <summary>
+        /// 길드 재화를  업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public void UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, int value, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        {
+            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString());
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 재화를  업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public GalvovelReturnObject UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, int value)
+        {
+            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString());
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 길드 재화를  업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public void UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, long value, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        {
+            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString());
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 재화를  업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public GalvovelReturnObject UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, long value)
+        {
+            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString());
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 길드 재화를  업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public void UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, float value, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        {
+            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture));
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 재화를  업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public GalvovelReturnObject UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, float value)
+        {
+            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture));
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+        }
+
+        /// <summary>
+        /// 길드 재화를  업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public void UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, double value, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        {
+            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture));
+            var backendReceive = Galvovel.GetNetworkManager();
+            backendReceive.SendRequestAsync(param, callback, true);
+        }
+
+        /// <summary>
+        /// 길드 재화를  업데이트 합니다. 속해있는 유저 모두 동기화 됩니다.
+        /// </summary>
+        public GalvovelReturnObject UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, double value)
+        {
+            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture));
+            var backendReceive = Galvovel.GetNetworkManager();
+            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+        }
+	}
+}

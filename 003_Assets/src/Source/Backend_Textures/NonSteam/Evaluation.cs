@@ -1,0 +1,538 @@
+using System;
+
+namespace Evaluation {
+    internal partial class ConstantFolder {
+        private partial class Int64Operand : ConstantFolder.ArgumentBase
+        {
+            public override ConstantFolder.Int32Operand AsInt16Checked()
+            {
+                return new ConstantFolder.Int32Operand((int)checked((short)this.Payload.Signed), ConstantFolder.ConstantKind.Int16);
+            }
+
+            public override ConstantFolder.Int32Operand AsInt16Strict()
+            {
+                return new ConstantFolder.Int32Operand((int)checked((short)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int16);
+            }
+
+            public override ConstantFolder.Int32Operand AsInt32Checked()
+            {
+                return new ConstantFolder.Int32Operand(checked((int)this.Payload.Signed), ConstantFolder.ConstantKind.Int32);
+            }
+
+            public override ConstantFolder.Int32Operand AsInt32Wrapped()
+            {
+                return new ConstantFolder.Int32Operand(checked((int)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int32);
+            }
+
+            public override ConstantFolder.Int64Operand AsInt64Checked()
+            {
+                return new ConstantFolder.Int64Operand(this.Payload.Signed, ConstantFolder.ConstantKind.Int64);
+            }
+
+            public override ConstantFolder.Int64Operand AsInt64FromUInt64()
+            {
+                return new ConstantFolder.Int64Operand(checked((long)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int64);
+            }
+
+            public override ConstantFolder.Int32Operand AsByteFromInt64()
+            {
+                return new ConstantFolder.Int32Operand((int)checked((byte)this.Payload.Signed), ConstantFolder.ConstantKind.Byte);
+            }
+
+            public override ConstantFolder.Int32Operand AsUInt16Checked()
+            {
+                return new ConstantFolder.Int32Operand((int)checked((byte)this.Payload.Unsigned), ConstantFolder.ConstantKind.Byte);
+            }
+
+            public override ConstantFolder.Int32Operand AsByteChecked()
+            {
+                return new ConstantFolder.Int32Operand((int)checked((ushort)this.Payload.Signed), ConstantFolder.ConstantKind.UInt16);
+            }
+
+            public override ConstantFolder.Int32Operand AsSByteWrapped()
+            {
+                return new ConstantFolder.Int32Operand((int)checked((ushort)this.Payload.Unsigned), ConstantFolder.ConstantKind.UInt16);
+            }
+
+            public override ConstantFolder.Int32Operand AsInt16Wrapped()
+            {
+                return new ConstantFolder.Int32Operand(checked((uint)this.Payload.Signed), ConstantFolder.ConstantKind.UInt32);
+            }
+
+            public override ConstantFolder.Int32Operand AsUInt16Wrapped()
+            {
+                return new ConstantFolder.Int32Operand(checked((uint)this.Payload.Unsigned), ConstantFolder.ConstantKind.UInt32);
+            }
+
+            public override ConstantFolder.Int64Operand AsInt64Wrapped()
+            {
+                return new ConstantFolder.Int64Operand(checked((ulong)this.Payload.Signed), ConstantFolder.ConstantKind.UInt64);
+            }
+
+            public override ConstantFolder.Int64Operand AsUInt64Wrapped()
+            {
+                return new ConstantFolder.Int64Operand(this.Payload.Unsigned, ConstantFolder.ConstantKind.UInt64);
+            }
+
+            public override ConstantFolder.DoubleValue AsSingle()
+            {
+                return new ConstantFolder.DoubleValue((float)this.Payload.Signed);
+            }
+
+            public override ConstantFolder.DoubleValue AsDouble()
+            {
+                return new ConstantFolder.DoubleValue((double)this.Payload.Signed);
+            }
+
+            public override ConstantFolder.DoubleValue AsUnsignedDouble()
+            {
+                return new ConstantFolder.DoubleValue((double)this.Payload.Unsigned);
+            }
+
+            public override ConstantFolder.IConstantDispatcher ToIntComparer()
+            {
+                if (IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Direct().Payload.Signed);
+                }
+                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Direct().Value.Signed);
+            }
+
+            public override ConstantFolder.IConstantDispatcher ToUIntComparer()
+            {
+                if (IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(this.AsUInt64Direct().Payload.Unsigned);
+                }
+                return new ConstantFolder.IConstantDispatcher((ulong)this.AsUInt32Direct().Value.Unsigned);
+            }
+
+            public override ConstantFolder.IConstantDispatcher ToLongComparer()
+            {
+                if (IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Checked().Payload.Signed);
+                }
+                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Checked().Value.Signed);
+            }
+
+            public override ConstantFolder.IConstantDispatcher ToULongComparer()
+            {
+                if (IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Wrapped().Payload.Unsigned);
+                }
+                return new ConstantFolder.IConstantDispatcher((ulong)this.AsInt16Wrapped().Value.Unsigned);
+            }
+
+            public override ConstantFolder.IConstantDispatcher ToShortComparer()
+            {
+                if (IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(this.AsInt64FromUInt64().Payload.Signed);
+                }
+                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Wrapped().Value.Signed);
+            }
+
+            public override ConstantFolder.IConstantDispatcher ToDoubleComparer()
+            {
+                if (IntPtr.Size == 8)
+                {
+                    return new ConstantFolder.IConstantDispatcher(this.Payload.Unsigned);
+                }
+                return new ConstantFolder.IConstantDispatcher((ulong)checked((uint)this.Payload.Unsigned));
+            }
+
+            public override ConstantFolder.IConstantValue OnesComplement()
+            {
+                return new ConstantFolder.Int64Operand(-this.Payload.Signed);
+            }
+
+            public override ConstantFolder.IConstantValue Add(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed + ((ConstantFolder.Int64Operand)a).Payload.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue AddChecked(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(checked(this.Payload.Signed + ((ConstantFolder.Int64Operand)a).Payload.Signed));
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Multiply(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(checked(this.Payload.Unsigned + ((ConstantFolder.Int64Operand)a).Payload.Unsigned));
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Divide(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed - ((ConstantFolder.Int64Operand)a).Payload.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Remainder(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(checked(this.Payload.Signed - ((ConstantFolder.Int64Operand)a).Payload.Signed));
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue BitwiseAnd(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(checked(this.Payload.Unsigned - ((ConstantFolder.Int64Operand)a).Payload.Unsigned));
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue MultiplyWrapped(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed * ((ConstantFolder.Int64Operand)a).Payload.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue BitwiseXor(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(checked(this.Payload.Signed * ((ConstantFolder.Int64Operand)a).Payload.Signed));
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue ShiftLeft(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(checked(this.Payload.Unsigned * ((ConstantFolder.Int64Operand)a).Payload.Unsigned));
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue ShiftRight(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed / ((ConstantFolder.Int64Operand)a).Payload.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Modulo(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Unsigned / ((ConstantFolder.Int64Operand)a).Payload.Unsigned);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Power(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed % ((ConstantFolder.Int64Operand)a).Payload.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Negate(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Unsigned % ((ConstantFolder.Int64Operand)a).Payload.Unsigned);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue UnaryPlus(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed & ((ConstantFolder.Int64Operand)a).Payload.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue LogicalNot(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed | ((ConstantFolder.Int64Operand)a).Payload.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Increment()
+            {
+                return new ConstantFolder.Int64Operand(~this.Payload.Signed);
+            }
+
+            public override ConstantFolder.IConstantValue Decrement(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed ^ ((ConstantFolder.Int64Operand)a).Payload.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Maximum(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed << ((ConstantFolder.Int64Operand)a).Payload.Low);
+                }
+                if (a.IsNumericValue())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed << ((ConstantFolder.ArgumentBase)a).AsInt32().Value.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Minimum(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed >> ((ConstantFolder.Int64Operand)a).Payload.Low);
+                }
+                if (a.IsNumericValue())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Signed >> ((ConstantFolder.ArgumentBase)a).AsInt32().Value.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue RoundTo(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Unsigned >> ((ConstantFolder.Int64Operand)a).Payload.Low);
+                }
+                if (a.IsNumericValue())
+                {
+                    return new ConstantFolder.Int64Operand(this.Payload.Unsigned >> ((ConstantFolder.ArgumentBase)a).AsInt32().Value.Signed);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override string ToString()
+            {
+                if (this.Kind == ConstantFolder.ConstantKind.Int64)
+                {
+                    return this.Payload.Signed.ToString();
+                }
+                return this.Payload.Unsigned.ToString();
+            }
+
+            internal override ConstantFolder.IConstantValue Resolve()
+            {
+                return this;
+            }
+
+            internal override bool IsConstant()
+            {
+                return true;
+            }
+
+            internal override bool IsEqualTo4(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsError())
+                {
+                    return ((ConstantFolder.ErrorConstant)a).IsEqualTo4(this);
+                }
+                if (a.IsReference())
+                {
+                    return ((ConstantFolder.ReferenceOperand)a).IsEqualTo4(this);
+                }
+                ConstantFolder.IConstantValue b = a.Resolve();
+                return b.IsInt64() && this.Payload.Signed == ((ConstantFolder.Int64Operand)b).Payload.Signed;
+            }
+
+            internal override bool IsNotEqualTo4(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsError())
+                {
+                    return false;
+                }
+                if (a.IsReference())
+                {
+                    return ((ConstantFolder.ReferenceOperand)a).IsNotEqualTo4(this);
+                }
+                ConstantFolder.IConstantValue b = a.Resolve();
+                return b.IsInt64() && this.Payload.Unsigned != ((ConstantFolder.Int64Operand)b).Payload.Unsigned;
+            }
+
+            public override bool IsEqualTo(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return this.Payload.Signed >= ((ConstantFolder.Int64Operand)a).Payload.Signed;
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override bool IsNotEqualTo(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return this.Payload.Unsigned >= ((ConstantFolder.Int64Operand)a).Payload.Unsigned;
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override bool IsGreaterThan(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return this.Payload.Signed > ((ConstantFolder.Int64Operand)a).Payload.Signed;
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override bool IsGreaterOrEqual(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return this.Payload.Unsigned > ((ConstantFolder.Int64Operand)a).Payload.Unsigned;
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override bool IsLessOrEqualInt(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt64())
+                {
+                    return this.Payload.Signed <= ((ConstantFolder.Int64Operand)a).Payload.Signed;
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            private static ConstantFolder.ArgumentBase TryGetConstantBase(ConstantFolder.IConstantValue a)
+            {
+                ConstantFolder.ArgumentBase argumentBase = a as ConstantFolder.ArgumentBase;
+                if (argumentBase == null && a.IsReference())
+                {
+                    argumentBase = (a.Resolve() as ConstantFolder.ArgumentBase);
+                }
+                return argumentBase;
+            }
+        }
+    }
+}
