@@ -1,5 +1,7 @@
 #region
 
+using System.Collections;
+using System.Collections.Generic;
 using GALVOVEL.Functions;
 using GALVOVEL.Utils;
 using ResponseModels;
@@ -17,6 +19,55 @@ namespace GALVOVEL
         internal delegate void NonGalvovelCallback(HttpResponse nonGalvovelReturnObject);
 
         #endregion
+    }
+
+    public enum TransactionAction
+    {
+        Get,
+        Put,
+        Update,
+        Delete
+    }
+
+    /// <summary>
+    /// PlayerTable 조회 조건입니다. (ex. {"owner_inDate":{"operator":"EQ","value":"..."}})
+    /// </summary>
+    public class Where : Param
+    {
+        public Where Equal(string column, string value)
+        {
+            Add(column, new Param().Add("operator", "EQ").Add("value", value));
+            return this;
+        }
+    }
+
+    public class PlayerTableTransaction
+    {
+        protected readonly string ownerIndate = "owner_inDate";
+
+        internal List<PlayerTableTransactionData> playerDataTransactionDatas = new List<PlayerTableTransactionData>();
+
+        public class PlayerTableTransactionData
+        {
+            internal TransactionAction action;
+            internal string table;
+            internal string inDate;
+            internal string ownerInDate;
+            internal Where where;
+            internal Param param;
+
+            internal void UseJsonData(ref List<SortedList> sortedListsList, Param overrideParam)
+            {
+                var data = new SortedList();
+                data.Add("action", action.ToString());
+                data.Add("table", table);
+                if (inDate != null) data.Add("inDate", inDate);
+                if (ownerInDate != null) data.Add("ownerInDate", ownerInDate);
+                if (where != null) data.Add("where", where.GetValue());
+                if ((overrideParam ?? param) != null) data.Add("param", (overrideParam ?? param).GetValue());
+                sortedListsList.Add(data);
+            }
+        }
     }
 
     public class PlayerTableTransactionRead : PlayerTableTransaction

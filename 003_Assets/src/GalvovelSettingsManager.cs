@@ -15,7 +15,6 @@ using PlatformConfig;
 using RequestBase;
 using RequestFactories;
 using UnityRequestClient;
-using s7S6f94edjr69pXyNFr;
 
 #endregion
 
@@ -69,7 +68,7 @@ namespace GALVOVEL
                 _GalvovelGameObjectCached.AddComponent<DontDestroyOnLoadManager>();
                 _GalvovelGameObjectCached.name = "GalvovelManager";
                 
-                if (settings.Config.networkType == NetworkType.UNITY_WEB_REQUEST)
+                if (settings.Config.networkType == CustomNetworkType.UNITY_WEB_REQUEST)
                 {
                     _UnityWebRequestManager = _GalvovelGameObjectCached.AddComponent<UnityBackendClient>();
                     _InternalLogManager     = _GalvovelGameObjectCached.AddComponent<InternalLogUnityManager>();
@@ -165,10 +164,10 @@ namespace GALVOVEL
             try
             {
                 Singleton<FileManager>.GetInstance.lLw41jLgva(settings.Config.appSignatureKey);
-                TokenStore.accessToken        = Singleton<FileManager>.GetInstance.agh4iSY690("access_token");
-                TokenStore.refreshToken       = Singleton<FileManager>.GetInstance.agh4iSY690("refresh_token");
-                TokenStore.SetApiKey(Singleton<FileManager>.GetInstance.agh4iSY690("account_access_token"));
-                TokenStore.SetApiSecret(Singleton<FileManager>.GetInstance.agh4iSY690("account_refresh_token"));
+                TokenStore.accessToken        = Singleton<FileManager>.GetInstance.LoadData("access_token");
+                TokenStore.refreshToken       = Singleton<FileManager>.GetInstance.LoadData("refresh_token");
+                TokenStore.SetApiKey(Singleton<FileManager>.GetInstance.LoadData("account_access_token"));
+                TokenStore.SetApiSecret(Singleton<FileManager>.GetInstance.LoadData("account_refresh_token"));
             }
             catch (Exception e2)
             {
@@ -180,6 +179,7 @@ namespace GALVOVEL
                 };
             }
             resultObject = GetNetworkManager().SendRequest<GalvovelReturnObject>(RequestBuilder.CreateBaseRequest(ApiEndpoints.Initialize), true);
+            IsInitialized = resultObject.IsSuccess();
 
             // 위치 정보 로드
             if (settings.Config.isLoadLocation)
@@ -238,10 +238,10 @@ namespace GALVOVEL
                 {
                     try
                     {
-                        TokenStore.accessToken = Singleton<FileManager>.GetInstance.agh4iSY690("access_token");
-                        TokenStore.refreshToken = Singleton<FileManager>.GetInstance.agh4iSY690("refresh_token");
-                        TokenStore.SetApiKey(Singleton<FileManager>.GetInstance.agh4iSY690("account_access_token"));
-                        TokenStore.SetApiSecret(Singleton<FileManager>.GetInstance.agh4iSY690("account_refresh_token"));
+                        TokenStore.accessToken = Singleton<FileManager>.GetInstance.LoadData("access_token");
+                        TokenStore.refreshToken = Singleton<FileManager>.GetInstance.LoadData("refresh_token");
+                        TokenStore.SetApiKey(Singleton<FileManager>.GetInstance.LoadData("account_access_token"));
+                        TokenStore.SetApiSecret(Singleton<FileManager>.GetInstance.LoadData("account_refresh_token"));
                     }
                     catch (Exception e)
                     {
@@ -257,6 +257,7 @@ namespace GALVOVEL
                     GetNetworkManager().SendRequestAsync<GalvovelReturnObject>(
                         RequestBuilder.CreateBaseRequest(ApiEndpoints.Initialize),
                         (initBro => {
+                            IsInitialized = initBro.IsSuccess();
                             if (!initBro.IsSuccess())
                             {
                                 callback.Invoke(initBro);
@@ -295,7 +296,7 @@ namespace GALVOVEL
             isDebugMode        = true;
             isLoadLocation     = true;
             isLoadLocationAsync = true;
-            networkType        = NetworkType.UNITY_WEB_REQUEST;
+            networkType        = CustomNetworkType.UNITY_WEB_REQUEST;
             isDispatcherActive = true;
         }
 
@@ -305,7 +306,7 @@ namespace GALVOVEL
             isDebugMode        = true;
             isLoadLocation     = true;
             isLoadLocationAsync = true;
-            networkType        = NetworkType.UNITY_WEB_REQUEST;
+            networkType        = CustomNetworkType.UNITY_WEB_REQUEST;
             isDispatcherActive = true;
 
             clientAppId       = scriptableObject.clientAppId;
@@ -341,7 +342,7 @@ namespace GALVOVEL
         public bool        isDebugMode;
         public bool        isLoadLocation;
         public bool        isLoadLocationAsync;
-        public NetworkType networkType;
+        public CustomNetworkType networkType;
         public bool        isDispatcherActive;
     }
 

@@ -33,7 +33,7 @@ namespace GALVOVEL
 
         public static string __Server()
         {
-            return ApiEndpoints.Environment();
+            return ApiEndpoints.Environment;
         }
     }
 }

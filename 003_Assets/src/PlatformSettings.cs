@@ -9,6 +9,20 @@ using UnityEngine;
 
 #pragma warning disable 1591
 
+namespace Platform
+{
+    public enum PlatformType
+    {
+        android,
+        ios,
+        Editor,
+        windows,
+        macos,
+        linux,
+        WebGL
+    }
+}
+
 namespace PlatformConfig
 {
     internal class PlatformSettings

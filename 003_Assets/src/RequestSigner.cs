@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Text;
-using TrndiRF0w9RdyJUvw56;
+using ApiRoutes;
 
 namespace App.Signing
 {
@@ -14,13 +14,13 @@ namespace App.Signing
             string str_purchase = RequestHelpers.RequestHelper.UrlEncode(purchaseFlag.ToString());
             string str_appSecret = RequestHelpers.RequestHelper.UrlEncode(appSecret);
             data.Append(RequestHelpers.RequestHelper.UrlEncode(notify_url)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.LwqM8yBg4)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.prCNZpwFx)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.vECQgTe44)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.sdkVersion)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel)).Append("&")
                 .Append(str_purchase).Append("&")
                 .Append(str_appSecret).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(charge_id));
-            return RequestHelpers.RequestHelper.ComputeHmacSha256(GALVOVEL.Galvovel.AppConfig.AppCredentials.appSignatureKey, data.ToString()).ToLower();
+            return RequestHelpers.RequestHelper.ComputeHmacSha256(GALVOVEL.Galvovel.settings.Config.appSignatureKey, data.ToString()).ToLower();
         }
 
         internal static string BuildSignature(string app_secret_key, HttpMethod2 purchase_flag, string openid)
@@ -28,12 +28,12 @@ namespace App.Signing
             var append_code = new StringBuilder();
             string str_purchase = RequestHelpers.RequestHelper.UrlEncode(purchase_flag.ToString());
             string str_app_secret = RequestHelpers.RequestHelper.UrlEncode(app_secret_key);
-            append_code.Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.LwqM8yBg4)).Append("&")
+            append_code.Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
                 .Append(str_purchase).Append("&")
                 .Append(str_app_secret).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(openid)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.vECQgTe44));
-            return RequestHelpers.RequestHelper.ComputeHmacSha256(GALVOVEL.Galvovel.AppConfig.AppCredentials.appSignatureKey, append_code.ToString()).ToLower();
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel));
+            return RequestHelpers.RequestHelper.ComputeHmacSha256(GALVOVEL.Galvovel.settings.Config.appSignatureKey, append_code.ToString()).ToLower();
         }
 
         internal static string BuildAuthenticatedQuery(string appSecret, HttpMethod2 purchaseFlag, string charge_id, string notify_url)
@@ -51,13 +51,13 @@ namespace App.Signing
                 throw new Exception(string.Format("The client not login yet. Please login first (0)\n{0}", ex.ToString()));
             }
             data.Append(RequestHelpers.RequestHelper.UrlEncode(notify_url)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.LwqM8yBg4)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.prCNZpwFx)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.vECQgTe44)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.sdkVersion)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel)).Append("&")
                 .Append(str_purchase).Append("&")
                 .Append(str_appSecret).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(charge_id));
-            return RequestHelpers.RequestHelper.ComputeHmacSha256(GALVOVEL.Galvovel.AppConfig.AppCredentials.appSignatureKey, data.ToString()).ToLower();
+            return RequestHelpers.RequestHelper.ComputeHmacSha256(GALVOVEL.Galvovel.settings.Config.appSignatureKey, data.ToString()).ToLower();
         }
 
         internal static string BuildKeyedQuery(byte[] origin_access_token, HttpMethod2 purchase_flag, string charge_id, string master_product_id)
@@ -79,9 +79,9 @@ namespace App.Signing
                 throw new Exception(string.Format("The client not login yet. Please login first (0)\n{0}", ex.ToString()));
             }
             data.Append(RequestHelpers.RequestHelper.UrlEncode(master_product_id)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.LwqM8yBg4)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.prCNZpwFx)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.vECQgTe44)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.sdkVersion)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel)).Append("&")
                 .Append(str_purchase).Append("&")
                 .Append(_charge_id).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(callbackInfo_str));
@@ -102,9 +102,9 @@ namespace App.Signing
                 throw new Exception(string.Format("The client not login yet. Please login first (0)\n{0}", ex.ToString()));
             }
             data.Append(RequestHelpers.RequestHelper.UrlEncode(master_product_id)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.LwqM8yBg4)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.prCNZpwFx)).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.AppConfig.vECQgTe44)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.sdkVersion)).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel)).Append("&")
                 .Append(str_purchase).Append("&")
                 .Append(_charge_id).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(notify_url));

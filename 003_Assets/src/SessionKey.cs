@@ -1,16 +1,16 @@
-using TrndiRF0w9RdyJUvw56;
+using ApiRoutes;
 
 namespace App.Sessions
 {
     class SessionKey
     {
-        internal readonly wjRB0RFpAZ7qPA9Q3H3.RequestFlag Owner;
+        internal readonly RequestFlag Owner;
         internal readonly string Suffix;
         internal readonly string Label;
         internal readonly HttpMethod2 Context;
 
-        internal string ResolveKey() => ApiRoutes.ApiEndpoints.GetServerBaseUrl(Owner) + Suffix;
-        internal SessionKey(HttpMethod2 context, wjRB0RFpAZ7qPA9Q3H3.RequestFlag owner, string suffix, string label)
+        internal string ResolveKey() => ApiEndpoints.ServerUrl(ApiEndpoints.GetServerBaseUrl(Owner) + Suffix);
+        internal SessionKey(HttpMethod2 context, RequestFlag owner, string suffix, string label)
         {
             Context = context;
             Owner = owner;

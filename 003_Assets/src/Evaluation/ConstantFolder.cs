@@ -23,7 +23,7 @@ namespace Evaluation
                 return new DoubleValue((double) Number + ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue AddChecked(IConstantValue a)
+            public override IConstantValue Subtract(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -103,7 +103,7 @@ namespace Evaluation
                 return new DoubleValue((double) Number - ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue Product(IConstantValue a)
+            public override IConstantValue BitwiseOr(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -275,12 +275,12 @@ namespace Evaluation
                 return new ConstantFolder.Int64Operand(checked((long) this.Number), ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64() 
+            public override ConstantFolder.Int64Operand AsInt64Strict() 
             {
                 return new ConstantFolder.Int64Operand(checked((long) this.Number), ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int32Operand AsByte() 
+            public override ConstantFolder.Int32Operand AsUInt32Checked() 
             {
                 return new ConstantFolder.Int32Operand((int) checked((byte) this.Number), ConstantFolder.ConstantKind.Byte);
             }
@@ -330,7 +330,7 @@ namespace Evaluation
                 return new ConstantFolder.DoubleValue((double)this.Number, ConstantFolder.ConstantKind.Double);
             }
 
-            public override DoubleValue ToDoubleValue()
+            public override DoubleValue AsReal()
             {
                 return new ConstantFolder.DoubleValue((double)this.Number);
             }
@@ -383,7 +383,7 @@ namespace Evaluation
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsInt64().Payload.Signed);
+                    return new ConstantFolder.IConstantDispatcher(AsInt64Strict().Payload.Signed);
                 }
 
                 return new ConstantFolder.IConstantDispatcher((long) AsInt32Wrapped().Value.Signed);
@@ -627,7 +627,7 @@ namespace Evaluation
                 this.State = ConstantFolder.ConstantState.Reference;
             }
 
-            internal override void Bind(IConstantValue a) {
+            internal override void CopyFrom(IConstantValue a) {
                 if (a is ElementReference) {
                     this.owner = ((ElementReference) a).owner;
                     this.Index = ((ElementReference) a).Index;
@@ -644,19 +644,31 @@ namespace Evaluation
                 }
             }
 
-            internal override void Assign(IConstantValue a) {
+            internal override void AssignFrom(IConstantValue a) {
                 this.Store(a);
             }
 
             internal override void Store(IConstantValue a) {
                 this.owner.Values[this.Index] = a;
             }
+            internal override nint GetAddress() { throw new ConstantOperationException(); }
+            internal override IConstantValue Resolve() { return this.owner.Values[this.Index]; }
+            internal override bool EqualsValue(IConstantValue a) { return this.Resolve().EqualsValue(a); }
+            internal override bool NotEqualsValue(IConstantValue a) { return this.Resolve().NotEqualsValue(a); }
 
-            internal override System.Object ConvertTo(System.Type a) {
+            internal override System.Object ReadAs(System.Type a) {
                 if (this.owner.Values[Index] == null)
                     return null;
-                return this.Resolve().ConvertTo(a);
+                return this.Resolve().ReadAs(a);
             }
         }
+        internal enum ConstantKind { Boolean, SByte, Byte, Int16, UInt16, Int32, UInt32, Int64, UInt64, NativeInt, NativeUInt, Single, Double, Decimal, Reference }
+        internal enum ConstantState { Numeric, NativeInt, NativeUInt, Reference }
+        internal enum ErrorCode { InvalidConversion, UnsupportedConversion }
+        internal enum OpCode { Nop }
+        internal class CallFrame { internal FrameBody Body; internal IConstantValue[] Values; }
+        internal class FrameBody { internal ElementInfo[] Locals; }
+        internal class ElementInfo { internal byte Flags; }
+        private class ErrorConstant : IConstantValue { internal override bool EqualsValue(IConstantValue a) { return a.IsNull(); } }
     }
 }

@@ -15,10 +15,10 @@ namespace RequestFactories {
 			Messages.ApiRequest returnValue = new Messages.ApiRequest(sessionKey, null);
 
 			try {
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("sdk_version", Galvovel.AppConfig.sdkVersion);
-				returnValue.AddHeader("client_signature_key", Galvovel.AppConfig.AppCredentials.appSignatureKey);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
+				returnValue.SetHeader("client_signature_key", Galvovel.settings.Config.appSignatureKey);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
 				returnValue.SetSigning (SignatureKinds.RequestType.None, string.Empty);
 
 			} catch (Exception e) {
@@ -33,8 +33,8 @@ namespace RequestFactories {
 
 			try {
 				string clientDateTime = RequestHelper.UtcTimestamp();
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("sdk_version", Galvovel.AppConfig.sdkVersion);
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
 
 				if(data == null)
 				{
@@ -42,11 +42,11 @@ namespace RequestFactories {
 				}
 
 				returnValue.RawBody = JsonMapper.ToJson (data);
-				returnValue.AddHeader ("Content-Type", "application/json");
-				returnValue.AddHeader("client_date", clientDateTime);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
-				returnValue.AddHeader("serverstatus", "t");
-				returnValue.SetSigning (SignatureKinds.RequestType.Post, RequestHelper.BuildQueryString (data));
+				returnValue.SetHeader("Content-Type", "application/json");
+				returnValue.SetHeader("client_date", clientDateTime);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
+				returnValue.SetHeader("serverstatus", "t");
+				returnValue.SetSigning (SignatureKinds.RequestType.With, RequestHelper.BuildQueryString (data));
 			
 
 			} catch (Exception e) {
@@ -61,14 +61,14 @@ namespace RequestFactories {
 
 			try {
 				string clientDateTime = RequestHelper.UtcTimestamp();
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("sdk_version", Galvovel.AppConfig.sdkVersion);
-				returnValue.AddHeader("client_date", clientDateTime);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
-				returnValue.AddHeader("serverstatus", "t");
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
+				returnValue.SetHeader("client_date", clientDateTime);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
+				returnValue.SetHeader("serverstatus", "t");
 				returnValue.RawBody = JsonMapper.ToJson (inputParams);
-				returnValue.AddHeader ("Content-Type", "application/json");
-				returnValue.SetSigning (SignatureKinds.RequestType.OauthClient, RequestHelper.BuildQueryString (inputParams));
+				returnValue.SetHeader("Content-Type", "application/json");
+				returnValue.SetSigning (SignatureKinds.RequestType.Function, RequestHelper.BuildQueryString (inputParams));
 
 			} catch (Exception e) {
 				returnValue.Error = new GalvovelReturnObject () { ErrorCode = "BadRequestException", Message = e.Message, StatusCode = 400};	
@@ -82,15 +82,15 @@ namespace RequestFactories {
 
 			try {
 				string clientDateTime = RequestHelper.UtcTimestamp();
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("sdk_version", Galvovel.AppConfig.sdkVersion);
-				returnValue.AddHeader("client_date", clientDateTime);
-				returnValue.AddHeader("os_version", Galvovel.AppConfig.osVersion);
-				returnValue.AddHeader("device", Galvovel.AppConfig.deviceModel);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
+				returnValue.SetHeader("client_date", clientDateTime);
+				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
+				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
 				returnValue.RawBody = JsonMapper.ToJson (inputParams);
-				returnValue.AddHeader("Content-Type", "application/json");
-				returnValue.SetSigning (SignatureKinds.RequestType.Updating, RequestHelper.BuildQueryString (inputParams));
+				returnValue.SetHeader("Content-Type", "application/json");
+				returnValue.SetSigning (SignatureKinds.RequestType.WithOut, RequestHelper.BuildQueryString (inputParams));
 
 			} catch (Exception e) {
 				returnValue.Error = new GalvovelReturnObject () { ErrorCode = "BadRequestException", Message = e.Message, StatusCode = 400};	
@@ -105,24 +105,24 @@ namespace RequestFactories {
 
 			try {
 
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("client_date", RequestHelper.UtcTimestamp());
-				returnValue.AddHeader("os_version", Galvovel.AppConfig.osVersion);
-				returnValue.AddHeader("device", Galvovel.AppConfig.deviceModel);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("client_date", RequestHelper.UtcTimestamp());
+				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
+				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
 
 				if(inputParams == null)
 				{
 					inputParams = new SortedList ();
 				}
-				if (sessionKey.Context == Http.HttpMethod2.POST) {
+				if (sessionKey.Context == ApiRoutes.HttpMethod2.POST) {
 					returnValue.RawBody = JsonMapper.ToJson (inputParams);
-					returnValue.AddHeader ("Content-Type", "application/json");
+					returnValue.SetHeader("Content-Type", "application/json");
 				}
 
 
 
-				returnValue.SetSigning (SignatureKinds.RequestType.Updating, RequestHelper.BuildQueryString (inputParams));
+				returnValue.SetSigning (SignatureKinds.RequestType.WithOut, RequestHelper.BuildQueryString (inputParams));
 			
 
 			} catch (Exception e) {
@@ -140,23 +140,23 @@ namespace RequestFactories {
 
 			try {
 
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("client_date", RequestHelper.UtcTimestamp());
-				returnValue.AddHeader("app_id", Galvovel.AppConfig.appId);
-				returnValue.AddHeader("os", Galvovel.AppConfig.platform.ToString());
-				returnValue.AddHeader("os_version", Galvovel.AppConfig.osVersion);
-				returnValue.AddHeader("device", Galvovel.AppConfig.deviceModel);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("client_date", RequestHelper.UtcTimestamp());
+				returnValue.SetHeader("app_id", Galvovel.settings.packageName);
+				returnValue.SetHeader("os", Galvovel.settings.platform.ToString());
+				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
+				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
 
-				if (Galvovel.AppConfig.platform.Equals(Platform.PlatformType.android)) {
-					returnValue.AddHeader ("google_hash", Galvovel.AppConfig.googleHash);
+				if (Galvovel.settings.platform.Equals(Platform.PlatformType.android)) {
+					returnValue.SetHeader("google_hash", Galvovel.settings.androidHashString);
 				}
 
-				returnValue.AddHeader("access_token", inputParams["federationToken"].ToString());
-				returnValue.AddHeader("type", inputParams["federationType"].ToString());
+				returnValue.SetHeader("access_token", inputParams["federationToken"].ToString());
+				returnValue.SetHeader("type", inputParams["federationType"].ToString());
 				returnValue.RawBody = JsonMapper.ToJson (inputParams);
-				returnValue.AddHeader ("Content-Type", "application/json");
-				returnValue.SetSigning (SignatureKinds.RequestType.Updating, RequestHelper.BuildQueryString (inputParams));
+				returnValue.SetHeader("Content-Type", "application/json");
+				returnValue.SetSigning (SignatureKinds.RequestType.WithOut, RequestHelper.BuildQueryString (inputParams));
 			
 
 			} catch (Exception e) {
@@ -174,20 +174,20 @@ namespace RequestFactories {
 			try {
 
 
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("sdk_version", Galvovel.AppConfig.sdkVersion);
-				returnValue.AddHeader("client_date", clientDateTime);
-				returnValue.AddHeader("app_id", Galvovel.AppConfig.appId);
-				returnValue.AddHeader("access_token", Auth.TokenStore.accessToken);
-				returnValue.AddHeader("os", Galvovel.AppConfig.platform.ToString());
-				returnValue.AddHeader("os_version", Galvovel.AppConfig.osVersion);
-				returnValue.AddHeader("device", Galvovel.AppConfig.deviceModel);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
+				returnValue.SetHeader("client_date", clientDateTime);
+				returnValue.SetHeader("app_id", Galvovel.settings.packageName);
+				returnValue.SetHeader("access_token", Auth.TokenStore.accessToken);
+				returnValue.SetHeader("os", Galvovel.settings.platform.ToString());
+				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
+				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
 			
-				if (Galvovel.AppConfig.platform.Equals(Platform.PlatformType.android)) {
-					returnValue.AddHeader ("google_hash", Galvovel.AppConfig.googleHash);
+				if (Galvovel.settings.platform.Equals(Platform.PlatformType.android)) {
+					returnValue.SetHeader("google_hash", Galvovel.settings.androidHashString);
 				}
-				returnValue.SetSigning (SignatureKinds.RequestType.Updating, RequestHelper.BuildQueryString (new SortedList()));
+				returnValue.SetSigning (SignatureKinds.RequestType.WithOut, RequestHelper.BuildQueryString (new SortedList()));
 			
 
 			} catch (Exception e) {
@@ -212,13 +212,13 @@ namespace RequestFactories {
 				}
 				string ___url = string.Format (sessionKey.ResolveKey(), parameters);
 
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("sdk_version", Galvovel.AppConfig.sdkVersion);
-				returnValue.AddHeader("access_token", Auth.TokenStore.accessToken);
-				returnValue.AddHeader("client_date", clientDateTime);
-				returnValue.AddHeader("os_version", Galvovel.AppConfig.osVersion);
-				returnValue.AddHeader("device", Galvovel.AppConfig.deviceModel);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
+				returnValue.SetHeader("access_token", Auth.TokenStore.accessToken);
+				returnValue.SetHeader("client_date", clientDateTime);
+				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
+				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
 				returnValue.SetSignatureV3 (___url, RequestHelper.SerializeParams<SortedList>(new SortedList()));
 			
 
@@ -230,21 +230,21 @@ namespace RequestFactories {
 		}
 
 
-		internal static Messages.ApiRequest CreateAuthenticatedRequest(SessionKey sessionKey, object[] parameters = null) {
+		internal static Messages.ApiRequest CreateAuthenticatedRequest(SessionKey sessionKey, params object[] parameters) {
 		
 			string clientDateTime = RequestHelper.UtcTimestamp();
 			Messages.ApiRequest returnValue = new Messages.ApiRequest(sessionKey, parameters);
 
 			try {
 
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("sdk_version", Galvovel.AppConfig.sdkVersion);
-				returnValue.AddHeader("access_token", Auth.TokenStore.accessToken);
-				returnValue.AddHeader("client_date", clientDateTime);
-				returnValue.AddHeader("os_version", Galvovel.AppConfig.osVersion);
-				returnValue.AddHeader("device", Galvovel.AppConfig.deviceModel);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
-				returnValue.SetSigning (SignatureKinds.RequestType.Get, RequestHelper.SerializeParams<SortedList>(new SortedList()));
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
+				returnValue.SetHeader("access_token", Auth.TokenStore.accessToken);
+				returnValue.SetHeader("client_date", clientDateTime);
+				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
+				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
+				returnValue.SetSigning (SignatureKinds.RequestType.WithSignatureV3, RequestHelper.SerializeParams<SortedList>(new SortedList()));
 			
 
 			} catch (Exception e) {
@@ -254,26 +254,26 @@ namespace RequestFactories {
 			return returnValue;
 		}
 
-		internal static Messages.ApiRequest CreateTypedRequest<T>(SessionKey sessionKey, T payload, object[] parameters = null)  {
+		internal static Messages.ApiRequest CreateTypedRequest<T>(SessionKey sessionKey, T payload, params object[] parameters)  {
 		
 			string clientDateTime = RequestHelper.UtcTimestamp();
 			Messages.ApiRequest returnValue = new Messages.ApiRequest(sessionKey, parameters);
 
 			try {
 				
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("sdk_version", Galvovel.AppConfig.sdkVersion);
-				returnValue.AddHeader("access_token", Auth.TokenStore.accessToken);
-				returnValue.AddHeader("client_date", clientDateTime);
-				returnValue.AddHeader("os_version", Galvovel.AppConfig.osVersion);
-				returnValue.AddHeader("device", Galvovel.AppConfig.deviceModel);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
-				if(sessionKey.Context != Http.HttpMethod2.GET)
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
+				returnValue.SetHeader("access_token", Auth.TokenStore.accessToken);
+				returnValue.SetHeader("client_date", clientDateTime);
+				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
+				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
+				if(sessionKey.Context != ApiRoutes.HttpMethod2.GET)
 				{
 					returnValue.RawBody = JsonMapper.ToJson (payload);
-					returnValue.AddHeader("Content-Type", "application/json");
+					returnValue.SetHeader("Content-Type", "application/json");
 				}
-				returnValue.SetSigning (SignatureKinds.RequestType.Get, RequestHelper.SerializeParams<T>(payload));
+				returnValue.SetSigning (SignatureKinds.RequestType.WithSignatureV3, RequestHelper.SerializeParams<T>(payload));
 
 			} catch (Exception e) {
 				returnValue.Error = new GalvovelReturnObject () { ErrorCode = "BadRequestException", Message = e.Message, StatusCode = 400};	
@@ -287,18 +287,18 @@ namespace RequestFactories {
 			Messages.ApiRequest returnValue = new Messages.ApiRequest(sessionKey, null);
 
 			try {
-				returnValue.AddHeader("client_app_id", Galvovel.AppConfig.AppCredentials.clientAppId);
-				returnValue.AddHeader("sdk_version", Galvovel.AppConfig.sdkVersion);
-				returnValue.AddHeader("access_token", Auth.TokenStore.accessToken);
-				returnValue.AddHeader("client_date", clientDateTime);
-				returnValue.AddHeader("os_version", Galvovel.AppConfig.osVersion);
-				returnValue.AddHeader("device", Galvovel.AppConfig.deviceModel);
-				returnValue.AddHeader("app_id", Galvovel.AppConfig.appId);
-				returnValue.AddHeader("backendFunctionToken", Galvovel.AppConfig.AppCredentials.functionSignatureKey);
-				returnValue.AddHeader("device_unique_id", Galvovel.AppConfig.deviceUniqueId);
+				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
+				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
+				returnValue.SetHeader("access_token", Auth.TokenStore.accessToken);
+				returnValue.SetHeader("client_date", clientDateTime);
+				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
+				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
+				returnValue.SetHeader("app_id", Galvovel.settings.packageName);
+				returnValue.SetHeader("backendFunctionToken", Galvovel.settings.Config.functionSignatureKey);
+				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
 				returnValue.RawBody = JsonMapper.ToJson (payload);
-				returnValue.AddHeader("Content-Type", "application/json");
-				returnValue.SetSigning (SignatureKinds.RequestType.Get, RequestHelper.SerializeParams<T>(payload));
+				returnValue.SetHeader("Content-Type", "application/json");
+				returnValue.SetSigning (SignatureKinds.RequestType.WithSignatureV3, RequestHelper.SerializeParams<T>(payload));
 			
 
 			} catch (Exception e) {

@@ -107,7 +107,7 @@ namespace GALVOVEL.Functions {
 
         public UtilFunctions()
         {
-            Diagnostics2.Logger.Debug("TheGalvovel dll v" + __Version());
+            Diagnostics2.Logger.Log("TheGalvovel dll v" + __Version());
         }
 
         public static string __Version()

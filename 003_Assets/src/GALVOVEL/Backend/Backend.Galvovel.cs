@@ -11,7 +11,7 @@ namespace MainThreadDispatch
 
         internal void Post(System.Action a)
         {
-            if (Galvovel.AppConfig.AppCredentials.isDispatcherActive)
+            if (Galvovel.settings.Config.isDispatcherActive)
             {
                 PendingCallbacks.Enqueue(a);
             }

@@ -4,9 +4,22 @@ using App.Signing;
 using Auth;
 using RequestHelpers;
 using SignatureKinds;
-using Transport;
+using ApiRoutes;
 using System;
 using System.Collections.Generic;
+
+namespace SignatureKinds
+{
+    internal enum RequestType
+    {
+        None,
+        With,
+        WithOut,
+        Function,
+        WithSignatureV3,
+        WithGameAuthTokenSignatureV3
+    }
+}
 
 namespace Messages
 {

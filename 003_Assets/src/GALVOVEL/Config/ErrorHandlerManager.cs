@@ -37,6 +37,7 @@ namespace GALVOVEL {
 			{
 				this.IsRateLimited = true;
 				RateLimitUntil = System.DateTime.UtcNow.AddMinutes(5);
+				OnTooManyRequestError?.Invoke();
 			}
 
 			else if (galvovelException.IsMaintenanceError())

@@ -61,7 +61,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (System.Exception e)
                 {
-                    Diagnostics2.Logger.Error("GetDefaultFormByString : " + e.Message);
+                    Diagnostics2.Logger.LogError("GetDefaultFormByString : " + e.Message);
                 }
                 return _returnValueByInquiryItemList;
             }
@@ -155,7 +155,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (System.Exception e)
                 {
-                    Diagnostics2.Logger.Error("GetDefaultFormByString : " + e.Message);
+                    Diagnostics2.Logger.LogError("GetDefaultFormByString : " + e.Message);
                 }
 
                 return string.Empty;
@@ -199,7 +199,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (System.Exception e)
                 {
-                    Diagnostics2.Logger.Error("GetAuthorizeByString : " + e.Message);
+                    Diagnostics2.Logger.LogError("GetAuthorizeByString : " + e.Message);
                 }
 
                 return string.Empty;

@@ -721,7 +721,7 @@ namespace GALVOVEL
             }
             catch (Exception ex)
             {
-                Logger.Error(ex.Message);
+                Logger.LogError(ex.Message);
                 return 0;
             }
         }

@@ -7,6 +7,16 @@ using GALVOVEL.LitJson;
 namespace GALVOVEL
 {
     using Diagnostics2;
+
+    /// <summary>
+    /// AddCalculation의 연산 종류입니다.
+    /// </summary>
+    public enum Calculating
+    {
+        addition,
+        subtraction
+    }
+
     /// <summary>
     /// 설정된 값을 Json으로 serialize 하여 사용이 가능하며, 원하는 타입으로 Parse도 가능합니다.
     /// </summary>
@@ -370,7 +380,7 @@ namespace GALVOVEL
                     try
                     {
                         if (ValidateKey(value.Key))
-                            dic.Add(value.Key, Parse(value.Value).GetValue());
+                            dic.Add(value.Key, ParseObject(value.Value));
                     }
                     catch (JsonException)
                     {
@@ -420,7 +430,7 @@ namespace GALVOVEL
                             var dicChild = new SortedList();
                             foreach (KeyValuePair<string, JsonData> child in value.Value)
                             {
-                                dicChild.Add(child.Key, Parse(child.Value).GetValue());
+                                dicChild.Add(child.Key, ParseObject(child.Value));
                             }
 
                             dic.Add(value.Key, dicChild);
@@ -480,7 +490,7 @@ namespace GALVOVEL
 
                                 foreach (KeyValuePair<string, JsonData> child2 in child1.Value)
                                 {
-                                    dicChild2.Add(child2.Key, Parse(child2.Value).GetValue());
+                                    dicChild2.Add(child2.Key, ParseObject(child2.Value));
                                 }
 
                                 dicChild1.Add(child1.Key, dicChild2);

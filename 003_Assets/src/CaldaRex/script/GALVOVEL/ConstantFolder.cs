@@ -10,7 +10,7 @@ namespace Evaluation {
 				{
 					a = a.Resolve();
 				}
-				if (a.IsInt32Operand())
+				if (a.IsInt32())
 				{
 					if (IntPtr.Size == 8)
 					{
@@ -18,7 +18,7 @@ namespace Evaluation {
 					}
 					return this.AsInt32().Value.Signed <= ((Int32Operand)a).Value.Signed;
 				}
-				if (!a.IsNativeOperand())
+				if (!a.IsNativeInt())
 				{
 					throw new ConstantOperationException();
 				}
@@ -35,7 +35,7 @@ namespace Evaluation {
 				{
 					a = a.Resolve();
 				}
-				if (a.IsInt32Operand())
+				if (a.IsInt32())
 				{
 					if (IntPtr.Size == 8)
 					{
@@ -43,7 +43,7 @@ namespace Evaluation {
 					}
 					return this.AsInt32().Value.Unsigned <= ((Int32Operand)a).Value.Unsigned;
 				}
-				if (!a.IsNativeOperand())
+				if (!a.IsNativeInt())
 				{
 					throw new ConstantOperationException();
 				}
@@ -60,7 +60,7 @@ namespace Evaluation {
 				{
 					a = a.Resolve();
 				}
-				if (a.IsInt32Operand())
+				if (a.IsInt32())
 				{
 					if (IntPtr.Size == 8)
 					{
@@ -68,7 +68,7 @@ namespace Evaluation {
 					}
 					return this.AsInt32().Value.Signed < ((Int32Operand)a).Value.Signed;
 				}
-				if (!a.IsNativeOperand())
+				if (!a.IsNativeInt())
 				{
 					throw new ConstantOperationException();
 				}
@@ -85,7 +85,7 @@ namespace Evaluation {
 				{
 					a = a.Resolve();
 				}
-				if (a.IsInt32Operand())
+				if (a.IsInt32())
 				{
 					if (IntPtr.Size == 8)
 					{
@@ -93,7 +93,7 @@ namespace Evaluation {
 					}
 					return this.AsInt32().Value.Unsigned < ((Int32Operand)a).Value.Unsigned;
 				}
-				if (!a.IsNativeOperand())
+				if (!a.IsNativeInt())
 				{
 					throw new ConstantOperationException();
 				}
@@ -103,6 +103,25 @@ namespace Evaluation {
 				}
 				return this.AsInt32().Value.Unsigned < ((IConstantDispatcher)a).AsInt32().Value.Unsigned;
 			}
+		}
+		internal abstract class IConstantValue {
+			internal ConstantState State;
+			internal virtual bool IsReference() => false;
+			internal virtual bool IsAddress() => false;
+			internal virtual bool IsNumericValue() => false;
+			internal bool IsFloat() => this is DoubleValue;
+			internal bool IsInt32() => this is Int32Operand;
+			internal virtual bool IsInt64() => false;
+			internal virtual bool IsNativeInt() => false;
+			internal bool IsNull() => this is ErrorConstant;
+			internal virtual bool IsTrue() => throw new ConstantOperationException();
+			internal virtual IConstantValue Resolve() => this;
+			internal virtual bool EqualsValue(IConstantValue a) => throw new ConstantOperationException();
+			internal virtual bool NotEqualsValue(IConstantValue a) => throw new ConstantOperationException();
+			internal virtual object ReadAs(Type a) => throw new ConstantOperationException();
+			internal virtual void CopyFrom(IConstantValue a) => throw new ConstantOperationException();
+			internal virtual void AssignFrom(IConstantValue a) => throw new ConstantOperationException();
+			internal virtual void WriteValue(IConstantValue a) => throw new ConstantOperationException();
 		}
 		private abstract class ArgumentBase : IConstantValue {
 			public abstract bool IsZero();
@@ -263,7 +282,7 @@ Kind = b;
 				}
 			}
 
-			internal override object ToRuntimeValue(Type a)
+			internal override object ReadAs(Type a)
 			{
 				if (a != null && a.IsByRef)
 					a = a.GetElementType();
@@ -277,7 +296,7 @@ Kind = b;
 			}
 
             public override Int32Operand AsBoolean() => new Int32Operand(IsNonZero() ? 1 : 0);
-			internal override bool IsTruthy() => IsNonZero();
+			internal override bool IsTrue() => IsNonZero();
             public override Int32Operand AsSByte() { return new Int32Operand((int)unchecked((sbyte)Number), ConstantKind.SByte); }
             public override Int32Operand AsByte() { return new Int32Operand((uint)(byte)Number, ConstantKind.Byte); }
             public override Int32Operand AsInt16() { return new Int32Operand((int)unchecked((short)Number), ConstantKind.Int16); }
@@ -299,6 +318,33 @@ Kind = b;
             public override Int32Operand AsInt16Checked() => new Int32Operand((int)checked((short)Number), ConstantKind.Int16);
             public override Int32Operand AsInt16Strict() => new Int32Operand((int)checked((short)Number), ConstantKind.Int16);
             public override Int32Operand AsInt32Checked() => new Int32Operand((int)checked((int)Number), ConstantKind.Int32);
+		}
+		private struct Int32Payload { public int Signed; public uint Unsigned => (uint)Signed; public int Int32Value => Signed; public uint UInt32Value => (uint)Signed; public sbyte SByteValue => (sbyte)Signed; public byte ByteValue => (byte)Signed; public short Int16Value => (short)Signed; public ushort UInt16Value => (ushort)Signed; }
+		private partial class Int32Operand : ArgumentBase {
+			public Int32Payload Value;
+			public ConstantKind Kind;
+			public Int32Operand(int a) : this(a, ConstantKind.Int32) { }
+			public Int32Operand(uint a) : this(a, ConstantKind.UInt32) { }
+			public Int32Operand(uint a, ConstantKind b) : this((int)a, b) { }
+			public Int32Operand(int a, ConstantKind b) { State = ConstantState.Numeric; Value.Signed = a; Kind = b; }
+			public override bool IsZero() => Value.Signed == 0;
+			public override bool IsNonZero() => !IsZero();
+			public override ArgumentBase Clone() => new Int32Operand(Value.Signed, Kind);
+			public override IConstantValue ConvertTo(ConstantKind a) => a switch { ConstantKind.Single => AsSingle(), ConstantKind.Double => AsDouble(), ConstantKind.Boolean => AsBoolean(), ConstantKind.SByte => AsSByte(), ConstantKind.Byte => AsByte(), ConstantKind.Int16 => AsInt16(), ConstantKind.UInt16 => AsUInt16(), ConstantKind.Int32 => AsInt32(), ConstantKind.UInt32 => AsUInt32(), ConstantKind.Int64 => AsInt64(), ConstantKind.UInt64 => AsUInt64(), _ => throw new Exception(ErrorCode.InvalidConversion.ToString()) };
+			public override IConstantValue LogicalNot(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed | ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((IConstantDispatcher)a).LogicalNot(this); throw new ConstantOperationException(); }
+			public override IConstantValue Increment() => new Int32Operand(~Value.Signed);
+			public override IConstantValue Decrement(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed ^ ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((IConstantDispatcher)a).Decrement(this); throw new ConstantOperationException(); }
+			public override IConstantValue Maximum(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed << ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
+			public override IConstantValue Minimum(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
+			public override IConstantValue RoundTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Unsigned >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
+			public override bool IsEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed >= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessOrEqualInt(this); throw new ConstantOperationException(); }
+			public override bool IsNotEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned >= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessOrEqualUInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterThan(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed > ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessThanInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterOrEqual(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned > ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessThanUInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessOrEqualInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed <= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsEqualTo(this); throw new ConstantOperationException(); }
+			public override bool IsLessOrEqualUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned <= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsNotEqualTo(this); throw new ConstantOperationException(); }
+			public override bool IsLessThanInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed < ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsGreaterThan(this); throw new ConstantOperationException(); }
+			public override bool IsLessThanUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned < ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsGreaterOrEqual(this); throw new ConstantOperationException(); }
 		}
 	}
 }

@@ -1,8 +1,30 @@
 using System;
+using System.Text.RegularExpressions;
 using App.Sessions;
 
 namespace ApiRoutes
 {
+    internal enum HttpMethod2
+    {
+        GET,
+        POST,
+        PUT,
+        DELETE,
+        STREAM
+    }
+
+    internal enum RequestFlag
+    {
+        Non,
+        GAMESERVER,
+        BACKENDSERVER,
+        WEBSERVER,
+        GAMEINFOSERVER,
+        POSTSERVER,
+        SOCIALSERVER,
+        GOOGLESERVER
+    }
+
     internal class ApiEndpoints
     {
         private static readonly string environmentPrefix = string.Empty;
@@ -241,6 +263,15 @@ namespace ApiRoutes
         internal static string Environment
         {
             get { return environmentPrefix; }
+        }
+
+        /// <summary>
+        /// With GALVOVEL_SERVER_URL set (e.g. http://127.0.0.1:5000), every playcloud.example address goes to that server instead.
+        /// </summary>
+        internal static string ServerUrl(string url)
+        {
+            var serverUrl = System.Environment.GetEnvironmentVariable("GALVOVEL_SERVER_URL");
+            return string.IsNullOrEmpty(serverUrl) ? url : Regex.Replace(url, @"^https://[^/]*playcloud\.example", serverUrl.TrimEnd('/'));
         }
 
         internal static string GetServerBaseUrl(RequestFlag flag)

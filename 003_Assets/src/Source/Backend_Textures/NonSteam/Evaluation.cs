@@ -29,12 +29,12 @@ namespace Evaluation {
                 return new ConstantFolder.Int64Operand(this.Payload.Signed, ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64FromUInt64()
+            public override ConstantFolder.Int64Operand AsInt64Strict()
             {
                 return new ConstantFolder.Int64Operand(checked((long)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int32Operand AsByteFromInt64()
+            public override ConstantFolder.Int32Operand AsUInt32Checked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Payload.Signed), ConstantFolder.ConstantKind.Byte);
             }
@@ -84,7 +84,7 @@ namespace Evaluation {
                 return new ConstantFolder.DoubleValue((double)this.Payload.Signed);
             }
 
-            public override ConstantFolder.DoubleValue AsUnsignedDouble()
+            public override ConstantFolder.DoubleValue AsReal()
             {
                 return new ConstantFolder.DoubleValue((double)this.Payload.Unsigned);
             }
@@ -129,7 +129,7 @@ namespace Evaluation {
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64FromUInt64().Payload.Signed);
+                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Strict().Payload.Signed);
                 }
                 return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Wrapped().Value.Signed);
             }
@@ -161,7 +161,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue AddChecked(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Subtract(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -226,7 +226,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue MultiplyWrapped(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue BitwiseOr(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -426,34 +426,34 @@ namespace Evaluation {
                 return this;
             }
 
-            internal override bool IsConstant()
+            internal override bool IsInt64()
             {
                 return true;
             }
 
-            internal override bool IsEqualTo4(ConstantFolder.IConstantValue a)
+            internal override bool EqualsValue(ConstantFolder.IConstantValue a)
             {
-                if (a.IsError())
+                if (a.IsNull())
                 {
-                    return ((ConstantFolder.ErrorConstant)a).IsEqualTo4(this);
+                    return ((ConstantFolder.ErrorConstant)a).EqualsValue(this);
                 }
                 if (a.IsReference())
                 {
-                    return ((ConstantFolder.ReferenceOperand)a).IsEqualTo4(this);
+                    return ((ConstantFolder.ReferenceOperand)a).EqualsValue(this);
                 }
                 ConstantFolder.IConstantValue b = a.Resolve();
                 return b.IsInt64() && this.Payload.Signed == ((ConstantFolder.Int64Operand)b).Payload.Signed;
             }
 
-            internal override bool IsNotEqualTo4(ConstantFolder.IConstantValue a)
+            internal override bool NotEqualsValue(ConstantFolder.IConstantValue a)
             {
-                if (a.IsError())
+                if (a.IsNull())
                 {
                     return false;
                 }
                 if (a.IsReference())
                 {
-                    return ((ConstantFolder.ReferenceOperand)a).IsNotEqualTo4(this);
+                    return ((ConstantFolder.ReferenceOperand)a).NotEqualsValue(this);
                 }
                 ConstantFolder.IConstantValue b = a.Resolve();
                 return b.IsInt64() && this.Payload.Unsigned != ((ConstantFolder.Int64Operand)b).Payload.Unsigned;

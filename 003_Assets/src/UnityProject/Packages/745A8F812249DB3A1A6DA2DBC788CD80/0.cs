@@ -141,7 +141,7 @@ namespace Evaluation
                 return new ConstantFolder.Int64Operand((long)this.Value.UInt32Value, ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int32Operand AsByteStrict()
+            public override ConstantFolder.Int32Operand AsUInt32Checked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Value.Int32Value), ConstantFolder.ConstantKind.Byte);
             }
@@ -191,7 +191,7 @@ namespace Evaluation
                 return new ConstantFolder.DoubleValue((double)this.Value.Int32Value);
             }
 
-            public override ConstantFolder.DoubleValue AsDoubleUnsigned()
+            public override ConstantFolder.DoubleValue AsReal()
             {
                 return new ConstantFolder.DoubleValue((double)this.Value.UInt32Value);
             }
@@ -282,7 +282,7 @@ namespace Evaluation
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue AddChecked(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Subtract(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -294,7 +294,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).AddChecked(this);
+                    return ((ConstantFolder.IConstantDispatcher)(object)a).Subtract(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -367,7 +367,7 @@ namespace Evaluation
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue MultiplyWrapped(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue BitwiseOr(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -379,7 +379,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).MultiplyWrapped(this);
+                    return ((ConstantFolder.IConstantDispatcher)(object)a).BitwiseOr(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }

@@ -1,7 +1,7 @@
 using System;
 using UnityEngine;
 using GALVOVEL;
-using GALVOVEL_Settings;
+using PlatformConfig;
 using GALVOVEL.Utils;
 
 namespace GALVOVEL.Functions
@@ -42,7 +42,7 @@ namespace GALVOVEL.Functions
 				var OfferPluginVersion = OfferInstance.Call<string>("getAARVersion");
 				Diagnostics2.Logger.Log("TheGalvovel aar v" + OfferPluginVersion);
 				Diagnostics2.Logger.Log("Galvovel Android Plugin's version : " + OfferPluginVersion);
-				Diagnostics2.Logger.Log(Galvovel.settings.acquiredName + " 을 획득하였습니다.");
+				Diagnostics2.Logger.Log(GoogleHash + " 을 획득하였습니다.");
 			}
 			catch (Exception androidAAREx)
 			{

@@ -2,7 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
-using GALVOVEL_Settings;
+using PlatformConfig;
 using GALVOVEL.Utils;
 using UnityEngine;
 
@@ -100,7 +100,7 @@ namespace GALVOVEL.Functions
 
 			var url = locationBro.GetReturnValuetoJSON()["url"].ToString();
 			var r1 = Galvovel.GetNetworkManager().SendRequestWithoutBro(new Messages.ApiRequest(new App.Sessions.SessionKey(
-				HttpMethods.HttpMethod2.GET, RequestFlags.RequestFlag.Non, url, "Galvovel.Utils.LoadLocalProperties"), null), true);
+				ApiRoutes.HttpMethod2.GET, ApiRoutes.RequestFlag.Non, url, "Galvovel.Utils.LoadLocalProperties"), null), true);
 
 			try
 			{
@@ -127,7 +127,7 @@ namespace GALVOVEL.Functions
 
 				var url = locationBro.GetReturnValuetoJSON()["url"].ToString();
 				Galvovel.GetNetworkManager().SendRequestWithoutBroAsync(new Messages.ApiRequest(new App.Sessions.SessionKey(
-					HttpMethods.HttpMethod2.GET, RequestFlags.RequestFlag.Non, url, "Galvovel.Utils.LoadLocalProperties"), null), true, returnObject =>
+					ApiRoutes.HttpMethod2.GET, ApiRoutes.RequestFlag.Non, url, "Galvovel.Utils.LoadLocalProperties"), null), true, returnObject =>
 				{
 					try
 					{

@@ -4,17 +4,47 @@ using System.Runtime.CompilerServices;
 
 namespace Evaluation {
     internal partial class ConstantFolder {
+        private struct Int64Payload { public long Signed; public ulong Unsigned => (ulong)Signed; public int Low => (int)Signed; public long Int64Value => Signed; public ulong UInt64Value => (ulong)Signed; }
         partial class Int64Operand : ArgumentBase
         {
-            public override bool IsLessOrEqualUInt(IConstantValue a) { if(a.IsIndirect()) a = a.Resolve(); if(a.IsInt64()) return Payload.Unsigned<=((Int64Operand)a).Payload.Unsigned; throw new ConstantOperationException(); }
-            public override bool IsLessThanInt(IConstantValue a) { if(a.IsIndirect()) a = a.Resolve(); if(a.IsInt64()) return Payload.Signed<((Int64Operand)a).Payload.Signed; throw new ConstantOperationException(); }
-            public override bool IsLessThanUInt(IConstantValue a) { if(a.IsIndirect()) a = a.Resolve(); if(a.IsInt64()) return Payload.Unsigned<((Int64Operand)a).Payload.Unsigned; throw new ConstantOperationException(); }
+            public override bool IsLessOrEqualUInt(IConstantValue a) { if(a.IsReference()) a = a.Resolve(); if(a.IsInt64()) return Payload.Unsigned<=((Int64Operand)a).Payload.Unsigned; throw new ConstantOperationException(); }
+            public override bool IsLessThanInt(IConstantValue a) { if(a.IsReference()) a = a.Resolve(); if(a.IsInt64()) return Payload.Signed<((Int64Operand)a).Payload.Signed; throw new ConstantOperationException(); }
+            public override bool IsLessThanUInt(IConstantValue a) { if(a.IsReference()) a = a.Resolve(); if(a.IsInt64()) return Payload.Unsigned<((Int64Operand)a).Payload.Unsigned; throw new ConstantOperationException(); }
+            public Int64Payload Payload;
+            public ConstantKind Kind;
+            public Int64Operand(long a):this(a, ConstantKind.Int64){}
+            public Int64Operand(ulong a):this(a, ConstantKind.UInt64){}
+            public Int64Operand(ulong a, ConstantKind b):this((long)a, b){}
+            public Int64Operand(long a, ConstantKind b){State=ConstantState.Numeric; Payload.Signed=a; Kind=b;}
+            public override bool IsZero()=>Payload.Signed==0;
+            public override bool IsNonZero()=>!IsZero();
+            public override ArgumentBase Clone()=>new Int64Operand(Payload.Signed, Kind);
+            public override IConstantValue ConvertTo(ConstantKind a)=>a switch { ConstantKind.Single=>AsSingle(), ConstantKind.Double=>AsDouble(), ConstantKind.Boolean=>AsBoolean(), ConstantKind.SByte=>AsSByte(), ConstantKind.Byte=>AsByte(), ConstantKind.Int16=>AsInt16(), ConstantKind.UInt16=>AsUInt16(), ConstantKind.Int32=>AsInt32(), ConstantKind.UInt32=>AsUInt32(), ConstantKind.Int64=>AsInt64(), ConstantKind.UInt64=>AsUInt64(), _=>throw new Exception(ErrorCode.InvalidConversion.ToString()) };
+            public override Int32Operand AsBoolean()=>new Int32Operand(IsZero() ? 0 : 1);
+            public override Int32Operand AsSByte()=>new Int32Operand((int)(sbyte)Payload.Signed, ConstantKind.SByte);
+            public override Int32Operand AsByte()=>new Int32Operand((uint)(byte)Payload.Signed, ConstantKind.Byte);
+            public override Int32Operand AsInt16()=>new Int32Operand((int)(short)Payload.Signed, ConstantKind.Int16);
+            public override Int32Operand AsUInt16()=>new Int32Operand((uint)(ushort)Payload.Signed, ConstantKind.UInt16);
+            public override Int32Operand AsInt32()=>new Int32Operand((int)Payload.Signed, ConstantKind.Int32);
+            public override Int32Operand AsUInt32()=>new Int32Operand((uint)Payload.Unsigned, ConstantKind.UInt32);
+            public override Int64Operand AsInt64()=>new Int64Operand(Payload.Signed, ConstantKind.Int64);
+            public override Int64Operand AsUInt64()=>new Int64Operand(Payload.Unsigned, ConstantKind.UInt64);
+            public override Int32Operand AsSByteDirect()=>AsSByte();
+            public override Int32Operand AsInt16Direct()=>AsInt16();
+            public override Int32Operand AsInt32Direct()=>AsInt32();
+            public override Int64Operand AsInt64Direct()=>AsInt64();
+            public override Int32Operand AsByteDirect()=>AsByte();
+            public override Int32Operand AsUInt16Direct()=>AsUInt16();
+            public override Int32Operand AsUInt32Direct()=>AsUInt32();
+            public override Int64Operand AsUInt64Direct()=>AsUInt64();
+            public override Int32Operand AsSByteChecked()=>new Int32Operand((int)checked((sbyte)Payload.Signed), ConstantKind.SByte);
+            public override Int32Operand AsSByteStrict()=>new Int32Operand((int)checked((sbyte)Payload.Unsigned), ConstantKind.SByte);
         }
         partial class IConstantDispatcher : ArgumentBase
         {
             public ArgumentBase Inner;
             public ConstantKind Kind;
-            internal void CopyFrom(IConstantValue a)
+            internal override void CopyFrom(IConstantValue a)
             {
                 if(a.IsNativeInt())
                 {
@@ -75,7 +105,7 @@ namespace Evaluation {
                     else throw new ConstantOperationException();
                 }
             }
-            internal override void WriteAnyValue(IConstantValue a)=>WriteValue(a);
+            internal override void AssignFrom(IConstantValue a)=>WriteValue(a);
             public IConstantDispatcher(IntPtr a):base()
             {
                 State=ConstantState.NativeInt;
@@ -170,8 +200,8 @@ namespace Evaluation {
             }
             public override bool IsZero()=>Inner.IsZero();
             public override bool IsNonZero()=>!IsZero();
-            internal override bool IsUnsignedCheck()=>IsNonZero();
-            internal override bool IsDirect()=>true;
+            internal override bool IsTrue()=>IsNonZero();
+            internal override bool IsNativeInt()=>true;
             public override IConstantValue ConvertTo(ConstantKind a)
             {
                 switch(a)
@@ -245,7 +275,7 @@ namespace Evaluation {
             public override Int32Operand AsInt32Wrapped()=>Inner.AsInt32Wrapped();
             public override Int64Operand AsInt64Checked()=>Inner.AsInt64Checked();
             public override Int64Operand AsInt64Strict()=>Inner.AsInt64Strict();
-            public override Int32Operand AsInt32Strict()=>Inner.AsInt32Strict();
+            public override Int32Operand AsUInt32Checked()=>Inner.AsUInt32Checked();
             public override Int32Operand AsUInt16Checked()=>Inner.AsUInt16Checked();
             public override Int32Operand AsByteChecked()=>Inner.AsByteChecked();
             public override Int32Operand AsSByteWrapped()=>Inner.AsSByteWrapped();
@@ -255,7 +285,7 @@ namespace Evaluation {
             public override Int64Operand AsUInt64Wrapped()=>Inner.AsUInt64Wrapped();
             public override DoubleValue AsSingle()=>Inner.AsSingle();
             public override DoubleValue AsDouble()=>Inner.AsDouble();
-            public override DoubleValue AsDoubleUnsigned()=>Inner.AsDoubleUnsigned();
+            public override DoubleValue AsReal()=>Inner.AsReal();
             public override IConstantDispatcher ToIntComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Direct().Payload.Signed);return new IConstantDispatcher((long)AsInt32Direct().Value.Signed);}
             public override IConstantDispatcher ToUIntComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsUInt64Direct().Payload.Unsigned);return new IConstantDispatcher((ulong)AsUInt32Direct().Value.Unsigned);}
             public override IConstantDispatcher ToLongComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Checked().Payload.Signed);return new IConstantDispatcher((long)AsInt32Checked().Value.Signed);}
@@ -263,7 +293,39 @@ namespace Evaluation {
             public override IConstantDispatcher ToShortComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Strict().Payload.Signed);return new IConstantDispatcher((long)AsInt32Wrapped().Value.Signed);}
             public override IConstantDispatcher ToDoubleComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsUInt64Wrapped().Payload.Unsigned);return new IConstantDispatcher((ulong)AsUInt16Wrapped().Value.Unsigned);}
             public override IConstantValue OnesComplement(){if(IntPtr.Size==8) return new IConstantDispatcher(-((Int64Operand)Inner).Payload.Signed);return new IConstantDispatcher((long)(-((Int32Operand)Inner).Value.Signed));}
-            public override IConstantValue Add(IConstantValue a){if(a.IsIndirect()) a = a.Resolve(); if(a.IsInt32()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((Int32Operand)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((Int32Operand)a).Value.Signed));}if(a.IsNativeInt()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((IConstantDispatcher)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((IConstantDispatcher)a).AsInt32().Value.Signed));}else throw new ConstantOperationException();}
+            public override IConstantValue Add(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(a.IsInt32()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((Int32Operand)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((Int32Operand)a).Value.Signed));}if(a.IsNativeInt()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((IConstantDispatcher)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((IConstantDispatcher)a).AsInt32().Value.Signed));}else throw new ConstantOperationException();}
+            private static ArgumentBase Arg(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(!a.IsInt32() && !a.IsNativeInt()) throw new ConstantOperationException(); if(IntPtr.Size==8) return ((ArgumentBase)a).AsInt64(); return ((ArgumentBase)a).AsInt32();}
+            private static IConstantDispatcher Wrap(IConstantValue a){if(IntPtr.Size==8) return new IConstantDispatcher(((Int64Operand)a).Payload.Signed); return new IConstantDispatcher((long)((Int32Operand)a).Value.Signed);}
+            public override IConstantValue Subtract(IConstantValue a)=>Wrap(Inner.Subtract(Arg(a)));
+            public override IConstantValue Multiply(IConstantValue a)=>Wrap(Inner.Multiply(Arg(a)));
+            public override IConstantValue Divide(IConstantValue a)=>Wrap(Inner.Divide(Arg(a)));
+            public override IConstantValue Remainder(IConstantValue a)=>Wrap(Inner.Remainder(Arg(a)));
+            public override IConstantValue BitwiseAnd(IConstantValue a)=>Wrap(Inner.BitwiseAnd(Arg(a)));
+            public override IConstantValue BitwiseOr(IConstantValue a)=>Wrap(Inner.BitwiseOr(Arg(a)));
+            public override IConstantValue BitwiseXor(IConstantValue a)=>Wrap(Inner.BitwiseXor(Arg(a)));
+            public override IConstantValue ShiftLeft(IConstantValue a)=>Wrap(Inner.ShiftLeft(Arg(a)));
+            public override IConstantValue ShiftRight(IConstantValue a)=>Wrap(Inner.ShiftRight(Arg(a)));
+            public override IConstantValue Modulo(IConstantValue a)=>Wrap(Inner.Modulo(Arg(a)));
+            public override IConstantValue Power(IConstantValue a)=>Wrap(Inner.Power(Arg(a)));
+            public override IConstantValue Negate(IConstantValue a)=>Wrap(Inner.Negate(Arg(a)));
+            public override IConstantValue UnaryPlus(IConstantValue a)=>Wrap(Inner.UnaryPlus(Arg(a)));
+            public override IConstantValue LogicalNot(IConstantValue a)=>Wrap(Inner.LogicalNot(Arg(a)));
+            public override IConstantValue Increment()=>Wrap(Inner.Increment());
+            public override IConstantValue Decrement(IConstantValue a)=>Wrap(Inner.Decrement(Arg(a)));
+            public override IConstantValue Maximum(IConstantValue a)=>Wrap(Inner.Maximum(Arg(a)));
+            public override IConstantValue Minimum(IConstantValue a)=>Wrap(Inner.Minimum(Arg(a)));
+            public override IConstantValue RoundTo(IConstantValue a)=>Wrap(Inner.RoundTo(Arg(a)));
+            public override bool IsEqualTo(IConstantValue a)=>Inner.IsEqualTo(Arg(a));
+            public override bool IsNotEqualTo(IConstantValue a)=>Inner.IsNotEqualTo(Arg(a));
+            public override bool IsGreaterThan(IConstantValue a)=>Inner.IsGreaterThan(Arg(a));
+            public override bool IsGreaterOrEqual(IConstantValue a)=>Inner.IsGreaterOrEqual(Arg(a));
+            public IConstantValue ReverseDivide(IConstantValue a)=>Wrap(Arg(a).Divide(Inner));
+            public IConstantValue ReverseRemainder(IConstantValue a)=>Wrap(Arg(a).Remainder(Inner));
+            public IConstantValue ReverseBitwiseAnd(IConstantValue a)=>Wrap(Arg(a).BitwiseAnd(Inner));
+            public IConstantValue ReverseShiftRight(IConstantValue a)=>Wrap(Arg(a).ShiftRight(Inner));
+            public IConstantValue ReverseModulo(IConstantValue a)=>Wrap(Arg(a).Modulo(Inner));
+            public IConstantValue ReversePower(IConstantValue a)=>Wrap(Arg(a).Power(Inner));
+            public IConstantValue ReverseNegate(IConstantValue a)=>Wrap(Arg(a).Negate(Inner));
         }
     }
 }

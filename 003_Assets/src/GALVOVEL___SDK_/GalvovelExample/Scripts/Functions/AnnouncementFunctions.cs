@@ -266,7 +266,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Diagnostics2.Logger.Error("GetAnnouncementList : " + e.Message);
+                    Diagnostics2.Logger.LogError("GetAnnouncementList : " + e.Message);
                 }
 
                 return announcements;

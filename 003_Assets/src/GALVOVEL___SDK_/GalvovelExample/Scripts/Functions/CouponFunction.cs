@@ -178,7 +178,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Diagnostics2.Logger.Error("GetReturnValueByCouponList : " + e.Message);
+                    Diagnostics2.Logger.LogError("GetReturnValueByCouponList : " + e.Message);
                 }
 
                 return couponItems;

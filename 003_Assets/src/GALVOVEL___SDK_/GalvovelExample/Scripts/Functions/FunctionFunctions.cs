@@ -127,7 +127,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Diagnostics2.Logger.Error(e.Message);
+                    Diagnostics2.Logger.LogError(e.Message);
                 }
 
                 return result;

@@ -10,12 +10,12 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using GALVOVEL;
-using GALVOVEL_Settings;
+using PlatformConfig;
 using GALVOVEL.LitJson;
 using Messages;
 using Platform;
 using RequestBase;
-using RequestMethods;
+using ApiRoutes;
 using ResponseModels;
 using UnityEngine;
 using Logger = Diagnostics2.Logger;
@@ -63,7 +63,7 @@ namespace GalvovelHttp
             }
             catch (Exception e)
             {
-                Logger.Debug("SDKLog Initialize " + e);
+                Logger.Log("SDKLog Initialize " + e);
             }
         }
 
@@ -81,19 +81,19 @@ namespace GalvovelHttp
                 };
 
                 Galvovel.GetLogManager().SendLogRequest(message, DateTime.Now, error.StatusCode, error.Message);
-                Galvovel.GetDefaultSingleton().AddAction(() => callback(error));
+                Galvovel.GetDefaultSingleton().Post(() => callback(error));
             }
             else
             {
                 Task.Run(() =>
                 {
                     T returnBRO = default;
-                    for (int i = 0; i < Galvovel.ErrorHandler.RetryCount; i++)
+                    for (int i = 0; i < Galvovel.ErrorHandler.RetryLimit; i++)
                     {
                         returnBRO = RequestTask<T>(message, isDebugLog).Result;
-                        if (Galvovel.ErrorHandler.HandleClientError(returnBRO))
+                        if (Galvovel.ErrorHandler.IsRetryable(returnBRO))
                             continue;
-                        if (returnBRO.IsBadAccessTokenError() && !Galvovel.ErrorHandler.IsApplicationPaused)
+                        if (returnBRO.IsBadAccessTokenError() && !Galvovel.ErrorHandler.IsBlocked)
                         {
                             var signInRes = Galvovel.Player.ReSignIn();
                             if (signInRes.IsSuccess())
@@ -104,22 +104,22 @@ namespace GalvovelHttp
 
                             if (signInRes.Message.Contains("refreshToken"))
                             {
-                                Galvovel.ErrorHandler.IsApplicationPaused = true;
-                                Galvovel.ErrorHandler.OnOtherDeviceLoginDetectedError();
+                                Galvovel.ErrorHandler.IsBlocked = true;
+                                Galvovel.ErrorHandler.OnOtherDeviceLoginDetectedError?.Invoke();
                             }
 
-                            if (Galvovel.ErrorHandler.HandleClientError(signInRes))
+                            if (Galvovel.ErrorHandler.IsRetryable(signInRes))
                                 continue;
                         }
 
                         break;
                     }
 
-                    Galvovel.ErrorHandler.HandleErrorCode(returnBRO);
+                    Galvovel.ErrorHandler.DispatchError(returnBRO);
 
                     Galvovel.GetLogManager()
                         .SendLogRequest(message, DateTime.Now, returnBRO.StatusCode, returnBRO.Message);
-                    Galvovel.GetDefaultSingleton().AddAction(() => callback(returnBRO));
+                    Galvovel.GetDefaultSingleton().Post(() => callback(returnBRO));
                 });
             }
         }
@@ -142,12 +142,12 @@ namespace GalvovelHttp
             }
 
             T returnBRO = default;
-            for (int i = 0; i < Galvovel.ErrorHandler.RetryCount; i++)
+            for (int i = 0; i < Galvovel.ErrorHandler.RetryLimit; i++)
             {
                 returnBRO = RequestTask<T>(message, isDebugLog).Result;
-                if (Galvovel.ErrorHandler.HandleClientError(returnBRO))
+                if (Galvovel.ErrorHandler.IsRetryable(returnBRO))
                     continue;
-                if (returnBRO.IsBadAccessTokenError() && !Galvovel.ErrorHandler.IsApplicationPaused)
+                if (returnBRO.IsBadAccessTokenError() && !Galvovel.ErrorHandler.IsBlocked)
                 {
                     var signInRes = Galvovel.Player.ReSignIn();
                     if (signInRes.IsSuccess())
@@ -158,18 +158,18 @@ namespace GalvovelHttp
 
                     if (signInRes.Message.Contains("refreshToken"))
                     {
-                        Galvovel.ErrorHandler.IsApplicationPaused = true;
-                        Galvovel.ErrorHandler.OnOtherDeviceLoginDetectedError();
+                        Galvovel.ErrorHandler.IsBlocked = true;
+                        Galvovel.ErrorHandler.OnOtherDeviceLoginDetectedError?.Invoke();
                     }
 
-                    if (Galvovel.ErrorHandler.HandleClientError(signInRes))
+                    if (Galvovel.ErrorHandler.IsRetryable(signInRes))
                         continue;
                 }
 
                 break;
             }
 
-            Galvovel.ErrorHandler.HandleErrorCode(returnBRO);
+            Galvovel.ErrorHandler.DispatchError(returnBRO);
 
             Galvovel.GetLogManager()
                 .SendLogRequest(message, DateTime.Now, returnBRO.StatusCode, returnBRO.Message);
@@ -346,7 +346,7 @@ namespace GalvovelHttp
                 var result = task.Result;
                 Galvovel.GetLogManager()
                     .SendLogRequest(message, DateTime.Now, result.StatusCode, result.Message);
-                Galvovel.GetDefaultSingleton().AddAction(() => act(result));
+                Galvovel.GetDefaultSingleton().Post(() => act(result));
             });
         }
 
@@ -409,7 +409,7 @@ namespace GalvovelHttp
                 Task.Run(() =>
                 {
                     action();
-                    Galvovel.GetDefaultSingleton().AddAction(done);
+                    Galvovel.GetDefaultSingleton().Post(done);
                 });
             }
         }

@@ -91,7 +91,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception exception)
                 {
-                    Diagnostics2.Logger.Error(exception.Message);
+                    Diagnostics2.Logger.LogError(exception.Message);
                 }
 
                 return _directMessage;
@@ -137,7 +137,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception exception)
                 {
-                    Diagnostics2.Logger.Error("GetReturnValueByDirectMessageItemList : " + exception.Message);
+                    Diagnostics2.Logger.LogError("GetReturnValueByDirectMessageItemList : " + exception.Message);
                 }
 
                 return _directMessageItemList;

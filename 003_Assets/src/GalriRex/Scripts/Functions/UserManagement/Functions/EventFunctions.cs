@@ -76,7 +76,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception exception)
                 {
-                    Diagnostics2.Logger.Error("GetEventList : " + exception.Message);
+                    Diagnostics2.Logger.LogError("GetEventList : " + exception.Message);
                 }
 
                 return _eventList;

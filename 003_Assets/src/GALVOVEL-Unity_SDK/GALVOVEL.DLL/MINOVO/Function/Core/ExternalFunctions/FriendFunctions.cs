@@ -58,7 +58,7 @@ namespace GALVOVEL.Functions
 
                 catch (Exception e)
                 {
-                    Diagnostics2.Logger.ErrorLog("GetReturnValueByFriendRequestItemList : " + e.Message);
+                    Diagnostics2.Logger.LogError("GetReturnValueByFriendRequestItemList : " + e.Message);
                 }
 
 
@@ -274,7 +274,7 @@ namespace GALVOVEL.Functions
 
                 catch (Exception e)
                 {
-                    Diagnostics2.Logger.ErrorLog("GetReturnValueByFriendItemList : " + e.Message);
+                    Diagnostics2.Logger.LogError("GetReturnValueByFriendItemList : " + e.Message);
                 }
                 return items;
 

@@ -100,7 +100,7 @@ namespace GALVOVEL.Functions
 
                 catch (Exception e)
                 {
-                    Diagnostics2.Logger.ErrorLog("GetReturnValueByProductItemList : " + e.Message);
+                    Diagnostics2.Logger.LogError("GetReturnValueByProductItemList : " + e.Message);
                 }
                 return product_item;
             }

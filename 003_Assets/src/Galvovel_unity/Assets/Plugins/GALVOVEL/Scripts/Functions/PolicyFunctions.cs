@@ -72,7 +72,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.D("GetReturnValueByPolicyItem : " + e.Message);
+                    Logger.Log("GetReturnValueByPolicyItem : " + e.Message);
                 }
                 return null;
             }
@@ -93,7 +93,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.D("GetReturnValueByExtraPolicyItem : " + e.Message);
+                    Logger.Log("GetReturnValueByExtraPolicyItem : " + e.Message);
                 }
                 return null;
             }

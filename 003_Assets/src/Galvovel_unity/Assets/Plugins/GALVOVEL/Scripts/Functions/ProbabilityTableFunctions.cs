@@ -104,7 +104,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.D("GetReturnValueByProbabilityTableList : " + e.Message);
+                    Logger.Log("GetReturnValueByProbabilityTableList : " + e.Message);
                 }
                 
                 return probabilityTableList;

@@ -70,7 +70,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.D("GetReturnValueByPlayerRandomLookupItemList : " + e.Message);
+                    Logger.Log("GetReturnValueByPlayerRandomLookupItemList : " + e.Message);
                 }
 
                 return playerRandomLookupList;
@@ -103,7 +103,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.D("GetReturnValueByGuildRandomLookupItemList : " + e.Message);
+                    Logger.Log("GetReturnValueByGuildRandomLookupItemList : " + e.Message);
                 }
 
                 return guildRandomLookupList;
@@ -153,7 +153,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Logger.D("GetAnnouncementList : " + e.Message);
+                    Logger.Log("GetAnnouncementList : " + e.Message);
                 }
 
                 return randomLookupTableList;

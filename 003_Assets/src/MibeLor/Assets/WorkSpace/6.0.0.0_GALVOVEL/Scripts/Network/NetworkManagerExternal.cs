@@ -20,11 +20,11 @@ namespace UnityRequestClient
         private T HandleUnityWebRequest<T>(UnityWebRequest unityWebRequest)
             where T : GalvovelReturnObject, new()
         {
-            if (ErrorHandler.IsIpBlockTime)
+            if (ErrorHandler.IsRateLimited)
             {
-                if (ErrorHandler.IpBlockTime < DateTime.UtcNow)
+                if (ErrorHandler.RateLimitUntil < DateTime.UtcNow)
                 {
-                    ErrorHandler.IsIpBlockTime = false;
+                    ErrorHandler.IsRateLimited = false;
                 }
 
                 T newtime = new T();
@@ -135,7 +135,7 @@ namespace UnityRequestClient
         {
             if (message.Error != null)
             {
-                Diagnostics2.Logger.Addcolor(message.HttpMethod, message.Error, message.RequestPath);
+                Diagnostics2.Logger.DebugResponse(message.HttpMethod, message.Error, message.RequestPath);
 
                 T newtime = new T();
 
@@ -152,7 +152,7 @@ namespace UnityRequestClient
 
             T result = default(T);
 
-            for (int i = 0; i < ErrorHandler.LimitRetryCount; i++)
+            for (int i = 0; i < ErrorHandler.RetryLimit; i++)
             {
                 UnityWebRequest unityWebRequest = CreateWebRequest(message);
 
@@ -160,14 +160,14 @@ namespace UnityRequestClient
                 while (!unityWebRequest.isDone) { }
                 result = HandleUnityWebRequest<T>(unityWebRequest);
 
-                if (ErrorHandler.CheckNeedRetryRequest(result))
+                if (ErrorHandler.IsRetryable(result))
                 {
                     continue;
                 }
 
                 if (result.IsBadAccessTokenError())
                 {
-                    if (!ErrorHandler.IsOtherDeviceLogin)
+                    if (!ErrorHandler.IsBlocked)
                     {
                         GalvovelReturnObject refreshBro = Galvovel.Player.ReSignIn();
 
@@ -178,11 +178,11 @@ namespace UnityRequestClient
                         }
                         else if (refreshBro.Message.Contains("refreshToken"))
                         {
-                            ErrorHandler.IsOtherDeviceLogin = true;
-                            ErrorHandler.OnOtherDeviceLoginDetectedError();
+                            ErrorHandler.IsBlocked = true;
+                            ErrorHandler.OnOtherDeviceLoginDetectedError?.Invoke();
                         }
 
-                        if (ErrorHandler.CheckNeedRetryRequest(refreshBro))
+                        if (ErrorHandler.IsRetryable(refreshBro))
                         {
                             continue;
                         }
@@ -196,11 +196,11 @@ namespace UnityRequestClient
                 break;
             }
 
-            ErrorHandler.HappenException(result);
+            ErrorHandler.DispatchError(result);
 
             if (isDebugLog)
             {
-                Diagnostics2.Logger.Addcolor(message.HttpMethod, result, message.RequestPath);
+                Diagnostics2.Logger.DebugResponse(message.HttpMethod, result, message.RequestPath);
             }
 
             Galvovel.GetLogManager().SendLogRequest(message, DateTime.Now, result.StatusCode, result.Message);
@@ -212,7 +212,7 @@ namespace UnityRequestClient
         {
             if (message.Error != null)
             {
-                Diagnostics2.Logger.Addcolor(message.HttpMethod, message.Error, message.RequestPath);
+                Diagnostics2.Logger.DebugResponse(message.HttpMethod, message.Error, message.RequestPath);
 
                 T newtime = new T();
 
@@ -245,14 +245,14 @@ namespace UnityRequestClient
 
                 result = HandleUnityWebRequest<T>(unityWebRequest);
 
-                if (ErrorHandler.CheckNeedRetryRequest(result))
+                if (ErrorHandler.IsRetryable(result))
                 {
                     continue;
                 }
 
                 if (result.IsBadAccessTokenError())
                 {
-                    if (!ErrorHandler.IsOtherDeviceLogin)
+                    if (!ErrorHandler.IsBlocked)
                     {
                         GalvovelReturnObject refreshBro = null;
                         Galvovel.Player.ReSignIn((reLoginCallback) => refreshBro = reLoginCallback);
@@ -266,11 +266,11 @@ namespace UnityRequestClient
                         }
                         else if (refreshBro.Message.Contains("refreshToken"))
                         {
-                            ErrorHandler.IsOtherDeviceLogin = true;
-                            ErrorHandler.OnOtherDeviceLoginDetectedError();
+                            ErrorHandler.IsBlocked = true;
+                            ErrorHandler.OnOtherDeviceLoginDetectedError?.Invoke();
                         }
 
-                        if (ErrorHandler.CheckNeedRetryRequest(refreshBro))
+                        if (ErrorHandler.IsRetryable(refreshBro))
                         {
                             continue;
                         }
@@ -284,11 +284,11 @@ namespace UnityRequestClient
                 break;
             }
 
-            ErrorHandler.HappenException(result);
+            ErrorHandler.DispatchError(result);
 
             if (isDebugLog)
             {
-                Diagnostics2.Logger.Addcolor(message.HttpMethod, result, message.RequestPath);
+                Diagnostics2.Logger.DebugResponse(message.HttpMethod, result, message.RequestPath);
             }
 
             Galvovel.GetLogManager().SendLogRequest(message, DateTime.Now, result.StatusCode, result.Message);
@@ -403,7 +403,7 @@ namespace UnityRequestClient
 
         internal override void SendTask(Action asyncAction, Action afterAction)
         {
-            if (Galvovel.settings.TargetPlatform == Platform.PlatformType.WebGL)
+            if (Galvovel.settings.platform == Platform.PlatformType.WebGL)
             {
                 asyncAction();
                 afterAction();

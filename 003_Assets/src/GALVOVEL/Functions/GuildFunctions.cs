@@ -1,0 +1,8 @@
+using GALVOVEL.Utils;
+
+namespace GALVOVEL.Functions
+{
+    public class GuildFunctions : Singleton<GuildFunctions>
+    {
+    }
+}
