@@ -60,11 +60,11 @@ namespace GALVOVEL.Functions {
         {
             object[] packet = new string[1];
 
-            if (Galvovel.settings.osType.Equals(Platform.PlatformType.android))
+            if (Galvovel.settings.platform.Equals(Platform.PlatformType.android))
             {
                 packet[0] = "a";
             }
-            else if (Galvovel.settings.osType.Equals(Platform.PlatformType.ios))
+            else if (Galvovel.settings.platform.Equals(Platform.PlatformType.ios))
             {
                 packet[0] = "i";
             }
@@ -85,9 +85,7 @@ namespace GALVOVEL.Functions {
 
         public void GetServerStatus(Galvovel.GalvovelCallback<GetServerStatusReturnObject> galvovelCallback)
         {
-            Galvovel.GetNetworkManager().SendRequestAsync(RequestBuilder.CreateMethodRequest(
-                ApiRoutes.ApiEndpoints.GetServerVersionStatus,
-                new SortedList(), null), galvovelCallback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(__GetServerStatus(), galvovelCallback, true);
         }
 
         public GetServerTimeReturnObject GetServerTime()
@@ -117,7 +115,7 @@ namespace GALVOVEL.Functions {
 
         public static string __Product()
         {
-            return ApiRoutes.ApiEndpoints.Environment();
+            return ApiRoutes.ApiEndpoints.Environment;
         }
 
         public string __CreateDate()
@@ -127,7 +125,7 @@ namespace GALVOVEL.Functions {
 
         public string GetGoogleHash()
         {
-            return Galvovel.settings.osType.Equals(Platform.PlatformType.android) ? Galvovel.settings.googlePublicKeyHash : string.Empty;
+            return Galvovel.settings.platform.Equals(Platform.PlatformType.android) ? Galvovel.settings.androidHashString : string.Empty;
         }
 
         internal GalvovelReturnObject PingServer()

@@ -7,6 +7,20 @@ using GALVOVEL.Utils;
 // ReSharper disable once CheckNamespace
 namespace GALVOVEL.Functions
 {
+    public enum InquiryType
+    {
+        Account,
+        Payment,
+        Restore,
+        GameQuestion,
+        Report,
+        SetupOrExecute,
+        Bug,
+        Event,
+        Suggestions,
+        Etc
+    }
+
     public class InquiryFunctions : Singleton<InquiryFunctions>
     {
         public InquiryFunctions()

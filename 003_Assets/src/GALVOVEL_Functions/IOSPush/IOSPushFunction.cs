@@ -4,6 +4,15 @@ using App.Sessions;
 
 namespace GALVOVEL.Functions
 {
+    /// <summary>
+    /// The iOS push environment the device token belongs to (sent as "os").
+    /// </summary>
+    public enum isDevelopment
+    {
+        development,
+        production
+    }
+
     public class IOSPushFunction : GALVOVEL.Utils.Singleton<IOSPushFunction>
     {
         private Messages.ApiRequest CreateRegisterRequest(string deviceToken, isDevelopment os)
@@ -20,7 +29,7 @@ namespace GALVOVEL.Functions
                 Param param = new Param();
                 param.Add("deviceToken", deviceToken);
                 param.Add("os", os.ToString());
-                param.Add("packageName", Galvovel.settings.PackageName);
+                param.Add("packageName", Galvovel.settings.packageName);
 
                 return RequestFactories.RequestBuilder.CreateTypedRequest<SortedList>(serverEndPoint, param.GetValue(), null);
             }

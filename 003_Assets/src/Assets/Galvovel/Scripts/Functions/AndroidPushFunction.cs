@@ -1,4 +1,4 @@
-using GALVOVEL_Settings;
+using PlatformConfig;
 using GALVOVEL.Utils;
 using System; 
 using System.Collections; 

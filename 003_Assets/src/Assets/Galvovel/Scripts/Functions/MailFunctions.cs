@@ -8,6 +8,14 @@ using GALVOVEL.LitJson;
 
 namespace GALVOVEL.Functions
 {
+	public enum MailType
+	{
+		Admin,
+		Rank,
+		Coupon,
+		User
+	}
+
 	public class MailFunctions : Singleton<MailFunctions>
 	{
 		private Messages.ApiRequest GetMailListRequest(MailType mailType, int limit)
@@ -188,7 +196,7 @@ namespace GALVOVEL.Functions
 				var sb = new StringBuilder();
 				sb.AppendLine("title : " + title);
 				sb.AppendLine("inDate : " + inDate);
-				if (postType == MailType.User || postType == MailType.Rank)
+				if (postType == MailType.Admin || postType == MailType.User || postType == MailType.Rank)
 				{
 					sb.AppendLine("content : " + content);
 					sb.AppendLine("expirationDate : " + expirationDate);
@@ -240,7 +248,7 @@ namespace GALVOVEL.Functions
 						tmp.inDate = postList[i]["inDate"].ToString();
 						tmp.title = postList[i]["title"].ToString();
 						tmp.postType = mailType;
-						if (mailType == MailType.User || mailType == MailType.Rank)
+						if (mailType == MailType.Admin || mailType == MailType.User || mailType == MailType.Rank)
 						{
 							tmp.content = postList[i]["content"].ToString();
 							tmp.expirationDate = postList[i]["expirationDate"].ToString();

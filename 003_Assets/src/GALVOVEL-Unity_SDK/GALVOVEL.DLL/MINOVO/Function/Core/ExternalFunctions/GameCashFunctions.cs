@@ -7,6 +7,12 @@ using System.Collections.Generic;
 
 namespace GALVOVEL.Functions
 {
+    public enum ReceiptType
+    {
+        Google,
+        Apple
+    }
+
     public class GameCashFunctions : Singleton<GameCashFunctions>
     {
 
@@ -247,7 +253,7 @@ namespace GALVOVEL.Functions
         {
             try
             {
-                if (!Galvovel.Receipt.IsReceiptFakeType(receiptToken))
+                if (!Galvovel.Receipt.PassesFakeCheck(receiptToken))
                     throw new Exception("this is a fake receipt");
 
                 return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(BuildChargeGameCash(ReceiptType.Apple, productId, receiptToken, receiptDescription), true);
@@ -267,7 +273,7 @@ namespace GALVOVEL.Functions
         {
             try
             {
-                if (!Galvovel.Receipt.IsReceiptFakeType(receiptToken))
+                if (!Galvovel.Receipt.PassesFakeCheck(receiptToken))
                     throw new Exception("this is a fake receipt");
 
                 Galvovel.GetNetworkManager().SendRequestAsync<GalvovelReturnObject>(
