@@ -51,7 +51,7 @@ namespace GALVOVEL
         public static AndroidFunctions Android           => Singleton<AndroidFunctions>.GetInstance;
         public static LocationProperties LocationProperties           => Singleton<LocationProperties>.GetInstance;
 //        public static FunctionFunctions Function         => Singleton<FunctionFunctions>.GetInstance;
-//        public static PlayerTable PlayerTable            => Singleton<PlayerTable>.GetInstance;
+        public static PlayerTable PlayerTable            => Singleton<PlayerTable>.GetInstance;
 //        public static UtilFunctions Utils                => Singleton<UtilFunctions>.GetInstance;
 //        public static GameMatchFunctions Match           => Singleton<GameMatchFunctions>.GetInstance;
         public static ErrorHandlerManager ErrorHandler   => Singleton<ErrorHandlerManager>.GetInstance;

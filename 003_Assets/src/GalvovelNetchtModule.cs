@@ -29,6 +29,18 @@ namespace GALVOVEL
         Delete
     }
 
+    public enum TableSortOrder
+    {
+        DESC,
+        ASC
+    }
+
+    public enum TableReadScope
+    {
+        All,
+        Mine
+    }
+
     /// <summary>
     /// PlayerTable 조회 조건입니다. (ex. {"owner_inDate":{"operator":"EQ","value":"..."}})
     /// </summary>

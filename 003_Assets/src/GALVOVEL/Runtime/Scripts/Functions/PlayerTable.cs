@@ -761,7 +761,7 @@ namespace GALVOVEL.Functions
             {
                 string wherePlusLimit = paramString.BuildQuery();
 
-                Galvovel.GetNetworkManager().SendRequestAsync<GalvovelReturnObject>(GetDataCmd(tableName, wherePlusLimit, select, limit, firstKey, tableSortOrder, getDataType), callback, true);
+                GetData(tableName, wherePlusLimit, select, limit, firstKey, tableSortOrder, getDataType, callback);
             }
             catch (Exception e)
             {
@@ -1568,7 +1568,7 @@ namespace GALVOVEL.Functions
                         throw new Exception(string.Format("V2 must use indate with owner_inDate: {0}", transactionDatas[i].inDate));
                     }
 
-                    if (HasCompressColumns(transactionDatas[i].table))
+                    if (HasCompressColumns(transactionDatas[i].table) && transactionDatas[i].param != null)
                     {
                         Param copyParam = (Param)transactionDatas[i].param.Clone();
 
@@ -1602,6 +1602,12 @@ namespace GALVOVEL.Functions
         /// <returns></returns>
         public GalvovelReturnObject TransactionWrite(PlayerTableTransactionWrite transactionRead)
         {
+            GalvovelReturnObject compressGalvovelReturnObject;
+            if (TryLoadTableInfo(out compressGalvovelReturnObject) == false)
+            {
+                return compressGalvovelReturnObject;
+            }
+
             return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(GetTransactionWriteCmd(transactionRead.playerDataTransactionDatas.ToArray()), true);
         }
 
