@@ -1,7 +1,7 @@
 #region
 
 using System.Collections.Generic;
-//using GALVOVEL.Realtime;
+using GALVOVEL.Realtime;
 using GALVOVEL.Functions;
 using GALVOVEL.Utils;
 using Auth;
@@ -53,7 +53,7 @@ namespace GALVOVEL
 //        public static FunctionFunctions Function         => Singleton<FunctionFunctions>.GetInstance;
 //        public static PlayerTable PlayerTable            => Singleton<PlayerTable>.GetInstance;
 //        public static UtilFunctions Utils                => Singleton<UtilFunctions>.GetInstance;
-//        public static GameMatchFunctions Match           => Singleton<GameMatchFunctions>.GetInstance;
+        public static GameMatchFunctions Match           => Singleton<GameMatchFunctions>.GetInstance;
         public static ErrorHandlerManager ErrorHandler   => Singleton<ErrorHandlerManager>.GetInstance;
     }
 }

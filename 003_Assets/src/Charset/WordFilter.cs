@@ -88,9 +88,18 @@ namespace ChatFilterEngine
             {
                 TrieNode current = node;
                 TrieNode parent = node.GetParent();
+                if (current.children.Count > 0)
+                {
+                    current.SetEndOfWord(false);
+                }
                 while (!current.IsRoot() && current.children.Count == 0)
                 {
+                    bool parentIsWord = !parent.IsRoot() && parent.IsEndOfWord();
                     parent.RemoveChild(upper[parent.GetDepth()]);
+                    if (parentIsWord)
+                    {
+                        break;
+                    }
                     current = parent;
                     parent = parent.GetParent();
                 }

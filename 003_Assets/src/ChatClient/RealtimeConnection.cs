@@ -13,7 +13,6 @@ using ApiRoutes;
 using Auth;
 using GALVOVEL.Realtime;
 using Buffers;
-using HttpMethods;
 using Lobby;
 using Messages2;
 using Packets;
@@ -2060,7 +2059,7 @@ namespace ChatClient
                 args.AuthInfo.Signature = RequestSigner.BuildKeyedQuery(
                     RequestHelper.GetSecretKey(),
                     HttpMethod2.STREAM,
-                    ApiEndpoints.RelayServerUrl(),
+                    ApiEndpoints.RelayServerUrl,
                     clientDate
                 );
             }

@@ -7,6 +7,7 @@ using App.Signing;
 using RequestFactories;
 using Messages;
 using ApiRoutes;
+using ServiceTypes;
 
 namespace GALVOVEL.Realtime
 {
@@ -56,7 +57,7 @@ namespace GALVOVEL.Realtime
             _authInfo.AccessToken = TokenStore.accessToken;
             _authInfo.ClientDate = clientDate;
             _authInfo.Signature =
-                RequestSigner.BuildKeyedQuery(RequestHelper.GetSecretKey(), HttpMethod2.STREAM, ApiEndpoints.RelayServerUrl(), clientDate);
+                RequestSigner.BuildKeyedQuery(RequestHelper.GetSecretKey(), HttpMethod2.STREAM, ApiEndpoints.RelayServerUrl, clientDate);
 
             TcpClientJoinArgs joinArgs = new TcpClientJoinArgs
             {
@@ -93,12 +94,12 @@ namespace GALVOVEL.Realtime
             _authInfo.AccessToken = TokenStore.accessToken;
             _authInfo.ClientDate = clientDate;
             _authInfo.Signature =
-                RequestSigner.BuildKeyedQuery(RequestHelper.GetSecretKey(), HttpMethod2.STREAM, ApiEndpoints.MatchServerUrl(), clientDate);
+                RequestSigner.BuildKeyedQuery(RequestHelper.GetSecretKey(), HttpMethod2.STREAM, ApiEndpoints.MatchServerUrl, clientDate);
 
             TcpClientJoinArgs joinArgs = new TcpClientJoinArgs
             {
-                ServerAddress = ApiEndpoints.MatchMakingHost(),
-                ServerPort = ApiEndpoints.Environment().StartsWith("alpha") ? ApiEndpoints.RelayPortMax : ApiEndpoints.RelayPortMin,
+                ServerAddress = ApiEndpoints.MatchMakingHost,
+                ServerPort = ApiEndpoints.Environment.StartsWith("alpha") ? ApiEndpoints.RelayPortMax : ApiEndpoints.RelayPortMin,
                 ChannelUUID = string.Empty,
                 AuthInfo = _authInfo.Clone() as AuthClientInfo,
                 ChannelType = ChannelType.Public,
@@ -157,10 +158,10 @@ namespace GALVOVEL.Realtime
             OnException = null;
             _authInfo = new AuthClientInfo
             {
-                ClientAppId = Galvovel.AppConfig.AppCredentials.clientAppId,
-                OsVersion = Galvovel.AppConfig.OsVersion,
-                Device = Galvovel.AppConfig.Device,
-                SDKVersion = Galvovel.AppConfig.SDKVersion
+                ClientAppId = Galvovel.settings.Config.clientAppId,
+                OsVersion = Galvovel.settings.osVersion,
+                Device = Galvovel.settings.deviceModel,
+                SDKVersion = Galvovel.settings.sdkVersion
             };
 
             _equalMatchMaking.JoinChannel += OnJoinMatchMakingServerHandler;
@@ -351,12 +352,12 @@ namespace GALVOVEL.Realtime
                 }
 
                 return
-                    RequestBuilder.CreateAuthenticatedRequest(ApiEndpoints.ResetPasswordByEmail, new object[] { gamerIndate
+                    RequestBuilder.CreateAuthenticatedRequest(ApiEndpoints.GetMatchResult, new object[] { gamerIndate
                         , matchTypeStr, matchModeStr, matchCardIndate, limit, offset });
             }
             catch (Exception err)
             {
-                return RequestBuilder.CreateRequestWithParams(ApiEndpoints.BadRequest, 400, "BadRequestException", err.Message);
+                return RequestBuilder.CreateRequestWithParams(ApiEndpoints.GetMatchResult, 400, "BadRequestException", err.Message);
             }
         }
 

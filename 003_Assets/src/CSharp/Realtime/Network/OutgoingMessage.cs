@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Net.Sockets;
 using System.Text;
-using System.IO;
 using UnityEngine;
 using GALVOVEL.Realtime;
 

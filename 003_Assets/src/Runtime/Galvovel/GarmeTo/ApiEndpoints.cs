@@ -303,9 +303,9 @@ namespace ApiRoutes
             {
                 if (Environment.StartsWith("alpha"))
                 {
-                    return "match-making.alpha.playcloud.example";
+                    return new Uri(ServerUrl("https://match-making.alpha.playcloud.example")).Host;
                 }
-                return "match-making.r6.playcloud.example";
+                return new Uri(ServerUrl("https://match-making.r6.playcloud.example")).Host;
             }
         }
 

@@ -1,6 +1,6 @@
 using System;
 using Config;
-using IAysbWqfAhiB5LWW9kZ;
+using ServiceTypes;
 
 namespace GALVOVEL.Realtime
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using GALVOVEL.Realtime;
+using ServiceTypes;
 
 namespace ChatClient
 {
@@ -149,7 +150,7 @@ namespace ChatClient
                 {
                     if (!IsInChannel())
                     {
-                        malfug0IZC(new JoinChannelEventArgs()
+                        QueueJoinChannel(new JoinChannelEventArgs()
 						{
 							ErrInfo = error,
 							Session = SessionInfo.Local,
@@ -158,7 +159,7 @@ namespace ChatClient
                     }
                     else if (!(channels.Count > 0)) 
                     {
-						malfug0IZC(new JoinChannelEventArgs()
+						QueueJoinChannel(new JoinChannelEventArgs()
 						{
 							ErrInfo = error,
 							Session = SessionInfo.Local,
@@ -189,11 +190,11 @@ namespace ChatClient
             }
         }
 
-        internal override void NPIS9lyV49(bool flag = false)
+        internal override void ResetConnection(bool flag = false)
         {
             lock (syncLock)
             {
-                base.NPIS9lyV49(false);
+                base.ResetConnection(false);
             }
         }
 
@@ -218,7 +219,7 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                if (!(state == ConnectionState.ConnectionState.Authenticated))
+                if (!(state == ConnectionState.ConnectionState.Open))
                 {
                     throw new Exception("Not connected (0).");
                 }
@@ -279,7 +280,7 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                if (!(state == ConnectionState.ConnectionState.Authenticated))
+                if (!(state == ConnectionState.ConnectionState.Open))
                 {
                     throw new Exception("Not connected. (0)");
                 }
@@ -304,7 +305,7 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                if (!(state == ConnectionState.ConnectionState.Authenticated))
+                if (!(state == ConnectionState.ConnectionState.Open))
                 {
                     throw new Exception("Not connected.");
                 }
@@ -324,7 +325,7 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                if (!(state == ConnectionState.ConnectionState.Authenticated))
+                if (!(state == ConnectionState.ConnectionState.Open))
                 {
                     throw new Exception("Not connected.");
                 }
@@ -353,12 +354,12 @@ namespace ChatClient
 
             switch (kind)
             {
-                case Status.PacketKind.Request:
+                case Status.PacketKind.System:
                     break;
-                case Status.PacketKind.Inform:
+                case Status.PacketKind.Chat:
                     HandleInform(sessionId, packet);
                     break;
-                case Status.PacketKind.Response:
+                case Status.PacketKind.Match:
                     break;
             }
 
@@ -447,7 +448,7 @@ namespace ChatClient
 
                 SessionInfo value = new SessionInfo(sessionId, nickName, localSession.SessionId != sessionId);
                 AddOrUpdateSession(channelId, value);
-                malfug0IZC(new JoinChannelEventArgs()
+                QueueJoinChannel(new JoinChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.Success,
                     channelKind = channelState.GetChannelType(),
@@ -749,6 +750,7 @@ namespace ChatClient
 
         public override bool Connect(TcpClientJoinArgs args, out ErrorInfo error)
         {
+            args.connectionMode = ServiceType.Chat;
             if (channels.Count == 0)
             {
                 return ConnectInternal(args, out error);
@@ -818,7 +820,7 @@ namespace ChatClient
         void SendLeavePacket(ChannelId channelId)
         {
             Messages2.MessageBuffer packet = new Messages2.MessageBuffer();
-            packet.Write(Status.PacketKind.Inform);
+            packet.Write(Status.PacketKind.Chat);
             packet.Write(Lobby.ChannelKind.LeaveChannel);
             packet.Write(channelId);
             SendPacket(packet);
@@ -827,7 +829,7 @@ namespace ChatClient
         void SendChatPacket(string message, ChannelId channelId)
         {
             Messages2.MessageBuffer packet = new Messages2.MessageBuffer();
-            packet.Write(Status.PacketKind.Inform);
+            packet.Write(Status.PacketKind.Chat);
             packet.Write(Lobby.ChannelKind.SendChat);
             packet.Write(channelId);
             packet.Write(message);
@@ -837,7 +839,7 @@ namespace ChatClient
         void SendWhisperPacket(string nickName, string message)
         {
             Messages2.MessageBuffer packet = new Messages2.MessageBuffer();
-            packet.Write(Status.PacketKind.Inform);
+            packet.Write(Status.PacketKind.Chat);
             packet.Write(Lobby.ChannelKind.SendWhisper);
             packet.Write(nickName);
             packet.Write(message);
@@ -847,7 +849,7 @@ namespace ChatClient
         void SendGlobalChatPacket(string message)
         {
             Messages2.MessageBuffer packet = new Messages2.MessageBuffer();
-            packet.Write(Status.PacketKind.Inform);
+            packet.Write(Status.PacketKind.Chat);
             packet.Write(Lobby.ChannelKind.SendGlobalChat);
             packet.Write(message);
             SendPacket(packet);
