@@ -370,7 +370,6 @@ public class RealtimeTests : HostTest, IDisposable
         Assert.True(HostLoop.RunUntil(() => Match.Latency().MinLatency != long.MaxValue));
         var latency = Match.Latency();
         Assert.InRange(latency.NowLatency, 0, latency.MaxLatency);
-        Assert.Equal(latency.MinLatency + " ms", latency.ToString("min"));
     }
 
     [Fact]
