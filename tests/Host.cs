@@ -15,6 +15,12 @@ public abstract class HostTest : IDisposable
 
     protected readonly GameServer server = new GameServer();
 
+    static HostTest()
+    {
+        // this run's own Application.persistentDataPath: runs side by side don't share the SDK's local file
+        Environment.SetEnvironmentVariable("XDG_DATA_HOME", Path.Combine(Path.GetTempPath(), "galvovel-tests-" + Environment.ProcessId));
+    }
+
     protected HostTest()
     {
         Environment.SetEnvironmentVariable("GALVOVEL_SERVER_URL", server.Url);
