@@ -167,8 +167,8 @@ namespace ApiRoutes
         internal static readonly SessionKey GetMyPlayerLeaderboard = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/data/rank/union/v1.4/{0}/gamer?gap={1}", "Galvovel.Leaderboard.Player.GetMyLeaderboard");
         internal static readonly SessionKey GetMyGuildLeaderboard = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/data/rank/union/v1.4/{0}/guild?gap={1}", "Galvovel.Leaderboard.Guild.GetMyLeaderboard");
 
-        internal static readonly SessionKey GetOtherPlayerLeaderboard = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/data/rank/union/v1.4/{0}/gamer/{1}", "Galvovel.Leaderboard.Player.GetOtherLeaderboard.PlayerPlace");
-        internal static readonly SessionKey GetOtherGuildLeaderboard = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/data/rank/union/v1.4/{0}/guild/{1}", "Galvovel.Leaderboard.Guild.GetOtherLeaderboard.GuildPlace");
+        internal static readonly SessionKey GetOtherPlayerLeaderboard = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/data/rank/union/v1.4/{0}/gamer/{1}?gap={2}", "Galvovel.Leaderboard.Player.GetOtherLeaderboard.PlayerPlace");
+        internal static readonly SessionKey GetOtherGuildLeaderboard = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/data/rank/union/v1.4/{0}/guild/{1}?gap={2}", "Galvovel.Leaderboard.Guild.GetOtherLeaderboard.GuildPlace");
 
         internal static readonly SessionKey GetPlayerLeaderboardByScore = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/data/rank/union/v1.4/{0}/user/score/{1}", "Galvovel.Leaderboard.Player.GetLeaderboardByScore");
         internal static readonly SessionKey GetGuildLeaderboardByScore = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/data/rank/union/v1.4/{0}/guild/score/{1}", "Galvovel.Leaderboard.Guild.GetLeaderboardByScore");

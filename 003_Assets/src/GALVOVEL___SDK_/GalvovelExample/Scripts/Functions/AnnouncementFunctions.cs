@@ -127,7 +127,7 @@ namespace GALVOVEL.Functions
         /// <returns>string</returns>
         public string GetTempAnnouncement()
         {
-            var ret = Galvovel.GetNetworkManager().SendRequestWithoutBro(new ApiRequest(ApiRoutes.ApiEndpoints.GetTempAnnouncement, null), false);
+            var ret = Galvovel.GetNetworkManager().SendRequestWithoutBro(new ApiRequest(ApiRoutes.ApiEndpoints.GetTempAnnouncement, new object[] { Galvovel.settings.Config.clientAppId }), false);
 
             if (!ret.IsSuccess())
             {
@@ -145,7 +145,7 @@ namespace GALVOVEL.Functions
         /// <param name="tempCallback">백엔드 응답 콜백</param>
         public void GetTempAnnouncement(Action<string> tempCallback)
         {
-            Galvovel.GetNetworkManager().SendRequestWithoutBroAsync(new ApiRequest(ApiRoutes.ApiEndpoints.GetTempAnnouncement, null), false, delegate (HttpResponse bro)
+            Galvovel.GetNetworkManager().SendRequestWithoutBroAsync(new ApiRequest(ApiRoutes.ApiEndpoints.GetTempAnnouncement, new object[] { Galvovel.settings.Config.clientAppId }), false, delegate (HttpResponse bro)
             {
                 if (!bro.IsSuccess())
                 {

@@ -13,6 +13,7 @@ using System.Collections;
 
 namespace GALVOVEL.Functions
 {
+    public enum RandomType { Player, Guild }
 
     public class RandomLookupFunctions : Singleton<RandomLookupFunctions>
     {

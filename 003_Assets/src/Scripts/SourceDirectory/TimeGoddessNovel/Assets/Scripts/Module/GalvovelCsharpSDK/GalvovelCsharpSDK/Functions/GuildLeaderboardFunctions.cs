@@ -11,6 +11,9 @@ using RequestFactories;
 
 namespace GALVOVEL.Functions
 {
+	public enum GoodsType { goods1, goods2, goods3, goods4, goods5, goods6, goods7, goods8, goods9, goods10 }
+	public enum GoodsUse { Give, Use }
+
 	public class GuildLeaderboardFunctions : Utils.Singleton<GuildLeaderboardFunctions>
     {
         public class GalvovelGuildLeaderboardTableItem
