@@ -28,7 +28,7 @@ namespace GALVOVEL.Functions
         private Messages.ApiRequest CreateReSignInRequest()
         {
             var request = RequestBuilder.CreateAccessTokenRequest(ApiEndpoints.ReSignIn);
-            request.SetHeader("refresh_token", TokenStore.refreshToken ?? string.Empty);
+            request.SetHeader("refresh_token", TokenStore.refreshToken);
             return request;
         }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Text;
 using Encryption;
 using GALVOVEL.LitJson;
 using UnityEngine;

@@ -42,7 +42,7 @@ namespace GALVOVEL.Utils
                 { "method", request.SigningAlgorithm.ToString() },
                 { "url", request.RequestPath },
                 { "status_code", statusCode },
-                { "message", message ?? string.Empty },
+                { "message", message },
                 { "date", time.ToString("o") },
                 { "elapsed_ms", (long)(time - request.CreatedAt).TotalMilliseconds }
             };
