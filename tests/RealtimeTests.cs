@@ -491,6 +491,13 @@ public class ChatFilterTests
         Assert.False(GlobalChatFilter.IsEmpty);
         Assert.Equal("so ### # # # fine", GlobalChatFilter.Filtering("so BaD b a d fine"));
 
+        // a word at the start of, or inside, a longer word's path that then breaks off
+        GlobalChatFilter.AddChatFilter("badge");
+        GlobalChatFilter.AddChatFilter("kill");
+        GlobalChatFilter.AddChatFilter("skull");
+        Assert.Equal("a ### guy, no s####", GlobalChatFilter.Filtering("a bad guy, no skill"));
+        Assert.Equal("so ### g", GlobalChatFilter.Filtering("so bad g"));
+
         GlobalChatFilter.Clear();
         Assert.True(GlobalChatFilter.IsEmpty);
         Assert.Equal("so bad", GlobalChatFilter.Filtering("so bad"));

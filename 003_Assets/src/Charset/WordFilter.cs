@@ -148,6 +148,12 @@ namespace ChatFilterEngine
                 child = node.FindChild(upper[i]);
                 if (child == null)
                 {
+                    while (node.GetDepth() > 1 && !node.IsEndOfWord())
+                    {
+                        node = node.GetParent();
+                        pending.Length--;
+                        i--;
+                    }
                     if (!node.IsRoot() && node.IsEndOfWord())
                     {
                         mask = new string(replacementChar, node.GetDepth());
@@ -175,6 +181,12 @@ namespace ChatFilterEngine
                     pending.Append(joined[i]);
                     if (!(i < upper.Length - 1))
                     {
+                        while (node.GetDepth() > 1 && !node.IsEndOfWord())
+                        {
+                            node = node.GetParent();
+                            pending.Length--;
+                            i--;
+                        }
                         if (!node.IsRoot() && node.IsEndOfWord())
                         {
                             mask = new string(replacementChar, node.GetDepth());
@@ -186,6 +198,7 @@ namespace ChatFilterEngine
                             result.Append(pending.ToString());
                             pending.Clear();
                         }
+                        node = Root;
                     }
                 }
             }
