@@ -474,6 +474,15 @@ public class RealtimeTests : HostTest, IDisposable
         Assert.Equal(("kim", "kim", "psst"), (whisper.From.NickName, whisper.To.NickName, whisper.Message));
         Assert.Equal(("kim", "all"), (global.From.NickName, global.Message));
 
+        // a refused chat keeps the sender's session as it is
+        message = null;
+        realtime.Code = ErrorCodeMatch.BannedChat;
+        chat.SendChat("hi", ChannelType.Public);
+        Assert.True(Until(() => message != null));
+        Assert.Equal(ErrorCodeMatch.BannedChat, message.ErrInfo.Category);
+        Assert.Equal("kim", chat.GetSessionList(ChannelType.Public).Single().NickName);
+        Assert.Null(left);
+
         chat.LeaveChannel2(ChannelType.Public);
         Assert.True(Until(() => left != null));
         Assert.Equal(0, chat.GetSessionCount(ChannelType.Public));

@@ -382,7 +382,7 @@ namespace ChatClient
                 case Lobby.ChannelKind.LeaveOther:
                     return HandleLeave(packet);
                 case Lobby.ChannelKind.OnlineOther:
-                    return HandleJoinOther(packet);
+                    return HandleSessionOnline(packet);
                 case Lobby.ChannelKind.Notification:
                     return HandleNotification(packet);
                 case Lobby.ChannelKind.ChatMessage:
@@ -514,7 +514,7 @@ namespace ChatClient
             var nickName = packet.ReadString();
             var sessionId = packet.ReadSessionId();
 
-            if (TryGetChannelType(channelId, out var channelType))
+            if (!TryGetChannelType(channelId, out var channelType))
             {
                 return false;
             }
@@ -534,7 +534,7 @@ namespace ChatClient
             var nickName = packet.ReadString();
             var sessionId = packet.ReadSessionId();
 
-            if (TryGetChannelType(channelId, out var channelType))
+            if (!TryGetChannelType(channelId, out var channelType))
             {
                 return false;
             }
@@ -589,17 +589,17 @@ namespace ChatClient
                 return false;
             }
 
-            if (!TryGetSession(channelId, sessionId, out SessionInfo sender))
+            if (!TryGetSession(channelId, sessionId, out SessionInfo sender) && errorCode == ErrorCodeMatch.Success)
             {
                 sender = new SessionInfo(sessionId, nickName, !localSession.NickName.Equals(nickName));
                 AddOrUpdateSession(channelId, sender);
             }
-            else if (sender.SessionId == sessionId)
+            else if (sender.SessionId == sessionId && errorCode == ErrorCodeMatch.Success)
             {
                 if (!sender.NickName.Equals(nickName))
                 {
-                    sender = new SessionInfo(sender.SessionId, nickName, !localSession.NickName.Equals(nickName));
                     RemoveSession(channelId, sender.SessionId, sender.NickName);
+                    sender = new SessionInfo(sender.SessionId, nickName, !localSession.NickName.Equals(nickName));
                     AddOrUpdateSession(channelId, sender);
                 }
             }
@@ -939,7 +939,10 @@ namespace ChatClient
                 }
 
                 bool result = session.NickName.Equals(nickName);
-                GetSessions().Remove(sessionId);
+                if (result)
+                {
+                    GetSessions().Remove(sessionId);
+                }
                 return result;
             }
         }
