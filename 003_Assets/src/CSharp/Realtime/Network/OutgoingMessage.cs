@@ -25,7 +25,7 @@ namespace Messages2
         
         public byte[] ToArray() {
             byte[] buffCopy = new byte[GetLength()];
-            Buffer.BlockCopy(_buff, 0, buffCopy, 0, GetLength());
+            Buffer.BlockCopy(_buff, _offset, buffCopy, 0, GetLength());
             return buffCopy;
         }
         
@@ -310,7 +310,7 @@ namespace Messages2
         }
 
         public void Write(MessageBuffer rhs) {
-            Write(rhs._buff, 0, rhs.GetLength());
+            Write(rhs._buff, rhs._offset, rhs.GetLength());
         }
 
         public void Write(GALVOVEL.Realtime.ChannelType rhs) {
@@ -363,6 +363,9 @@ namespace Messages2
             Write(System.Convert.ToByte((int)rhs));
         }
         public void Write(MatchUserGameRecord rhs) {
+            Write(rhs.m_sessionId);
+            Write(rhs.m_nickname);
+            Write(rhs.m_isSuperGamer);
             Write(rhs.m_teamNumber);
             Write(rhs.m_numberOfMatches);
             Write(rhs.m_numberOfWin);
@@ -427,7 +430,7 @@ namespace Messages2
         public void SetReadPosition(int value) { _readpos = Math.Min(_pos, value); }
         public int GetRemaining() { return Math.Max(_pos - _readpos, 0); }
         private int GetCapacity() { return Math.Max(_buff.Length - _pos, 0); }
-        public ArraySegment<byte> GetSegment() { return new ArraySegment<byte>(_buff, 0, _pos); }
+        public ArraySegment<byte> GetSegment() { return new ArraySegment<byte>(_buff, _offset, _pos); }
         
         private byte[] _buff = null;
         private int _pos = 0;
