@@ -79,6 +79,23 @@ public class PlayerTableTests : HostTest
         Assert.Equal("[\"sword\",\"shield\"]", row["items"].ToJson());
     }
 
+    [Fact]
+    public void CreateDataAndTransactionRead_IssuedTogether_BothCallBackWhenBothTableInfoLoadsAnswer()
+    {
+        server.Set("POST", Api + "v1.1", 200, "{\"inDate\":\"d-2\"}");
+        server.Set("POST", Api + "v1/transactionRead", 200, "{\"Responses\":[{\"inDate\":\"d-2\",\"items\":\"" + Gzip("[\"sword\"]") + "\"}]}");
+        GalvovelReturnObject created = null, read = null;
+
+        Table.CreateData("bag", new Param().Add("items", "shield"), b => created = b);
+        Table.TransactionRead(new PlayerTableTransactionRead().AddGetMyData("bag", "d-2"), b => read = b);
+
+        Assert.True(UnityEngine.HostLoop.RunUntil(() => created != null && read != null), "no callback");
+        Assert.Equal(2, server.Requests.Count(r => r.Path == Api + "v1/tables"));
+        Assert.Equal("d-2", created.GetInDate());
+        Assert.Equal("shield", Gunzip(JsonMapper.ToObject(server.Last("POST", Api + "v1.1").Body)["params"]["items"].ToString()));
+        Assert.Equal("sword", read.GetReturnValuetoJSON()["Responses"][0]["items"][0].ToString());
+    }
+
     public static TheoryData<Func<GalvovelReturnObject>, string> Reads => new TheoryData<Func<GalvovelReturnObject>, string>
     {
         { () => Table.GetAllData("character", new[] { "level", "gold" }, 5, TableSortOrder.ASC), "character?where={}&limit=5&attributes=[\"level\",\"gold\"]&order=ASC" },

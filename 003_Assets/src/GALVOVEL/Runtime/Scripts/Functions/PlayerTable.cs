@@ -239,7 +239,7 @@ namespace GALVOVEL.Functions
                                 compressColumnList.Add(column.ToString());
                             }
 
-                            this.CompressTableDic.Add(table["tableName"].ToString(), compressColumnList);
+                            this.CompressTableDic[table["tableName"].ToString()] = compressColumnList;
                         }
 
                         isCompressTableLoadSuccess = true;
@@ -278,7 +278,7 @@ namespace GALVOVEL.Functions
                             compressColumnList.Add(column.ToString());
                         }
 
-                        this.CompressTableDic.Add(table["tableName"].ToString(), compressColumnList);
+                        this.CompressTableDic[table["tableName"].ToString()] = compressColumnList;
                     }
 
                     isCompressTableLoadSuccess = true;
@@ -743,7 +743,7 @@ namespace GALVOVEL.Functions
             GalvovelReturnObject decompressGalvovelReturnObject;
             if (TryLoadTableInfo(out decompressGalvovelReturnObject) == false)
             {
-                return galvovelReturnObject;
+                return decompressGalvovelReturnObject;
             }
 
             if (this.HasCompressColumns(tableName))
