@@ -160,7 +160,7 @@ namespace GALVOVEL.Functions
             {
                 try
                 {
-                    if (!IsSuccess() || couponItems != null)
+                    if (couponItems != null)
                     {
                         return couponItems;
                     }

@@ -559,7 +559,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("GetLeaderboardTableList : " + e.Message);
+                    Debug.LogError("GetLeaderboardTableList : " + e.Message);
                 }
 
                 return _galvovelPlayerLeaderboardTableList;

@@ -291,7 +291,7 @@ namespace GALVOVEL.Functions
                     throw new Exception("uuid is null or empty");
                 }
 
-                if (limit < 0) { limit = 1; }
+                if (limit < 1) { limit = 1; }
                 else if (limit > 10) { limit = 10; }
 
                 if (gap < 0) { gap = 0; }

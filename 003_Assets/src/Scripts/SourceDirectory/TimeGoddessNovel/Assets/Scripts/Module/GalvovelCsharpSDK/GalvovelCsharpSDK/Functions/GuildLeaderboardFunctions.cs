@@ -88,7 +88,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception e)
                 {
-                    Console.WriteLine("GetGuildLeaderboardTableList : " + e.Message);
+                    Diagnostics2.Logger.LogError("GetGuildLeaderboardTableList : " + e.Message);
                 }
 
                 return list;
@@ -161,7 +161,7 @@ namespace GALVOVEL.Functions
                 {
                     if (!IsSuccess())
                     {
-                        return mGuildLeaderboardList;
+                        return new List<GalvovelGuildLeaderboardItem>();
                     }
 
                     if (mGuildLeaderboardList != null)
