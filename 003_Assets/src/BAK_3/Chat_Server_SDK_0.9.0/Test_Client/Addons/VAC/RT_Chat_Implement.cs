@@ -594,7 +594,7 @@ namespace ChatClient
                 sender = new SessionInfo(sessionId, nickName, !localSession.NickName.Equals(nickName));
                 AddOrUpdateSession(channelId, sender);
             }
-            else if (sender.SessionId == sessionId && errorCode == ErrorCodeMatch.Success)
+            else if (errorCode == ErrorCodeMatch.Success && sender.SessionId == sessionId)
             {
                 if (!sender.NickName.Equals(nickName))
                 {
