@@ -14,7 +14,7 @@ namespace Cryptography
         RSAParameters _publicKey;
         public RsaKeyManager()
         {
-            keySize = 512; //기본 사이즈
+            keySize = 2048; //기본 사이즈
 
             rsaPublicKeyString = string.Empty;
             RSAKeyGen(); // (0) 최초 생성
@@ -22,7 +22,7 @@ namespace Cryptography
 
         void RSAKeyGen()
         {
-            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(keySize); // (1)
+            using RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(keySize); // (1)
 
             //공개키, 개인키 갖고있기
             _privateKey = rsa.ExportParameters(true);
@@ -165,7 +165,7 @@ namespace Cryptography
 
         internal string Encrypt(string msg)
         {
-            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(keySize);
+            using RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(keySize);
 
             // Import public key 
             rsa.ImportParameters(_publicKey);
@@ -176,7 +176,7 @@ namespace Cryptography
 
         internal string Decrypt(string encodeMsg)
         {
-            RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(keySize);
+            using RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(keySize);
 
             rsa.ImportParameters(_privateKey);
 

@@ -109,7 +109,7 @@ namespace Encryption
                 {
                     using (StreamReader sr = new StreamReader(cs))
                     {
-                        plain = sr.ReadToEnd();
+                        plain = sr.ReadToEnd().TrimEnd('\0'); // a string key pads with Zeros
                     }
                 }
             }
