@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Collections.Concurrent;
 using GALVOVEL;
 using GALVOVEL.Utils;
 using UnityEngine;
@@ -7,7 +7,7 @@ namespace MainThreadDispatch
 {
     class MainThreadDispatcher : Singleton<MainThreadDispatcher>
     {
-        internal Queue<System.Action> PendingCallbacks = new Queue<System.Action>();
+        internal ConcurrentQueue<System.Action> PendingCallbacks = new ConcurrentQueue<System.Action>();
 
         internal void Post(System.Action a)
         {
@@ -37,8 +37,8 @@ namespace DispatchRunner
     {
         void Update()
         {
-            if (Galvovel.GetDefaultSingleton().PendingCallbacks.Count > 0)
-                Galvovel.GetDefaultSingleton().PendingCallbacks.Dequeue()();
+            if (Galvovel.GetDefaultSingleton().PendingCallbacks.TryDequeue(out var callback))
+                callback();
         }
     }
 }
