@@ -66,9 +66,9 @@ namespace RequestHelpers
 			for (int i = 0; i < regexUncodePass.Length; i++)
 			{
                 tempChar = tempCharArray[i];
-				if (tempChar == '\\' && i + 5 < regexUncodePass.Length && tempCharArray[i + 1] == 'u')
+				if (tempChar == '\\' && i + 5 < regexUncodePass.Length && tempCharArray[i + 1] == 'u'
+					&& int.TryParse(regexUncodePass.Substring(i + 2, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out int char1))
 				{
-					int char1 = System.Convert.ToInt32(regexUncodePass.Substring(i + 2, 4), 16);
 					newUncodePass.Append((char)char1);
 					i += 5;
 					continue;

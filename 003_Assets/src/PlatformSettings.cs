@@ -42,7 +42,7 @@ namespace PlatformConfig
             deviceModel       = SystemInfo.deviceModel;
             deviceId          = SystemInfo.deviceUniqueIdentifier;
             osVersion         = SystemInfo.operatingSystem;
-            platform          = ParsePlatform(Application.platform.ToString().ToLower());
+            platform          = ParsePlatform(Application.platform.ToString().ToLowerInvariant());
             packageName       = Application.identifier;
             sdkVersion        = Galvovel.__Version();
             androidHashString = string.Empty;

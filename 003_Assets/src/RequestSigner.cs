@@ -57,7 +57,7 @@ namespace App.Signing
                 .Append(str_purchase).Append("&")
                 .Append(str_appSecret).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(charge_id));
-            return RequestHelpers.RequestHelper.ComputeHmacSha256(GALVOVEL.Galvovel.settings.Config.appSignatureKey, data.ToString()).ToLower();
+            return RequestHelpers.RequestHelper.ComputeHmacSha256(user_access_token, data.ToString()).ToLower();
         }
 
         internal static string BuildKeyedQuery(byte[] origin_access_token, HttpMethod2 purchase_flag, string charge_id, string master_product_id)
