@@ -145,7 +145,7 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeInt;
                 }
             }
-            public override ArgumentBase Clone()=>new IConstantDispatcher(){Inner=Inner.Clone(), Kind=Kind};
+            public override ArgumentBase Clone()=>new IConstantDispatcher(){Inner=Inner.Clone(), Kind=Kind, State=State};
             public IConstantDispatcher(long a):base()
             {
                 State=ConstantState.NativeInt;
@@ -208,6 +208,8 @@ namespace Evaluation {
                 {
                 case ConstantKind.NativeInt: return this;
                 case ConstantKind.NativeUInt: return this;
+                case ConstantKind.Single: return AsSingle();
+                case ConstantKind.Double: return AsDouble();
                 case ConstantKind.Boolean: return AsBoolean();
                 case ConstantKind.SByte: return AsSByte();
                 case ConstantKind.Byte: return AsByte();
