@@ -242,6 +242,7 @@ namespace ChatClient
                 catch (Exception)
                 {
                     isWriting = false;
+                    Disconnect();
                     ResetConnection();
                     throw;
                 }
@@ -268,6 +269,7 @@ namespace ChatClient
                 catch (Exception)
                 {
                     isReading = false;
+                    Disconnect();
                     ResetConnection();
                     throw;
                 }
@@ -633,7 +635,7 @@ namespace ChatClient
         {
             if (isConnectPending)
             {
-                if (connectDeadline > DateTime.Now)
+                if (connectDeadline < DateTime.Now)
                 {
                     isConnectPending = false;
                     connectDeadline = DateTime.MinValue;
@@ -743,7 +745,7 @@ namespace ChatClient
                     if (!success)
                     {
                         Disconnect();
-                        ResetConnection();
+                        ResetConnection(args.IsReconnect);
                         connectFailed = true;
                     }
 
@@ -2076,6 +2078,7 @@ namespace ChatClient
 
             if (!ConnectInternal(args, out error))
             {
+                joinArgs = args;
                 error.Detail = ErrorCodeMatch.NetworkOffline;
                 HandleError(error, true, true);
             }
