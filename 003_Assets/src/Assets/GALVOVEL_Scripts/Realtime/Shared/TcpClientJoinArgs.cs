@@ -68,6 +68,7 @@ namespace GALVOVEL.Realtime
                 ServerAddress = String.Copy(this.ServerAddress),
                 ServerPort = this.ServerPort,
                 ChannelType = this.ChannelType,
+                ChannelUUID = this.ChannelUUID,
                 GroupName = this.GroupName,
                 ChannelInDate = this.ChannelInDate,
                 AuthInfo = this.AuthInfo.Clone() as AuthClientInfo,
