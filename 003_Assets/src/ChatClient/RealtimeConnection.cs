@@ -2091,6 +2091,7 @@ namespace ChatClient
                 rarsInfo = null;
 
                 reconnectTimer.Reset();
+                reconnectDelayMs = 1000;
                 reconnectStartTicks = Int64.MaxValue;
             }
         }
