@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Text;
 using GALVOVEL.LitJson;
 
@@ -49,6 +50,7 @@ namespace GALVOVEL
             ErrorCode = default;
             Message = default;
             ReturnValue = default;
+            readOnlyReturnJson = default;
         }
 
         internal object CloneSummary()
@@ -66,6 +68,7 @@ namespace GALVOVEL
             ErrorCode = obj.ErrorCode;
             Message = obj.Message;
             ReturnValue = obj.ReturnValue;
+            readOnlyReturnJson = null;
         }
 
         public override string ToString()
@@ -345,7 +348,7 @@ namespace GALVOVEL
                                     return lngTmp;
                                 }
                                 
-                                if (double.TryParse(data[DYNAMODB_DATATYPE_KEY[i]].ToString(), out doublTmp))
+                                if (double.TryParse(data[DYNAMODB_DATATYPE_KEY[i]].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out doublTmp))
                                 {
                                     return doublTmp;
                                 }
@@ -398,7 +401,7 @@ namespace GALVOVEL
                                         {
                                             data[key] = lngTmp;
                                         }
-                                        else if (double.TryParse(data[key][DYNAMODB_DATATYPE_KEY[i]].ToString(), out doublTmp))
+                                        else if (double.TryParse(data[key][DYNAMODB_DATATYPE_KEY[i]].ToString(), NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out doublTmp))
                                         {
                                             data[key] = doublTmp;
                                         }
@@ -717,7 +720,7 @@ namespace GALVOVEL
 
                 var capacityValue = jsonData["Write"]["CapacityUnits"].ToString();
 
-                return float.Parse(capacityValue);
+                return float.Parse(capacityValue, CultureInfo.InvariantCulture);
             }
             catch (Exception ex)
             {
@@ -731,24 +734,32 @@ namespace GALVOVEL
         /// </summary>
         public float GetReadCapacity()
         {
-            var jsonData = GetReturnValuetoJSON();
-
-            if (!jsonData.ContainsKey("ConsumedCapacity"))
-                return 0;
-
-            jsonData = jsonData["ConsumedCapacity"];
-
-            if (!jsonData.ContainsKey("Read"))
+            try
             {
-                if (jsonData.Count > 0)
-                    jsonData = jsonData[0];
-                else
+                var jsonData = GetReturnValuetoJSON();
+
+                if (!jsonData.ContainsKey("ConsumedCapacity"))
                     return 0;
+
+                jsonData = jsonData["ConsumedCapacity"];
+
+                if (!jsonData.ContainsKey("Read"))
+                {
+                    if (jsonData.Count > 0)
+                        jsonData = jsonData[0];
+                    else
+                        return 0;
+                }
+
+                var capacityValue = jsonData["Read"]["CapacityUnits"].ToString();
+
+                return float.Parse(capacityValue, CultureInfo.InvariantCulture);
             }
-
-            var capacityValue = jsonData["Read"]["CapacityUnits"].ToString();
-
-            return float.Parse(capacityValue);
+            catch (Exception ex)
+            {
+                Logger.LogError(ex.Message);
+                return 0;
+            }
         }
 
         #endregion

@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using GALVOVEL.LitJson;
 
 namespace GALVOVEL
@@ -73,7 +74,7 @@ namespace GALVOVEL
             IList keyList = GetKeyList();
             foreach (string key in keyList)
             {
-                stringBuilder.Append(key).Append("=").Append(this[key].ToString());
+                stringBuilder.Append(Uri.EscapeDataString(key)).Append("=").Append(Uri.EscapeDataString(this[key]?.ToString() ?? string.Empty));
                 if (index++ < keyList.Count - 1)
                     stringBuilder.Append("&");
             }
@@ -382,7 +383,7 @@ namespace GALVOVEL
                         if (ValidateKey(value.Key))
                             dic.Add(value.Key, ParseObject(value.Value));
                     }
-                    catch (JsonException)
+                    catch (Exception)
                     {
                         Logger.LogError(string.Format("the Value '{0}' has unacceptable variable : wrong data type", value.Value));
                     }
@@ -436,7 +437,7 @@ namespace GALVOVEL
                             dic.Add(value.Key, dicChild);
                         }
                     }
-                    catch (JsonException)
+                    catch (Exception)
                     {
                         Logger.LogError(string.Format("the Value '{0}' has unacceptable variable : wrong data type", value.Value));
                     }
@@ -617,7 +618,7 @@ namespace GALVOVEL
             }
             else if (value.IsDouble)
             {
-                return double.Parse(value.ToString());
+                return double.Parse(value.ToString(), CultureInfo.InvariantCulture);
             }
             else if (value.IsLong)
             {

@@ -25,6 +25,7 @@ namespace UnityRequestClient
                 if (ErrorHandler.RateLimitUntil < DateTime.UtcNow)
                 {
                     ErrorHandler.IsRateLimited = false;
+                    return HandleUnityWebRequest<T>(unityWebRequest);
                 }
 
                 T newtime = new T();
