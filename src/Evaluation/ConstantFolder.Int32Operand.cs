@@ -196,58 +196,58 @@ namespace Evaluation
                 return new ConstantFolder.DoubleValue((double)this.Value.UInt32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToIntComparer()
+            public override ConstantFolder.NativeIntOperand ToIntComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Direct().Payload.Int64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Direct().Payload.Int64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Direct().Value.Int32Value);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Direct().Value.Int32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToUIntComparer()
+            public override ConstantFolder.NativeIntOperand ToUIntComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsUInt64Direct().Payload.UInt64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Direct().Payload.UInt64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsUInt32Direct().Value.UInt32Value);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Direct().Value.UInt32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToLongComparer()
+            public override ConstantFolder.NativeIntOperand ToLongComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Checked().Payload.Int64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Checked().Payload.Int64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Checked().Value.Int32Value);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Checked().Value.Int32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToULongComparer()
+            public override ConstantFolder.NativeIntOperand ToULongComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Wrapped().Payload.UInt64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Wrapped().Payload.UInt64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsInt16Wrapped().Value.UInt32Value);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsInt16Wrapped().Value.UInt32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToShortComparer()
+            public override ConstantFolder.NativeIntOperand ToShortComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Strict().Payload.Int64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Strict().Payload.Int64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Wrapped().Value.Int32Value);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Wrapped().Value.Int32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToDoubleComparer()
+            public override ConstantFolder.NativeIntOperand ToDoubleComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsUInt64Wrapped().Payload.UInt64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Wrapped().Payload.UInt64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsUInt16Wrapped().Value.UInt32Value);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt16Wrapped().Value.UInt32Value);
             }
 
             public override ConstantFolder.IConstantValue OnesComplement()
@@ -277,7 +277,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).Add(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).Add(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -294,7 +294,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).Subtract(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).Subtract(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -311,7 +311,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).Multiply(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).Multiply(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -328,7 +328,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseDivide(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseDivide(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -345,7 +345,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseRemainder(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseRemainder(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -362,7 +362,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseBitwiseAnd(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseBitwiseAnd(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -379,7 +379,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).BitwiseOr(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).BitwiseOr(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -396,7 +396,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).BitwiseXor(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).BitwiseXor(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -413,7 +413,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ShiftLeft(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ShiftLeft(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -430,7 +430,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseShiftRight(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseShiftRight(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -447,7 +447,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseModulo(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseModulo(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -464,7 +464,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReversePower(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReversePower(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -481,7 +481,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseNegate(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseNegate(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -498,7 +498,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).UnaryPlus(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).UnaryPlus(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }

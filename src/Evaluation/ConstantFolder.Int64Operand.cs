@@ -89,58 +89,58 @@ namespace Evaluation {
                 return new ConstantFolder.DoubleValue((double)this.Payload.Unsigned);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToIntComparer()
+            public override ConstantFolder.NativeIntOperand ToIntComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Direct().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Direct().Payload.Signed);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Direct().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Direct().Value.Signed);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToUIntComparer()
+            public override ConstantFolder.NativeIntOperand ToUIntComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsUInt64Direct().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Direct().Payload.Unsigned);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsUInt32Direct().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Direct().Value.Unsigned);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToLongComparer()
+            public override ConstantFolder.NativeIntOperand ToLongComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Checked().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Checked().Payload.Signed);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Checked().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Checked().Value.Signed);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToULongComparer()
+            public override ConstantFolder.NativeIntOperand ToULongComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Wrapped().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Wrapped().Payload.Unsigned);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsInt16Wrapped().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsInt16Wrapped().Value.Unsigned);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToShortComparer()
+            public override ConstantFolder.NativeIntOperand ToShortComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Strict().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Strict().Payload.Signed);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Wrapped().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Wrapped().Value.Signed);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToDoubleComparer()
+            public override ConstantFolder.NativeIntOperand ToDoubleComparer()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(this.Payload.Unsigned);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)checked((uint)this.Payload.Unsigned));
+                return new ConstantFolder.NativeIntOperand((ulong)checked((uint)this.Payload.Unsigned));
             }
 
             public override ConstantFolder.IConstantValue OnesComplement()

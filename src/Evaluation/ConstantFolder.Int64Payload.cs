@@ -40,7 +40,7 @@ namespace Evaluation {
             public override Int32Operand AsSByteChecked()=>new Int32Operand((int)checked((sbyte)Payload.Signed), ConstantKind.SByte);
             public override Int32Operand AsSByteStrict()=>new Int32Operand((int)checked((sbyte)Payload.Unsigned), ConstantKind.SByte);
         }
-        partial class IConstantDispatcher : ArgumentBase
+        partial class NativeIntOperand : ArgumentBase
         {
             public ArgumentBase Inner;
             public ConstantKind Kind;
@@ -48,8 +48,8 @@ namespace Evaluation {
             {
                 if(a.IsNativeInt())
                 {
-                    Inner = ((IConstantDispatcher)a).Inner;
-                    Kind = ((IConstantDispatcher)a).Kind;
+                    Inner = ((NativeIntOperand)a).Inner;
+                    Kind = ((NativeIntOperand)a).Kind;
                 }else
                     WriteValue(a);
             }
@@ -58,9 +58,9 @@ namespace Evaluation {
                 if(a.IsNativeInt())
                 {
                     if(IntPtr.Size==8)
-                    {nint a1=new IntPtr(((Int64Operand)Inner).Payload.Signed);IntPtr a2=new IntPtr(((Int64Operand)((IConstantDispatcher)a).Inner).Payload.Signed);*(long*)(nint)a1 = a2.ToInt64();}
+                    {nint a1=new IntPtr(((Int64Operand)Inner).Payload.Signed);IntPtr a2=new IntPtr(((Int64Operand)((NativeIntOperand)a).Inner).Payload.Signed);*(long*)(nint)a1 = a2.ToInt64();}
                     else
-                    {nint a1=new IntPtr(((Int32Operand)Inner).Value.Signed);IntPtr a2=new IntPtr(((Int32Operand)((IConstantDispatcher)a).Inner).Value.Signed);*(int*)(nint)a1= a2.ToInt32();}
+                    {nint a1=new IntPtr(((Int32Operand)Inner).Value.Signed);IntPtr a2=new IntPtr(((Int32Operand)((NativeIntOperand)a).Inner).Value.Signed);*(int*)(nint)a1= a2.ToInt32();}
                 }else
                 {
                     object p = a.ReadAs(null);
@@ -106,7 +106,7 @@ namespace Evaluation {
                 }
             }
             internal override void AssignFrom(IConstantValue a)=>WriteValue(a);
-            public IConstantDispatcher(IntPtr a):base()
+            public NativeIntOperand(IntPtr a):base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -119,7 +119,7 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeInt;
                 }
             }
-            public IConstantDispatcher(UIntPtr a):base()
+            public NativeIntOperand(UIntPtr a):base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -132,7 +132,7 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeInt;
                 }
             }
-            public IConstantDispatcher():base()
+            public NativeIntOperand():base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -145,8 +145,8 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeInt;
                 }
             }
-            public override ArgumentBase Clone()=>new IConstantDispatcher(){Inner=Inner.Clone(), Kind=Kind, State=State};
-            public IConstantDispatcher(long a):base()
+            public override ArgumentBase Clone()=>new NativeIntOperand(){Inner=Inner.Clone(), Kind=Kind, State=State};
+            public NativeIntOperand(long a):base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -159,7 +159,7 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeInt;
                 }
             }
-            public IConstantDispatcher(long a, ConstantKind b):base()
+            public NativeIntOperand(long a, ConstantKind b):base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -172,7 +172,7 @@ namespace Evaluation {
                     Kind=b;
                 }
             }
-            public IConstantDispatcher(ulong a):base()
+            public NativeIntOperand(ulong a):base()
             {
                 State=ConstantState.NativeUInt;
                 if(IntPtr.Size==8)
@@ -185,7 +185,7 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeUInt;
                 }
             }
-            public IConstantDispatcher(ulong a, ConstantKind b):base()
+            public NativeIntOperand(ulong a, ConstantKind b):base()
             {
                 State=ConstantState.NativeUInt;
                 if(IntPtr.Size==8)
@@ -288,16 +288,16 @@ namespace Evaluation {
             public override DoubleValue AsSingle()=>Inner.AsSingle();
             public override DoubleValue AsDouble()=>Inner.AsDouble();
             public override DoubleValue AsReal()=>Inner.AsReal();
-            public override IConstantDispatcher ToIntComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Direct().Payload.Signed);return new IConstantDispatcher((long)AsInt32Direct().Value.Signed);}
-            public override IConstantDispatcher ToUIntComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsUInt64Direct().Payload.Unsigned);return new IConstantDispatcher((ulong)AsUInt32Direct().Value.Unsigned);}
-            public override IConstantDispatcher ToLongComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Checked().Payload.Signed);return new IConstantDispatcher((long)AsInt32Checked().Value.Signed);}
-            public override IConstantDispatcher ToULongComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Wrapped().Payload.Unsigned);return new IConstantDispatcher((ulong)AsInt16Wrapped().Value.Unsigned);}
-            public override IConstantDispatcher ToShortComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Strict().Payload.Signed);return new IConstantDispatcher((long)AsInt32Wrapped().Value.Signed);}
-            public override IConstantDispatcher ToDoubleComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsUInt64Wrapped().Payload.Unsigned);return new IConstantDispatcher((ulong)AsUInt16Wrapped().Value.Unsigned);}
-            public override IConstantValue OnesComplement(){if(IntPtr.Size==8) return new IConstantDispatcher(-((Int64Operand)Inner).Payload.Signed);return new IConstantDispatcher((long)(-((Int32Operand)Inner).Value.Signed));}
-            public override IConstantValue Add(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(a.IsInt32()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((Int32Operand)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((Int32Operand)a).Value.Signed));}if(a.IsNativeInt()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((IConstantDispatcher)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((IConstantDispatcher)a).AsInt32().Value.Signed));}else throw new ConstantOperationException();}
+            public override NativeIntOperand ToIntComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Direct().Payload.Signed);return new NativeIntOperand((long)AsInt32Direct().Value.Signed);}
+            public override NativeIntOperand ToUIntComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64Direct().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt32Direct().Value.Unsigned);}
+            public override NativeIntOperand ToLongComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Checked().Payload.Signed);return new NativeIntOperand((long)AsInt32Checked().Value.Signed);}
+            public override NativeIntOperand ToULongComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Wrapped().Payload.Unsigned);return new NativeIntOperand((ulong)AsInt16Wrapped().Value.Unsigned);}
+            public override NativeIntOperand ToShortComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Strict().Payload.Signed);return new NativeIntOperand((long)AsInt32Wrapped().Value.Signed);}
+            public override NativeIntOperand ToDoubleComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64Wrapped().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt16Wrapped().Value.Unsigned);}
+            public override IConstantValue OnesComplement(){if(IntPtr.Size==8) return new NativeIntOperand(-((Int64Operand)Inner).Payload.Signed);return new NativeIntOperand((long)(-((Int32Operand)Inner).Value.Signed));}
+            public override IConstantValue Add(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(a.IsInt32()) {if(IntPtr.Size==8) return new NativeIntOperand(AsInt64().Payload.Signed+((Int32Operand)a).AsInt64().Payload.Signed);return new NativeIntOperand((long)(AsInt32().Value.Signed+((Int32Operand)a).Value.Signed));}if(a.IsNativeInt()) {if(IntPtr.Size==8) return new NativeIntOperand(AsInt64().Payload.Signed+((NativeIntOperand)a).AsInt64().Payload.Signed);return new NativeIntOperand((long)(AsInt32().Value.Signed+((NativeIntOperand)a).AsInt32().Value.Signed));}else throw new ConstantOperationException();}
             private static ArgumentBase Arg(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(!a.IsInt32() && !a.IsNativeInt()) throw new ConstantOperationException(); if(IntPtr.Size==8) return ((ArgumentBase)a).AsInt64(); return ((ArgumentBase)a).AsInt32();}
-            private static IConstantDispatcher Wrap(IConstantValue a){if(IntPtr.Size==8) return new IConstantDispatcher(((Int64Operand)a).Payload.Signed); return new IConstantDispatcher((long)((Int32Operand)a).Value.Signed);}
+            private static NativeIntOperand Wrap(IConstantValue a){if(IntPtr.Size==8) return new NativeIntOperand(((Int64Operand)a).Payload.Signed); return new NativeIntOperand((long)((Int32Operand)a).Value.Signed);}
             public override IConstantValue Subtract(IConstantValue a)=>Wrap(Inner.Subtract(Arg(a)));
             public override IConstantValue Multiply(IConstantValue a)=>Wrap(Inner.Multiply(Arg(a)));
             public override IConstantValue Divide(IConstantValue a)=>Wrap(Inner.Divide(Arg(a)));

@@ -2,7 +2,7 @@ using System;
 
 namespace Evaluation {
 	internal partial class ConstantFolder {
-		private partial class IConstantDispatcher : ArgumentBase
+		private partial class NativeIntOperand : ArgumentBase
 		{
 			public override bool IsLessOrEqualInt(IConstantValue a)
 			{
@@ -24,9 +24,9 @@ namespace Evaluation {
 				}
 				if (IntPtr.Size == 8)
 				{
-					return this.AsInt64().Payload.Signed <= ((IConstantDispatcher)a).AsInt64().Payload.Signed;
+					return this.AsInt64().Payload.Signed <= ((NativeIntOperand)a).AsInt64().Payload.Signed;
 				}
-				return this.AsInt32().Value.Signed <= ((IConstantDispatcher)a).AsInt32().Value.Signed;
+				return this.AsInt32().Value.Signed <= ((NativeIntOperand)a).AsInt32().Value.Signed;
 			}
 
 			public override bool IsLessOrEqualUInt(IConstantValue a)
@@ -49,9 +49,9 @@ namespace Evaluation {
 				}
 				if (IntPtr.Size == 8)
 				{
-					return this.AsInt64().Payload.Unsigned <= ((IConstantDispatcher)a).AsInt64().Payload.Unsigned;
+					return this.AsInt64().Payload.Unsigned <= ((NativeIntOperand)a).AsInt64().Payload.Unsigned;
 				}
-				return this.AsInt32().Value.Unsigned <= ((IConstantDispatcher)a).AsInt32().Value.Unsigned;
+				return this.AsInt32().Value.Unsigned <= ((NativeIntOperand)a).AsInt32().Value.Unsigned;
 			}
 
 			public override bool IsLessThanInt(IConstantValue a)
@@ -74,9 +74,9 @@ namespace Evaluation {
 				}
 				if (IntPtr.Size == 8)
 				{
-					return this.AsInt64().Payload.Signed < ((IConstantDispatcher)a).AsInt64().Payload.Signed;
+					return this.AsInt64().Payload.Signed < ((NativeIntOperand)a).AsInt64().Payload.Signed;
 				}
-				return this.AsInt32().Value.Signed < ((IConstantDispatcher)a).AsInt32().Value.Signed;
+				return this.AsInt32().Value.Signed < ((NativeIntOperand)a).AsInt32().Value.Signed;
 			}
 
 			public override bool IsLessThanUInt(IConstantValue a)
@@ -99,9 +99,9 @@ namespace Evaluation {
 				}
 				if (IntPtr.Size == 8)
 				{
-					return this.AsInt64().Payload.Unsigned < ((IConstantDispatcher)a).AsInt64().Payload.Unsigned;
+					return this.AsInt64().Payload.Unsigned < ((NativeIntOperand)a).AsInt64().Payload.Unsigned;
 				}
-				return this.AsInt32().Value.Unsigned < ((IConstantDispatcher)a).AsInt32().Value.Unsigned;
+				return this.AsInt32().Value.Unsigned < ((NativeIntOperand)a).AsInt32().Value.Unsigned;
 			}
 		}
 		internal abstract class IConstantValue {
@@ -163,12 +163,12 @@ public abstract Int64Operand AsUInt64Wrapped();
 public abstract DoubleValue AsSingle();
 public abstract DoubleValue AsDouble();
 public abstract DoubleValue AsReal();
-public abstract IConstantDispatcher ToIntComparer();
-public abstract IConstantDispatcher ToUIntComparer();
-public abstract IConstantDispatcher ToLongComparer();
-public abstract IConstantDispatcher ToULongComparer();
-public abstract IConstantDispatcher ToShortComparer();
-public abstract IConstantDispatcher ToDoubleComparer();
+public abstract NativeIntOperand ToIntComparer();
+public abstract NativeIntOperand ToUIntComparer();
+public abstract NativeIntOperand ToLongComparer();
+public abstract NativeIntOperand ToULongComparer();
+public abstract NativeIntOperand ToShortComparer();
+public abstract NativeIntOperand ToDoubleComparer();
 public abstract IConstantValue OnesComplement();
 public abstract IConstantValue Add(IConstantValue p0);
 public abstract IConstantValue Subtract(IConstantValue p0);
@@ -331,20 +331,20 @@ Kind = b;
 			public override bool IsNonZero() => !IsZero();
 			public override ArgumentBase Clone() => new Int32Operand(Value.Signed, Kind);
 			public override IConstantValue ConvertTo(ConstantKind a) => a switch { ConstantKind.Single => AsSingle(), ConstantKind.Double => AsDouble(), ConstantKind.Boolean => AsBoolean(), ConstantKind.SByte => AsSByte(), ConstantKind.Byte => AsByte(), ConstantKind.Int16 => AsInt16(), ConstantKind.UInt16 => AsUInt16(), ConstantKind.Int32 => AsInt32(), ConstantKind.UInt32 => AsUInt32(), ConstantKind.Int64 => AsInt64(), ConstantKind.UInt64 => AsUInt64(), _ => throw new Exception(ErrorCode.InvalidConversion.ToString()) };
-			public override IConstantValue LogicalNot(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed | ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((IConstantDispatcher)a).LogicalNot(this); throw new ConstantOperationException(); }
+			public override IConstantValue LogicalNot(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed | ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((NativeIntOperand)a).LogicalNot(this); throw new ConstantOperationException(); }
 			public override IConstantValue Increment() => new Int32Operand(~Value.Signed);
-			public override IConstantValue Decrement(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed ^ ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((IConstantDispatcher)a).Decrement(this); throw new ConstantOperationException(); }
+			public override IConstantValue Decrement(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed ^ ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((NativeIntOperand)a).Decrement(this); throw new ConstantOperationException(); }
 			public override IConstantValue Maximum(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed << ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
 			public override IConstantValue Minimum(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
 			public override IConstantValue RoundTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Unsigned >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
-			public override bool IsEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed >= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessOrEqualInt(this); throw new ConstantOperationException(); }
-			public override bool IsNotEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned >= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessOrEqualUInt(this); throw new ConstantOperationException(); }
-			public override bool IsGreaterThan(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed > ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessThanInt(this); throw new ConstantOperationException(); }
-			public override bool IsGreaterOrEqual(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned > ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessThanUInt(this); throw new ConstantOperationException(); }
-			public override bool IsLessOrEqualInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed <= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsEqualTo(this); throw new ConstantOperationException(); }
-			public override bool IsLessOrEqualUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned <= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsNotEqualTo(this); throw new ConstantOperationException(); }
-			public override bool IsLessThanInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed < ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsGreaterThan(this); throw new ConstantOperationException(); }
-			public override bool IsLessThanUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned < ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsGreaterOrEqual(this); throw new ConstantOperationException(); }
+			public override bool IsEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed >= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualInt(this); throw new ConstantOperationException(); }
+			public override bool IsNotEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned >= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualUInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterThan(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed > ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessThanInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterOrEqual(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned > ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessThanUInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessOrEqualInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed <= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsEqualTo(this); throw new ConstantOperationException(); }
+			public override bool IsLessOrEqualUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned <= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsNotEqualTo(this); throw new ConstantOperationException(); }
+			public override bool IsLessThanInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed < ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterThan(this); throw new ConstantOperationException(); }
+			public override bool IsLessThanUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned < ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterOrEqual(this); throw new ConstantOperationException(); }
 		}
 	}
 }

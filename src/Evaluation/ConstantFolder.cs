@@ -339,64 +339,64 @@ namespace Evaluation
                 return this;
             }
 
-            public override IConstantDispatcher ToIntComparer()
+            public override NativeIntOperand ToIntComparer()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsInt64Direct().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(AsInt64Direct().Payload.Signed);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((long) AsInt32Direct().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long) AsInt32Direct().Value.Signed);
             }
 
-            public override IConstantDispatcher ToUIntComparer()
+            public override NativeIntOperand ToUIntComparer()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsUInt64Direct().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(AsUInt64Direct().Payload.Unsigned);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((ulong) AsUInt32Direct().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong) AsUInt32Direct().Value.Unsigned);
             }
 
-            public override IConstantDispatcher ToLongComparer()
+            public override NativeIntOperand ToLongComparer()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsInt64Checked().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(AsInt64Checked().Payload.Signed);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((long) AsInt32Checked().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long) AsInt32Checked().Value.Signed);
             }
 
-            public override IConstantDispatcher ToULongComparer()
+            public override NativeIntOperand ToULongComparer()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsInt64Wrapped().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(AsInt64Wrapped().Payload.Unsigned);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((ulong) AsInt16Wrapped().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong) AsInt16Wrapped().Value.Unsigned);
             }
 
-            public override IConstantDispatcher ToShortComparer()
+            public override NativeIntOperand ToShortComparer()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsInt64Strict().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(AsInt64Strict().Payload.Signed);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((long) AsInt32Wrapped().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long) AsInt32Wrapped().Value.Signed);
             }
 
-            public override IConstantDispatcher ToDoubleComparer()
+            public override NativeIntOperand ToDoubleComparer()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsUInt64Wrapped().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(AsUInt64Wrapped().Payload.Unsigned);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((ulong) AsUInt16Wrapped().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong) AsUInt16Wrapped().Value.Unsigned);
             }
 
             internal override bool EqualsValue(IConstantValue a)
