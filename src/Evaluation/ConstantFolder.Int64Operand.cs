@@ -435,7 +435,7 @@ namespace Evaluation {
             {
                 if (a.IsNull())
                 {
-                    return ((ConstantFolder.ErrorConstant)a).EqualsValue(this);
+                    return ((ConstantFolder.NullConstant)a).EqualsValue(this);
                 }
                 if (a.IsReference())
                 {

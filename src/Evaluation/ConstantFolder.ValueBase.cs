@@ -113,7 +113,7 @@ namespace Evaluation {
 			internal bool IsInt32() => this is Int32Operand;
 			internal virtual bool IsInt64() => false;
 			internal virtual bool IsNativeInt() => false;
-			internal bool IsNull() => this is ErrorConstant;
+			internal bool IsNull() => this is NullConstant;
 			internal virtual bool IsTrue() => throw new ConstantOperationException();
 			internal virtual IConstantValue Resolve() => this;
 			internal virtual bool EqualsValue(IConstantValue a) => throw new ConstantOperationException();

@@ -669,6 +669,6 @@ namespace Evaluation
         internal class CallFrame { internal FrameBody Body; internal IConstantValue[] Values; }
         internal class FrameBody { internal ElementInfo[] Locals; }
         internal class ElementInfo { internal byte Flags; }
-        private class ErrorConstant : IConstantValue { internal override bool EqualsValue(IConstantValue a) { return a.IsNull(); } }
+        private class NullConstant : IConstantValue { internal override bool EqualsValue(IConstantValue a) { return a.IsNull(); } }
     }
 }
