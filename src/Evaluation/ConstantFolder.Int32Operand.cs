@@ -250,7 +250,7 @@ namespace Evaluation
                 return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt16Wrapped().Value.UInt32Value);
             }
 
-            public override ConstantFolder.IConstantValue OnesComplement()
+            public override ConstantFolder.IConstantValue Negate()
             {
                 ConstantFolder.ConstantKind kind = this.Kind;
                 switch (kind)
@@ -282,7 +282,7 @@ namespace Evaluation
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Subtract(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue AddChecked(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -294,7 +294,75 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).Subtract(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).AddChecked(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue AddCheckedUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value + ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)(object)a).AddCheckedUnsigned(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue Subtract(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(this.Value.Int32Value - ((ConstantFolder.Int32Operand)a).Value.Int32Value);
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseSubtract(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue SubtractChecked(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value - ((ConstantFolder.Int32Operand)a).Value.Int32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseSubtractChecked(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue SubtractCheckedUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value - ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseSubtractCheckedUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -307,11 +375,45 @@ namespace Evaluation
                 }
                 if (a.IsInt32())
                 {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value + ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
+                    return new ConstantFolder.Int32Operand(this.Value.Int32Value * ((ConstantFolder.Int32Operand)a).Value.Int32Value);
                 }
                 if (a.IsNativeInt())
                 {
                     return ((ConstantFolder.NativeIntOperand)(object)a).Multiply(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue MultiplyChecked(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value * ((ConstantFolder.Int32Operand)a).Value.Int32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)(object)a).MultiplyChecked(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue MultiplyCheckedUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value * ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)(object)a).MultiplyCheckedUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -324,11 +426,28 @@ namespace Evaluation
                 }
                 if (a.IsInt32())
                 {
-                    return new ConstantFolder.Int32Operand(this.Value.Int32Value - ((ConstantFolder.Int32Operand)a).Value.Int32Value);
+                    return new ConstantFolder.Int32Operand(this.Value.Int32Value / ((ConstantFolder.Int32Operand)a).Value.Int32Value);
                 }
                 if (a.IsNativeInt())
                 {
                     return ((ConstantFolder.NativeIntOperand)(object)a).ReverseDivide(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue DivideUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(this.Value.UInt32Value / ((ConstantFolder.Int32Operand)a).Value.UInt32Value);
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseDivideUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -341,11 +460,28 @@ namespace Evaluation
                 }
                 if (a.IsInt32())
                 {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value - ((ConstantFolder.Int32Operand)a).Value.Int32Value));
+                    return new ConstantFolder.Int32Operand(this.Value.Int32Value % ((ConstantFolder.Int32Operand)a).Value.Int32Value);
                 }
                 if (a.IsNativeInt())
                 {
                     return ((ConstantFolder.NativeIntOperand)(object)a).ReverseRemainder(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue RemainderUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(this.Value.UInt32Value % ((ConstantFolder.Int32Operand)a).Value.UInt32Value);
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseRemainderUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -358,147 +494,11 @@ namespace Evaluation
                 }
                 if (a.IsInt32())
                 {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value - ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseBitwiseAnd(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue BitwiseOr(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.Int32Value * ((ConstantFolder.Int32Operand)a).Value.Int32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).BitwiseOr(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue BitwiseXor(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value * ((ConstantFolder.Int32Operand)a).Value.Int32Value));
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).BitwiseXor(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue ShiftLeft(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value * ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ShiftLeft(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue ShiftRight(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.Int32Value / ((ConstantFolder.Int32Operand)a).Value.Int32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseShiftRight(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue Modulo(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.UInt32Value / ((ConstantFolder.Int32Operand)a).Value.UInt32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseModulo(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue Power(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.Int32Value % ((ConstantFolder.Int32Operand)a).Value.Int32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReversePower(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue Negate(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.UInt32Value % ((ConstantFolder.Int32Operand)a).Value.UInt32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseNegate(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue UnaryPlus(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
                     return new ConstantFolder.Int32Operand(this.Value.Int32Value & ((ConstantFolder.Int32Operand)a).Value.Int32Value);
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).UnaryPlus(this);
+                    return ((ConstantFolder.NativeIntOperand)(object)a).BitwiseAnd(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }

@@ -143,7 +143,7 @@ namespace Evaluation {
                 return new ConstantFolder.NativeIntOperand((ulong)checked((uint)this.Payload.Unsigned));
             }
 
-            public override ConstantFolder.IConstantValue OnesComplement()
+            public override ConstantFolder.IConstantValue Negate()
             {
                 return new ConstantFolder.Int64Operand(-this.Payload.Signed);
             }
@@ -161,7 +161,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Subtract(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue AddChecked(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -174,7 +174,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Multiply(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue AddCheckedUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -187,7 +187,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Divide(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Subtract(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -200,7 +200,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Remainder(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue SubtractChecked(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -213,7 +213,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue BitwiseAnd(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue SubtractCheckedUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -226,7 +226,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue BitwiseOr(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Multiply(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -239,7 +239,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue BitwiseXor(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue MultiplyChecked(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -252,7 +252,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue ShiftLeft(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue MultiplyCheckedUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -265,7 +265,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue ShiftRight(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Divide(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -278,7 +278,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Modulo(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue DivideUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -291,7 +291,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Power(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Remainder(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -304,7 +304,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Negate(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue RemainderUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -317,7 +317,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue UnaryPlus(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue BitwiseAnd(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -330,7 +330,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue LogicalNot(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue BitwiseOr(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -343,12 +343,12 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Increment()
+            public override ConstantFolder.IConstantValue OnesComplement()
             {
                 return new ConstantFolder.Int64Operand(~this.Payload.Signed);
             }
 
-            public override ConstantFolder.IConstantValue Decrement(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue BitwiseXor(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -361,7 +361,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Maximum(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue ShiftLeft(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -378,7 +378,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Minimum(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue ShiftRight(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -395,7 +395,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue RoundTo(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue ShiftRightUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {

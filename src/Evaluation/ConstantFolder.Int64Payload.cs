@@ -294,40 +294,40 @@ namespace Evaluation {
             public override NativeIntOperand ToULongComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Wrapped().Payload.Unsigned);return new NativeIntOperand((ulong)AsInt16Wrapped().Value.Unsigned);}
             public override NativeIntOperand ToShortComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Strict().Payload.Signed);return new NativeIntOperand((long)AsInt32Wrapped().Value.Signed);}
             public override NativeIntOperand ToDoubleComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64Wrapped().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt16Wrapped().Value.Unsigned);}
-            public override IConstantValue OnesComplement(){if(IntPtr.Size==8) return new NativeIntOperand(-((Int64Operand)Inner).Payload.Signed);return new NativeIntOperand((long)(-((Int32Operand)Inner).Value.Signed));}
+            public override IConstantValue Negate(){if(IntPtr.Size==8) return new NativeIntOperand(-((Int64Operand)Inner).Payload.Signed);return new NativeIntOperand((long)(-((Int32Operand)Inner).Value.Signed));}
             public override IConstantValue Add(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(a.IsInt32()) {if(IntPtr.Size==8) return new NativeIntOperand(AsInt64().Payload.Signed+((Int32Operand)a).AsInt64().Payload.Signed);return new NativeIntOperand((long)(AsInt32().Value.Signed+((Int32Operand)a).Value.Signed));}if(a.IsNativeInt()) {if(IntPtr.Size==8) return new NativeIntOperand(AsInt64().Payload.Signed+((NativeIntOperand)a).AsInt64().Payload.Signed);return new NativeIntOperand((long)(AsInt32().Value.Signed+((NativeIntOperand)a).AsInt32().Value.Signed));}else throw new ConstantOperationException();}
             private static ArgumentBase Arg(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(!a.IsInt32() && !a.IsNativeInt()) throw new ConstantOperationException(); if(IntPtr.Size==8) return ((ArgumentBase)a).AsInt64(); return ((ArgumentBase)a).AsInt32();}
             private static NativeIntOperand Wrap(IConstantValue a){if(IntPtr.Size==8) return new NativeIntOperand(((Int64Operand)a).Payload.Signed); return new NativeIntOperand((long)((Int32Operand)a).Value.Signed);}
+            public override IConstantValue AddChecked(IConstantValue a)=>Wrap(Inner.AddChecked(Arg(a)));
+            public override IConstantValue AddCheckedUnsigned(IConstantValue a)=>Wrap(Inner.AddCheckedUnsigned(Arg(a)));
             public override IConstantValue Subtract(IConstantValue a)=>Wrap(Inner.Subtract(Arg(a)));
+            public override IConstantValue SubtractChecked(IConstantValue a)=>Wrap(Inner.SubtractChecked(Arg(a)));
+            public override IConstantValue SubtractCheckedUnsigned(IConstantValue a)=>Wrap(Inner.SubtractCheckedUnsigned(Arg(a)));
             public override IConstantValue Multiply(IConstantValue a)=>Wrap(Inner.Multiply(Arg(a)));
+            public override IConstantValue MultiplyChecked(IConstantValue a)=>Wrap(Inner.MultiplyChecked(Arg(a)));
+            public override IConstantValue MultiplyCheckedUnsigned(IConstantValue a)=>Wrap(Inner.MultiplyCheckedUnsigned(Arg(a)));
             public override IConstantValue Divide(IConstantValue a)=>Wrap(Inner.Divide(Arg(a)));
+            public override IConstantValue DivideUnsigned(IConstantValue a)=>Wrap(Inner.DivideUnsigned(Arg(a)));
             public override IConstantValue Remainder(IConstantValue a)=>Wrap(Inner.Remainder(Arg(a)));
+            public override IConstantValue RemainderUnsigned(IConstantValue a)=>Wrap(Inner.RemainderUnsigned(Arg(a)));
             public override IConstantValue BitwiseAnd(IConstantValue a)=>Wrap(Inner.BitwiseAnd(Arg(a)));
             public override IConstantValue BitwiseOr(IConstantValue a)=>Wrap(Inner.BitwiseOr(Arg(a)));
+            public override IConstantValue OnesComplement()=>Wrap(Inner.OnesComplement());
             public override IConstantValue BitwiseXor(IConstantValue a)=>Wrap(Inner.BitwiseXor(Arg(a)));
             public override IConstantValue ShiftLeft(IConstantValue a)=>Wrap(Inner.ShiftLeft(Arg(a)));
             public override IConstantValue ShiftRight(IConstantValue a)=>Wrap(Inner.ShiftRight(Arg(a)));
-            public override IConstantValue Modulo(IConstantValue a)=>Wrap(Inner.Modulo(Arg(a)));
-            public override IConstantValue Power(IConstantValue a)=>Wrap(Inner.Power(Arg(a)));
-            public override IConstantValue Negate(IConstantValue a)=>Wrap(Inner.Negate(Arg(a)));
-            public override IConstantValue UnaryPlus(IConstantValue a)=>Wrap(Inner.UnaryPlus(Arg(a)));
-            public override IConstantValue LogicalNot(IConstantValue a)=>Wrap(Inner.LogicalNot(Arg(a)));
-            public override IConstantValue Increment()=>Wrap(Inner.Increment());
-            public override IConstantValue Decrement(IConstantValue a)=>Wrap(Inner.Decrement(Arg(a)));
-            public override IConstantValue Maximum(IConstantValue a)=>Wrap(Inner.Maximum(Arg(a)));
-            public override IConstantValue Minimum(IConstantValue a)=>Wrap(Inner.Minimum(Arg(a)));
-            public override IConstantValue RoundTo(IConstantValue a)=>Wrap(Inner.RoundTo(Arg(a)));
+            public override IConstantValue ShiftRightUnsigned(IConstantValue a)=>Wrap(Inner.ShiftRightUnsigned(Arg(a)));
             public override bool IsEqualTo(IConstantValue a)=>Inner.IsEqualTo(Arg(a));
             public override bool IsNotEqualTo(IConstantValue a)=>Inner.IsNotEqualTo(Arg(a));
             public override bool IsGreaterThan(IConstantValue a)=>Inner.IsGreaterThan(Arg(a));
             public override bool IsGreaterOrEqual(IConstantValue a)=>Inner.IsGreaterOrEqual(Arg(a));
+            public IConstantValue ReverseSubtract(IConstantValue a)=>Wrap(Arg(a).Subtract(Inner));
+            public IConstantValue ReverseSubtractChecked(IConstantValue a)=>Wrap(Arg(a).SubtractChecked(Inner));
+            public IConstantValue ReverseSubtractCheckedUnsigned(IConstantValue a)=>Wrap(Arg(a).SubtractCheckedUnsigned(Inner));
             public IConstantValue ReverseDivide(IConstantValue a)=>Wrap(Arg(a).Divide(Inner));
+            public IConstantValue ReverseDivideUnsigned(IConstantValue a)=>Wrap(Arg(a).DivideUnsigned(Inner));
             public IConstantValue ReverseRemainder(IConstantValue a)=>Wrap(Arg(a).Remainder(Inner));
-            public IConstantValue ReverseBitwiseAnd(IConstantValue a)=>Wrap(Arg(a).BitwiseAnd(Inner));
-            public IConstantValue ReverseShiftRight(IConstantValue a)=>Wrap(Arg(a).ShiftRight(Inner));
-            public IConstantValue ReverseModulo(IConstantValue a)=>Wrap(Arg(a).Modulo(Inner));
-            public IConstantValue ReversePower(IConstantValue a)=>Wrap(Arg(a).Power(Inner));
-            public IConstantValue ReverseNegate(IConstantValue a)=>Wrap(Arg(a).Negate(Inner));
+            public IConstantValue ReverseRemainderUnsigned(IConstantValue a)=>Wrap(Arg(a).RemainderUnsigned(Inner));
         }
     }
 }

@@ -169,28 +169,28 @@ public abstract NativeIntOperand ToLongComparer();
 public abstract NativeIntOperand ToULongComparer();
 public abstract NativeIntOperand ToShortComparer();
 public abstract NativeIntOperand ToDoubleComparer();
-public abstract IConstantValue OnesComplement();
+public abstract IConstantValue Negate();
 public abstract IConstantValue Add(IConstantValue p0);
+public abstract IConstantValue AddChecked(IConstantValue p0);
+public abstract IConstantValue AddCheckedUnsigned(IConstantValue p0);
 public abstract IConstantValue Subtract(IConstantValue p0);
+public abstract IConstantValue SubtractChecked(IConstantValue p0);
+public abstract IConstantValue SubtractCheckedUnsigned(IConstantValue p0);
 public abstract IConstantValue Multiply(IConstantValue p0);
+public abstract IConstantValue MultiplyChecked(IConstantValue p0);
+public abstract IConstantValue MultiplyCheckedUnsigned(IConstantValue p0);
 public abstract IConstantValue Divide(IConstantValue p0);
+public abstract IConstantValue DivideUnsigned(IConstantValue p0);
 public abstract IConstantValue Remainder(IConstantValue p0);
+public abstract IConstantValue RemainderUnsigned(IConstantValue p0);
 public abstract IConstantValue BitwiseAnd(IConstantValue p0);
 public abstract IConstantValue BitwiseOr(IConstantValue p0);
+public abstract IConstantValue OnesComplement();
 public abstract IConstantValue BitwiseXor(IConstantValue p0);
+public abstract ArgumentBase Clone();
 public abstract IConstantValue ShiftLeft(IConstantValue p0);
 public abstract IConstantValue ShiftRight(IConstantValue p0);
-public abstract IConstantValue Modulo(IConstantValue p0);
-public abstract IConstantValue Power(IConstantValue p0);
-public abstract IConstantValue Negate(IConstantValue p0);
-public abstract IConstantValue UnaryPlus(IConstantValue p0);
-public abstract IConstantValue LogicalNot(IConstantValue p0);
-public abstract IConstantValue Increment();
-public abstract IConstantValue Decrement(IConstantValue p0);
-public abstract ArgumentBase Clone();
-public abstract IConstantValue Maximum(IConstantValue p0);
-public abstract IConstantValue Minimum(IConstantValue p0);
-public abstract IConstantValue RoundTo(IConstantValue p0);
+public abstract IConstantValue ShiftRightUnsigned(IConstantValue p0);
 public abstract bool IsEqualTo(IConstantValue p0);
 public abstract bool IsNotEqualTo(IConstantValue p0);
 public abstract bool IsGreaterThan(IConstantValue p0);
@@ -331,12 +331,12 @@ Kind = b;
 			public override bool IsNonZero() => !IsZero();
 			public override ArgumentBase Clone() => new Int32Operand(Value.Signed, Kind);
 			public override IConstantValue ConvertTo(ConstantKind a) => a switch { ConstantKind.Single => AsSingle(), ConstantKind.Double => AsDouble(), ConstantKind.Boolean => AsBoolean(), ConstantKind.SByte => AsSByte(), ConstantKind.Byte => AsByte(), ConstantKind.Int16 => AsInt16(), ConstantKind.UInt16 => AsUInt16(), ConstantKind.Int32 => AsInt32(), ConstantKind.UInt32 => AsUInt32(), ConstantKind.Int64 => AsInt64(), ConstantKind.UInt64 => AsUInt64(), _ => throw new Exception(ErrorCode.InvalidConversion.ToString()) };
-			public override IConstantValue LogicalNot(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed | ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((NativeIntOperand)a).LogicalNot(this); throw new ConstantOperationException(); }
-			public override IConstantValue Increment() => new Int32Operand(~Value.Signed);
-			public override IConstantValue Decrement(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed ^ ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((NativeIntOperand)a).Decrement(this); throw new ConstantOperationException(); }
-			public override IConstantValue Maximum(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed << ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
-			public override IConstantValue Minimum(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
-			public override IConstantValue RoundTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Unsigned >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
+			public override IConstantValue BitwiseOr(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed | ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((NativeIntOperand)a).BitwiseOr(this); throw new ConstantOperationException(); }
+			public override IConstantValue OnesComplement() => new Int32Operand(~Value.Signed);
+			public override IConstantValue BitwiseXor(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed ^ ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((NativeIntOperand)a).BitwiseXor(this); throw new ConstantOperationException(); }
+			public override IConstantValue ShiftLeft(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed << ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
+			public override IConstantValue ShiftRight(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
+			public override IConstantValue ShiftRightUnsigned(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Unsigned >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
 			public override bool IsEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed >= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualInt(this); throw new ConstantOperationException(); }
 			public override bool IsNotEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned >= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualUInt(this); throw new ConstantOperationException(); }
 			public override bool IsGreaterThan(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed > ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessThanInt(this); throw new ConstantOperationException(); }

@@ -23,6 +23,38 @@ namespace Evaluation
                 return new DoubleValue((double) Number + ((DoubleValue) value).Number);
             }
 
+            public override IConstantValue AddChecked(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue AddCheckedUnsigned(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+            }
+
             public override IConstantValue Subtract(IConstantValue a)
             {
                 IConstantValue value = a;
@@ -36,74 +68,42 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue SubtractChecked(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue SubtractCheckedUnsigned(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
             }
 
             public override IConstantValue Multiply(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue Divide(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue Remainder(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue BitwiseAnd(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue BitwiseOr(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -124,7 +124,7 @@ namespace Evaluation
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue BitwiseXor(IConstantValue a)
+            public override IConstantValue MultiplyChecked(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -140,7 +140,7 @@ namespace Evaluation
                 return new DoubleValue((double) Number * ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue ShiftLeft(IConstantValue a)
+            public override IConstantValue MultiplyCheckedUnsigned(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -156,7 +156,7 @@ namespace Evaluation
                 return new DoubleValue((double) Number * ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue ShiftRight(IConstantValue a)
+            public override IConstantValue Divide(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -172,7 +172,7 @@ namespace Evaluation
                 return new DoubleValue((double) Number / ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue Modulo(IConstantValue a)
+            public override IConstantValue DivideUnsigned(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -188,7 +188,7 @@ namespace Evaluation
                 return new DoubleValue((double) Number / ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue Power(IConstantValue a)
+            public override IConstantValue Remainder(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -204,7 +204,7 @@ namespace Evaluation
                 return new DoubleValue(Number % ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue Negate(IConstantValue a)
+            public override IConstantValue RemainderUnsigned(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -220,42 +220,42 @@ namespace Evaluation
                 return new DoubleValue(Number % ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue UnaryPlus(IConstantValue a) 
+            public override IConstantValue BitwiseAnd(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue LogicalNot(IConstantValue a) 
+            public override IConstantValue BitwiseOr(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue Increment() 
+            public override IConstantValue OnesComplement() 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue Decrement(IConstantValue a) 
+            public override IConstantValue BitwiseXor(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue Maximum(IConstantValue a) 
+            public override IConstantValue ShiftLeft(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue Minimum(IConstantValue a) 
+            public override IConstantValue ShiftRight(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue RoundTo(IConstantValue a) 
+            public override IConstantValue ShiftRightUnsigned(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue OnesComplement()
+            public override IConstantValue Negate()
             {
                 if (Kind == ConstantFolder.ConstantKind.Single)
                 {
