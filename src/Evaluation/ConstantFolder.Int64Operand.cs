@@ -459,7 +459,7 @@ namespace Evaluation {
                 return b.IsInt64() && this.Payload.Unsigned != ((ConstantFolder.Int64Operand)b).Payload.Unsigned;
             }
 
-            public override bool IsEqualTo(ConstantFolder.IConstantValue a)
+            public override bool IsGreaterOrEqualInt(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -472,7 +472,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override bool IsNotEqualTo(ConstantFolder.IConstantValue a)
+            public override bool IsGreaterOrEqualUInt(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -485,7 +485,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override bool IsGreaterThan(ConstantFolder.IConstantValue a)
+            public override bool IsGreaterThanInt(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -498,7 +498,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override bool IsGreaterOrEqual(ConstantFolder.IConstantValue a)
+            public override bool IsGreaterThanUInt(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {

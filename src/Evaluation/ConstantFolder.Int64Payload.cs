@@ -317,10 +317,10 @@ namespace Evaluation {
             public override IConstantValue ShiftLeft(IConstantValue a)=>Wrap(Inner.ShiftLeft(Arg(a)));
             public override IConstantValue ShiftRight(IConstantValue a)=>Wrap(Inner.ShiftRight(Arg(a)));
             public override IConstantValue ShiftRightUnsigned(IConstantValue a)=>Wrap(Inner.ShiftRightUnsigned(Arg(a)));
-            public override bool IsEqualTo(IConstantValue a)=>Inner.IsEqualTo(Arg(a));
-            public override bool IsNotEqualTo(IConstantValue a)=>Inner.IsNotEqualTo(Arg(a));
-            public override bool IsGreaterThan(IConstantValue a)=>Inner.IsGreaterThan(Arg(a));
-            public override bool IsGreaterOrEqual(IConstantValue a)=>Inner.IsGreaterOrEqual(Arg(a));
+            public override bool IsGreaterOrEqualInt(IConstantValue a)=>Inner.IsGreaterOrEqualInt(Arg(a));
+            public override bool IsGreaterOrEqualUInt(IConstantValue a)=>Inner.IsGreaterOrEqualUInt(Arg(a));
+            public override bool IsGreaterThanInt(IConstantValue a)=>Inner.IsGreaterThanInt(Arg(a));
+            public override bool IsGreaterThanUInt(IConstantValue a)=>Inner.IsGreaterThanUInt(Arg(a));
             public IConstantValue ReverseSubtract(IConstantValue a)=>Wrap(Arg(a).Subtract(Inner));
             public IConstantValue ReverseSubtractChecked(IConstantValue a)=>Wrap(Arg(a).SubtractChecked(Inner));
             public IConstantValue ReverseSubtractCheckedUnsigned(IConstantValue a)=>Wrap(Arg(a).SubtractCheckedUnsigned(Inner));

@@ -191,10 +191,10 @@ public abstract ArgumentBase Clone();
 public abstract IConstantValue ShiftLeft(IConstantValue p0);
 public abstract IConstantValue ShiftRight(IConstantValue p0);
 public abstract IConstantValue ShiftRightUnsigned(IConstantValue p0);
-public abstract bool IsEqualTo(IConstantValue p0);
-public abstract bool IsNotEqualTo(IConstantValue p0);
-public abstract bool IsGreaterThan(IConstantValue p0);
-public abstract bool IsGreaterOrEqual(IConstantValue p0);
+public abstract bool IsGreaterOrEqualInt(IConstantValue p0);
+public abstract bool IsGreaterOrEqualUInt(IConstantValue p0);
+public abstract bool IsGreaterThanInt(IConstantValue p0);
+public abstract bool IsGreaterThanUInt(IConstantValue p0);
 public abstract bool IsLessOrEqualInt(IConstantValue p0);
 public abstract bool IsLessOrEqualUInt(IConstantValue p0);
 public abstract bool IsLessThanInt(IConstantValue p0);
@@ -337,14 +337,14 @@ Kind = b;
 			public override IConstantValue ShiftLeft(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed << ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
 			public override IConstantValue ShiftRight(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
 			public override IConstantValue ShiftRightUnsigned(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Unsigned >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
-			public override bool IsEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed >= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualInt(this); throw new ConstantOperationException(); }
-			public override bool IsNotEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned >= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualUInt(this); throw new ConstantOperationException(); }
-			public override bool IsGreaterThan(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed > ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessThanInt(this); throw new ConstantOperationException(); }
-			public override bool IsGreaterOrEqual(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned > ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessThanUInt(this); throw new ConstantOperationException(); }
-			public override bool IsLessOrEqualInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed <= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsEqualTo(this); throw new ConstantOperationException(); }
-			public override bool IsLessOrEqualUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned <= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsNotEqualTo(this); throw new ConstantOperationException(); }
-			public override bool IsLessThanInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed < ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterThan(this); throw new ConstantOperationException(); }
-			public override bool IsLessThanUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned < ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterOrEqual(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterOrEqualInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed >= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterOrEqualUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned >= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualUInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterThanInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed > ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessThanInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterThanUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned > ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessThanUInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessOrEqualInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed <= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterOrEqualInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessOrEqualUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned <= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterOrEqualUInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessThanInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed < ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterThanInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessThanUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned < ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterThanUInt(this); throw new ConstantOperationException(); }
 		}
 	}
 }

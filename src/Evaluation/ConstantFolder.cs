@@ -443,7 +443,7 @@ namespace Evaluation
                 return !(this.Number == ((DoubleValue) value).Number);
             }
 
-            public override bool IsEqualTo(IConstantValue a)
+            public override bool IsGreaterOrEqualInt(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (a.IsReference() == true) 
@@ -459,7 +459,7 @@ namespace Evaluation
                 return Number >= ((DoubleValue) value).Number;
             }
 
-            public override bool IsNotEqualTo(IConstantValue a)
+            public override bool IsGreaterOrEqualUInt(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (a.IsReference() == true) 
@@ -475,7 +475,7 @@ namespace Evaluation
                 return Number >= ((DoubleValue) value).Number;
             }
 
-            public override bool IsGreaterThan(IConstantValue a)
+            public override bool IsGreaterThanInt(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (a.IsReference() == true) 
@@ -491,7 +491,7 @@ namespace Evaluation
                 return Number > ((DoubleValue) value).Number;
             }
 
-            public override bool IsGreaterOrEqual(IConstantValue a)
+            public override bool IsGreaterThanUInt(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (a.IsReference() == true) 
