@@ -106,7 +106,7 @@ namespace Evaluation
                 return new ConstantFolder.Int32Operand((int)checked((sbyte)this.Value.Int32Value), ConstantFolder.ConstantKind.SByte);
             }
 
-            public override ConstantFolder.Int32Operand AsSByteStrict()
+            public override ConstantFolder.Int32Operand AsSByteCheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((sbyte)this.Value.UInt32Value), ConstantFolder.ConstantKind.SByte);
             }
@@ -116,7 +116,7 @@ namespace Evaluation
                 return new ConstantFolder.Int32Operand((int)checked((short)this.Value.Int32Value), ConstantFolder.ConstantKind.Int16);
             }
 
-            public override ConstantFolder.Int32Operand AsInt16Strict()
+            public override ConstantFolder.Int32Operand AsInt16CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((short)this.Value.UInt32Value), ConstantFolder.ConstantKind.Int16);
             }
@@ -126,7 +126,7 @@ namespace Evaluation
                 return new ConstantFolder.Int32Operand(this.Value.Int32Value, ConstantFolder.ConstantKind.Int32);
             }
 
-            public override ConstantFolder.Int32Operand AsInt32Wrapped()
+            public override ConstantFolder.Int32Operand AsInt32CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand(checked((int)this.Value.UInt32Value), ConstantFolder.ConstantKind.Int32);
             }
@@ -136,47 +136,47 @@ namespace Evaluation
                 return new ConstantFolder.Int64Operand((long)this.Value.Int32Value, ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Strict()
+            public override ConstantFolder.Int64Operand AsInt64CheckedUnsigned()
             {
                 return new ConstantFolder.Int64Operand((long)this.Value.UInt32Value, ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt32Checked()
+            public override ConstantFolder.Int32Operand AsByteChecked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Value.Int32Value), ConstantFolder.ConstantKind.Byte);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Checked()
+            public override ConstantFolder.Int32Operand AsByteCheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Value.UInt32Value), ConstantFolder.ConstantKind.Byte);
             }
 
-            public override ConstantFolder.Int32Operand AsByteChecked()
+            public override ConstantFolder.Int32Operand AsUInt16Checked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((ushort)this.Value.Int32Value), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsSByteWrapped()
+            public override ConstantFolder.Int32Operand AsUInt16CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((ushort)this.Value.UInt32Value), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsInt16Wrapped()
+            public override ConstantFolder.Int32Operand AsUInt32Checked()
             {
                 return new ConstantFolder.Int32Operand(checked((uint)this.Value.Int32Value), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Wrapped()
+            public override ConstantFolder.Int32Operand AsUInt32CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((uint)this.Value.UInt32Value, ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Wrapped()
+            public override ConstantFolder.Int64Operand AsUInt64Checked()
             {
                 return new ConstantFolder.Int64Operand(checked((ulong)this.Value.Int32Value), ConstantFolder.ConstantKind.UInt64);
             }
 
-            public override ConstantFolder.Int64Operand AsUInt64Wrapped()
+            public override ConstantFolder.Int64Operand AsUInt64CheckedUnsigned()
             {
                 return new ConstantFolder.Int64Operand((ulong)this.Value.UInt32Value, ConstantFolder.ConstantKind.UInt64);
             }
@@ -191,12 +191,12 @@ namespace Evaluation
                 return new ConstantFolder.DoubleValue((double)this.Value.Int32Value);
             }
 
-            public override ConstantFolder.DoubleValue AsReal()
+            public override ConstantFolder.DoubleValue AsDoubleUnsigned()
             {
                 return new ConstantFolder.DoubleValue((double)this.Value.UInt32Value);
             }
 
-            public override ConstantFolder.NativeIntOperand ToIntComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeInt()
             {
                 if (IntPtr.Size == 8)
                 {
@@ -205,7 +205,7 @@ namespace Evaluation
                 return new ConstantFolder.NativeIntOperand((long)this.AsInt32Direct().Value.Int32Value);
             }
 
-            public override ConstantFolder.NativeIntOperand ToUIntComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUInt()
             {
                 if (IntPtr.Size == 8)
                 {
@@ -214,7 +214,7 @@ namespace Evaluation
                 return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Direct().Value.UInt32Value);
             }
 
-            public override ConstantFolder.NativeIntOperand ToLongComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeIntChecked()
             {
                 if (IntPtr.Size == 8)
                 {
@@ -223,31 +223,31 @@ namespace Evaluation
                 return new ConstantFolder.NativeIntOperand((long)this.AsInt32Checked().Value.Int32Value);
             }
 
-            public override ConstantFolder.NativeIntOperand ToULongComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUIntChecked()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.NativeIntOperand(this.AsInt64Wrapped().Payload.UInt64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Checked().Payload.UInt64Value);
                 }
-                return new ConstantFolder.NativeIntOperand((ulong)this.AsInt16Wrapped().Value.UInt32Value);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Checked().Value.UInt32Value);
             }
 
-            public override ConstantFolder.NativeIntOperand ToShortComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeIntCheckedUnsigned()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.NativeIntOperand(this.AsInt64Strict().Payload.Int64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64CheckedUnsigned().Payload.Int64Value);
                 }
-                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Wrapped().Value.Int32Value);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32CheckedUnsigned().Value.Int32Value);
             }
 
-            public override ConstantFolder.NativeIntOperand ToDoubleComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUIntCheckedUnsigned()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Wrapped().Payload.UInt64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64CheckedUnsigned().Payload.UInt64Value);
                 }
-                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt16Wrapped().Value.UInt32Value);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32CheckedUnsigned().Value.UInt32Value);
             }
 
             public override ConstantFolder.IConstantValue Negate()

@@ -9,7 +9,7 @@ namespace Evaluation {
                 return new ConstantFolder.Int32Operand((int)checked((short)this.Payload.Signed), ConstantFolder.ConstantKind.Int16);
             }
 
-            public override ConstantFolder.Int32Operand AsInt16Strict()
+            public override ConstantFolder.Int32Operand AsInt16CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((short)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int16);
             }
@@ -19,7 +19,7 @@ namespace Evaluation {
                 return new ConstantFolder.Int32Operand(checked((int)this.Payload.Signed), ConstantFolder.ConstantKind.Int32);
             }
 
-            public override ConstantFolder.Int32Operand AsInt32Wrapped()
+            public override ConstantFolder.Int32Operand AsInt32CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand(checked((int)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int32);
             }
@@ -29,47 +29,47 @@ namespace Evaluation {
                 return new ConstantFolder.Int64Operand(this.Payload.Signed, ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Strict()
+            public override ConstantFolder.Int64Operand AsInt64CheckedUnsigned()
             {
                 return new ConstantFolder.Int64Operand(checked((long)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt32Checked()
+            public override ConstantFolder.Int32Operand AsByteChecked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Payload.Signed), ConstantFolder.ConstantKind.Byte);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Checked()
+            public override ConstantFolder.Int32Operand AsByteCheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Payload.Unsigned), ConstantFolder.ConstantKind.Byte);
             }
 
-            public override ConstantFolder.Int32Operand AsByteChecked()
+            public override ConstantFolder.Int32Operand AsUInt16Checked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((ushort)this.Payload.Signed), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsSByteWrapped()
+            public override ConstantFolder.Int32Operand AsUInt16CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((ushort)this.Payload.Unsigned), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsInt16Wrapped()
+            public override ConstantFolder.Int32Operand AsUInt32Checked()
             {
                 return new ConstantFolder.Int32Operand(checked((uint)this.Payload.Signed), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Wrapped()
+            public override ConstantFolder.Int32Operand AsUInt32CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand(checked((uint)this.Payload.Unsigned), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Wrapped()
+            public override ConstantFolder.Int64Operand AsUInt64Checked()
             {
                 return new ConstantFolder.Int64Operand(checked((ulong)this.Payload.Signed), ConstantFolder.ConstantKind.UInt64);
             }
 
-            public override ConstantFolder.Int64Operand AsUInt64Wrapped()
+            public override ConstantFolder.Int64Operand AsUInt64CheckedUnsigned()
             {
                 return new ConstantFolder.Int64Operand(this.Payload.Unsigned, ConstantFolder.ConstantKind.UInt64);
             }
@@ -84,12 +84,12 @@ namespace Evaluation {
                 return new ConstantFolder.DoubleValue((double)this.Payload.Signed);
             }
 
-            public override ConstantFolder.DoubleValue AsReal()
+            public override ConstantFolder.DoubleValue AsDoubleUnsigned()
             {
                 return new ConstantFolder.DoubleValue((double)this.Payload.Unsigned);
             }
 
-            public override ConstantFolder.NativeIntOperand ToIntComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeInt()
             {
                 if (IntPtr.Size == 8)
                 {
@@ -98,7 +98,7 @@ namespace Evaluation {
                 return new ConstantFolder.NativeIntOperand((long)this.AsInt32Direct().Value.Signed);
             }
 
-            public override ConstantFolder.NativeIntOperand ToUIntComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUInt()
             {
                 if (IntPtr.Size == 8)
                 {
@@ -107,7 +107,7 @@ namespace Evaluation {
                 return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Direct().Value.Unsigned);
             }
 
-            public override ConstantFolder.NativeIntOperand ToLongComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeIntChecked()
             {
                 if (IntPtr.Size == 8)
                 {
@@ -116,25 +116,25 @@ namespace Evaluation {
                 return new ConstantFolder.NativeIntOperand((long)this.AsInt32Checked().Value.Signed);
             }
 
-            public override ConstantFolder.NativeIntOperand ToULongComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUIntChecked()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.NativeIntOperand(this.AsInt64Wrapped().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Checked().Payload.Unsigned);
                 }
-                return new ConstantFolder.NativeIntOperand((ulong)this.AsInt16Wrapped().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Checked().Value.Unsigned);
             }
 
-            public override ConstantFolder.NativeIntOperand ToShortComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeIntCheckedUnsigned()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.NativeIntOperand(this.AsInt64Strict().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64CheckedUnsigned().Payload.Signed);
                 }
-                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Wrapped().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32CheckedUnsigned().Value.Signed);
             }
 
-            public override ConstantFolder.NativeIntOperand ToDoubleComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUIntCheckedUnsigned()
             {
                 if (IntPtr.Size == 8)
                 {

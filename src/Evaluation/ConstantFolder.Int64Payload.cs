@@ -38,7 +38,7 @@ namespace Evaluation {
             public override Int32Operand AsUInt32Direct()=>AsUInt32();
             public override Int64Operand AsUInt64Direct()=>AsUInt64();
             public override Int32Operand AsSByteChecked()=>new Int32Operand((int)checked((sbyte)Payload.Signed), ConstantKind.SByte);
-            public override Int32Operand AsSByteStrict()=>new Int32Operand((int)checked((sbyte)Payload.Unsigned), ConstantKind.SByte);
+            public override Int32Operand AsSByteCheckedUnsigned()=>new Int32Operand((int)checked((sbyte)Payload.Unsigned), ConstantKind.SByte);
         }
         partial class NativeIntOperand : ArgumentBase
         {
@@ -270,30 +270,30 @@ namespace Evaluation {
             public override Int32Operand AsUInt32Direct()=>AsUInt32();
             public override Int64Operand AsUInt64Direct()=>AsUInt64();
             public override Int32Operand AsSByteChecked()=>Inner.AsSByteChecked();
-            public override Int32Operand AsSByteStrict()=>Inner.AsSByteStrict();
+            public override Int32Operand AsSByteCheckedUnsigned()=>Inner.AsSByteCheckedUnsigned();
             public override Int32Operand AsInt16Checked()=>Inner.AsInt16Checked();
-            public override Int32Operand AsInt16Strict()=>Inner.AsInt16Strict();
+            public override Int32Operand AsInt16CheckedUnsigned()=>Inner.AsInt16CheckedUnsigned();
             public override Int32Operand AsInt32Checked()=>Inner.AsInt32Checked();
-            public override Int32Operand AsInt32Wrapped()=>Inner.AsInt32Wrapped();
+            public override Int32Operand AsInt32CheckedUnsigned()=>Inner.AsInt32CheckedUnsigned();
             public override Int64Operand AsInt64Checked()=>Inner.AsInt64Checked();
-            public override Int64Operand AsInt64Strict()=>Inner.AsInt64Strict();
-            public override Int32Operand AsUInt32Checked()=>Inner.AsUInt32Checked();
-            public override Int32Operand AsUInt16Checked()=>Inner.AsUInt16Checked();
+            public override Int64Operand AsInt64CheckedUnsigned()=>Inner.AsInt64CheckedUnsigned();
             public override Int32Operand AsByteChecked()=>Inner.AsByteChecked();
-            public override Int32Operand AsSByteWrapped()=>Inner.AsSByteWrapped();
-            public override Int32Operand AsInt16Wrapped()=>Inner.AsInt16Wrapped();
-            public override Int32Operand AsUInt16Wrapped()=>Inner.AsUInt16Wrapped();
-            public override Int64Operand AsInt64Wrapped()=>Inner.AsInt64Wrapped();
-            public override Int64Operand AsUInt64Wrapped()=>Inner.AsUInt64Wrapped();
+            public override Int32Operand AsByteCheckedUnsigned()=>Inner.AsByteCheckedUnsigned();
+            public override Int32Operand AsUInt16Checked()=>Inner.AsUInt16Checked();
+            public override Int32Operand AsUInt16CheckedUnsigned()=>Inner.AsUInt16CheckedUnsigned();
+            public override Int32Operand AsUInt32Checked()=>Inner.AsUInt32Checked();
+            public override Int32Operand AsUInt32CheckedUnsigned()=>Inner.AsUInt32CheckedUnsigned();
+            public override Int64Operand AsUInt64Checked()=>Inner.AsUInt64Checked();
+            public override Int64Operand AsUInt64CheckedUnsigned()=>Inner.AsUInt64CheckedUnsigned();
             public override DoubleValue AsSingle()=>Inner.AsSingle();
             public override DoubleValue AsDouble()=>Inner.AsDouble();
-            public override DoubleValue AsReal()=>Inner.AsReal();
-            public override NativeIntOperand ToIntComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Direct().Payload.Signed);return new NativeIntOperand((long)AsInt32Direct().Value.Signed);}
-            public override NativeIntOperand ToUIntComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64Direct().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt32Direct().Value.Unsigned);}
-            public override NativeIntOperand ToLongComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Checked().Payload.Signed);return new NativeIntOperand((long)AsInt32Checked().Value.Signed);}
-            public override NativeIntOperand ToULongComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Wrapped().Payload.Unsigned);return new NativeIntOperand((ulong)AsInt16Wrapped().Value.Unsigned);}
-            public override NativeIntOperand ToShortComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Strict().Payload.Signed);return new NativeIntOperand((long)AsInt32Wrapped().Value.Signed);}
-            public override NativeIntOperand ToDoubleComparer(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64Wrapped().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt16Wrapped().Value.Unsigned);}
+            public override DoubleValue AsDoubleUnsigned()=>Inner.AsDoubleUnsigned();
+            public override NativeIntOperand AsNativeInt(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Direct().Payload.Signed);return new NativeIntOperand((long)AsInt32Direct().Value.Signed);}
+            public override NativeIntOperand AsNativeUInt(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64Direct().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt32Direct().Value.Unsigned);}
+            public override NativeIntOperand AsNativeIntChecked(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Checked().Payload.Signed);return new NativeIntOperand((long)AsInt32Checked().Value.Signed);}
+            public override NativeIntOperand AsNativeUIntChecked(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64Checked().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt32Checked().Value.Unsigned);}
+            public override NativeIntOperand AsNativeIntCheckedUnsigned(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64CheckedUnsigned().Payload.Signed);return new NativeIntOperand((long)AsInt32CheckedUnsigned().Value.Signed);}
+            public override NativeIntOperand AsNativeUIntCheckedUnsigned(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64CheckedUnsigned().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt32CheckedUnsigned().Value.Unsigned);}
             public override IConstantValue Negate(){if(IntPtr.Size==8) return new NativeIntOperand(-((Int64Operand)Inner).Payload.Signed);return new NativeIntOperand((long)(-((Int32Operand)Inner).Value.Signed));}
             public override IConstantValue Add(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(a.IsInt32()) {if(IntPtr.Size==8) return new NativeIntOperand(AsInt64().Payload.Signed+((Int32Operand)a).AsInt64().Payload.Signed);return new NativeIntOperand((long)(AsInt32().Value.Signed+((Int32Operand)a).Value.Signed));}if(a.IsNativeInt()) {if(IntPtr.Size==8) return new NativeIntOperand(AsInt64().Payload.Signed+((NativeIntOperand)a).AsInt64().Payload.Signed);return new NativeIntOperand((long)(AsInt32().Value.Signed+((NativeIntOperand)a).AsInt32().Value.Signed));}else throw new ConstantOperationException();}
             private static ArgumentBase Arg(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(!a.IsInt32() && !a.IsNativeInt()) throw new ConstantOperationException(); if(IntPtr.Size==8) return ((ArgumentBase)a).AsInt64(); return ((ArgumentBase)a).AsInt32();}

@@ -265,7 +265,7 @@ namespace Evaluation
                 return new DoubleValue((double) (-Number));
             }
 
-            public override ConstantFolder.Int32Operand AsInt32Wrapped()
+            public override ConstantFolder.Int32Operand AsInt32CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand(checked((int) this.Number), ConstantFolder.ConstantKind.Int32);
             }
@@ -275,47 +275,47 @@ namespace Evaluation
                 return new ConstantFolder.Int64Operand(checked((long) this.Number), ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Strict() 
+            public override ConstantFolder.Int64Operand AsInt64CheckedUnsigned() 
             {
                 return new ConstantFolder.Int64Operand(checked((long) this.Number), ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt32Checked() 
+            public override ConstantFolder.Int32Operand AsByteChecked() 
+            {
+                return new ConstantFolder.Int32Operand((int) checked((byte) this.Number), ConstantFolder.ConstantKind.Byte);
+            }
+
+            public override ConstantFolder.Int32Operand AsByteCheckedUnsigned() 
             {
                 return new ConstantFolder.Int32Operand((int) checked((byte) this.Number), ConstantFolder.ConstantKind.Byte);
             }
 
             public override ConstantFolder.Int32Operand AsUInt16Checked() 
             {
-                return new ConstantFolder.Int32Operand((int) checked((byte) this.Number), ConstantFolder.ConstantKind.Byte);
+                return new ConstantFolder.Int32Operand((int) checked((ushort) this.Number), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsByteChecked() 
+            public override ConstantFolder.Int32Operand AsUInt16CheckedUnsigned() 
             {
                 return new ConstantFolder.Int32Operand((int) checked((ushort) this.Number), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsSByteWrapped() 
-            {
-                return new ConstantFolder.Int32Operand((int) checked((ushort) this.Number), ConstantFolder.ConstantKind.UInt16);
-            }
-
-            public override ConstantFolder.Int32Operand AsInt16Wrapped() 
+            public override ConstantFolder.Int32Operand AsUInt32Checked() 
             {
                 return new ConstantFolder.Int32Operand(checked((uint) this.Number), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Wrapped() 
+            public override ConstantFolder.Int32Operand AsUInt32CheckedUnsigned() 
             {
                 return new ConstantFolder.Int32Operand(checked((uint) this.Number), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Wrapped() 
+            public override ConstantFolder.Int64Operand AsUInt64Checked() 
             {
                 return new ConstantFolder.Int64Operand(checked((ulong) this.Number), ConstantFolder.ConstantKind.UInt64);
             }
 
-            public override ConstantFolder.Int64Operand AsUInt64Wrapped() 
+            public override ConstantFolder.Int64Operand AsUInt64CheckedUnsigned() 
             {
                 return new ConstantFolder.Int64Operand(checked((ulong) this.Number), ConstantFolder.ConstantKind.UInt64);
             }
@@ -330,7 +330,7 @@ namespace Evaluation
                 return new ConstantFolder.DoubleValue((double)this.Number, ConstantFolder.ConstantKind.Double);
             }
 
-            public override DoubleValue AsReal()
+            public override DoubleValue AsDoubleUnsigned()
             {
                 return new ConstantFolder.DoubleValue((double)this.Number);
             }
@@ -339,7 +339,7 @@ namespace Evaluation
                 return this;
             }
 
-            public override NativeIntOperand ToIntComparer()
+            public override NativeIntOperand AsNativeInt()
             {
                 if (System.IntPtr.Size == 8)
                 {
@@ -349,7 +349,7 @@ namespace Evaluation
                 return new ConstantFolder.NativeIntOperand((long) AsInt32Direct().Value.Signed);
             }
 
-            public override NativeIntOperand ToUIntComparer()
+            public override NativeIntOperand AsNativeUInt()
             {
                 if (System.IntPtr.Size == 8)
                 {
@@ -359,7 +359,7 @@ namespace Evaluation
                 return new ConstantFolder.NativeIntOperand((ulong) AsUInt32Direct().Value.Unsigned);
             }
 
-            public override NativeIntOperand ToLongComparer()
+            public override NativeIntOperand AsNativeIntChecked()
             {
                 if (System.IntPtr.Size == 8)
                 {
@@ -369,34 +369,34 @@ namespace Evaluation
                 return new ConstantFolder.NativeIntOperand((long) AsInt32Checked().Value.Signed);
             }
 
-            public override NativeIntOperand ToULongComparer()
+            public override NativeIntOperand AsNativeUIntChecked()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.NativeIntOperand(AsInt64Wrapped().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(AsUInt64Checked().Payload.Unsigned);
                 }
 
-                return new ConstantFolder.NativeIntOperand((ulong) AsInt16Wrapped().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong) AsUInt32Checked().Value.Unsigned);
             }
 
-            public override NativeIntOperand ToShortComparer()
+            public override NativeIntOperand AsNativeIntCheckedUnsigned()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.NativeIntOperand(AsInt64Strict().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(AsInt64CheckedUnsigned().Payload.Signed);
                 }
 
-                return new ConstantFolder.NativeIntOperand((long) AsInt32Wrapped().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long) AsInt32CheckedUnsigned().Value.Signed);
             }
 
-            public override NativeIntOperand ToDoubleComparer()
+            public override NativeIntOperand AsNativeUIntCheckedUnsigned()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.NativeIntOperand(AsUInt64Wrapped().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(AsUInt64CheckedUnsigned().Payload.Unsigned);
                 }
 
-                return new ConstantFolder.NativeIntOperand((ulong) AsUInt16Wrapped().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong) AsUInt32CheckedUnsigned().Value.Unsigned);
             }
 
             internal override bool EqualsValue(IConstantValue a)
