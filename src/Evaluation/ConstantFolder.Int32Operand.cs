@@ -168,7 +168,7 @@ namespace Evaluation
 
             public override ConstantFolder.Int32Operand AsUInt32CheckedUnsigned()
             {
-                return new ConstantFolder.Int32Operand((uint)this.Value.UInt32Value, ConstantFolder.ConstantKind.UInt32);
+                return new ConstantFolder.Int32Operand(this.Value.UInt32Value, ConstantFolder.ConstantKind.UInt32);
             }
 
             public override ConstantFolder.Int64Operand AsUInt64Checked()
@@ -277,7 +277,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).Add(this);
+                    return ((ConstantFolder.NativeIntOperand)a).Add(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -294,7 +294,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).AddChecked(this);
+                    return ((ConstantFolder.NativeIntOperand)a).AddChecked(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -311,7 +311,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).AddCheckedUnsigned(this);
+                    return ((ConstantFolder.NativeIntOperand)a).AddCheckedUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -328,7 +328,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseSubtract(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseSubtract(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -345,7 +345,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseSubtractChecked(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseSubtractChecked(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -362,7 +362,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseSubtractCheckedUnsigned(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseSubtractCheckedUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -379,7 +379,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).Multiply(this);
+                    return ((ConstantFolder.NativeIntOperand)a).Multiply(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -396,7 +396,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).MultiplyChecked(this);
+                    return ((ConstantFolder.NativeIntOperand)a).MultiplyChecked(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -413,7 +413,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).MultiplyCheckedUnsigned(this);
+                    return ((ConstantFolder.NativeIntOperand)a).MultiplyCheckedUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -430,7 +430,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseDivide(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseDivide(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -447,7 +447,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseDivideUnsigned(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseDivideUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -464,7 +464,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseRemainder(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseRemainder(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -481,7 +481,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).ReverseRemainderUnsigned(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseRemainderUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -498,7 +498,7 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.NativeIntOperand)(object)a).BitwiseAnd(this);
+                    return ((ConstantFolder.NativeIntOperand)a).BitwiseAnd(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }

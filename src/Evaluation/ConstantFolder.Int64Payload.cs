@@ -75,33 +75,33 @@ namespace Evaluation {
                     if(pt==typeof(string))
                     ;
                     else if(pt==typeof(byte))
-                        *(byte*)(nint)ptr=(byte)p;
+                        *(byte*)ptr=(byte)p;
                     else if(pt==typeof(sbyte))
-                        *(sbyte*)(nint)ptr=(sbyte)p;
+                        *(sbyte*)ptr=(sbyte)p;
                     else if(pt==typeof(short))
-                        *(short*)(nint)ptr=(short)p;
+                        *(short*)ptr=(short)p;
                     else if(pt==typeof(ushort))
-                        *(ushort*)(nint)ptr=(ushort)p;
+                        *(ushort*)ptr=(ushort)p;
                     else if(pt==typeof(int))
-                        *(int*)(nint)ptr=(int)p;
+                        *(int*)ptr=(int)p;
                     else if(pt==typeof(uint))
-                        *(int*)(nint)ptr=(int)(uint)p;
+                        *(int*)ptr=(int)(uint)p;
                     else if(pt==typeof(long))
-                        *(long*)(nint)ptr=(long)p;
+                        *(long*)ptr=(long)p;
                     else if(pt==typeof(ulong))
-                        *(long*)(nint)ptr=(long)(ulong)p;
+                        *(long*)ptr=(long)(ulong)p;
                     else if(pt==typeof(float))
-                        *(float*)(nint)ptr=(float)p;
+                        *(float*)ptr=(float)p;
                     else if(pt==typeof(double))
-                        *(double*)(nint)ptr=(double)p;
+                        *(double*)ptr=(double)p;
                     else if(pt==typeof(bool))
-                        *(bool*)(nint)ptr=(bool)p;
+                        *(bool*)ptr=(bool)p;
                     else if(pt==typeof(nint))
-                        *(nint*)(nint)ptr=(nint)p;
+                        *(nint*)ptr=(nint)p;
                     else if(pt==typeof(nuint))
-                        *(nint*)(nint)ptr=(nint)(nuint)p;
+                        *(nint*)ptr=(nint)(nuint)p;
                     else if(pt==typeof(char))
-                        *(char*)(nint)ptr=(char)p;
+                        *(char*)ptr=(char)p;
                     else throw new ConstantOperationException();
                 }
             }

@@ -220,7 +220,7 @@ State = a.State;
 Kind = a.Kind;
 Number = a.Number;
 }
-            public override ArgumentBase Clone() => new DoubleValue((DoubleValue)this);
+            public override ArgumentBase Clone() => new DoubleValue(this);
 			public DoubleValue(double a, ConstantKind b) {
 State = ConstantState.Numeric;
 Number = a;
@@ -301,7 +301,7 @@ Kind = b;
             public override Int32Operand AsByte() { return new Int32Operand((uint)(byte)Number, ConstantKind.Byte); }
             public override Int32Operand AsInt16() { return new Int32Operand((int)unchecked((short)Number), ConstantKind.Int16); }
             public override Int32Operand AsUInt16() { return new Int32Operand((uint)(ushort)Number, ConstantKind.UInt16); }
-            public override Int32Operand AsInt32() { return new Int32Operand((int)unchecked((int)Number), ConstantKind.Int32); }
+            public override Int32Operand AsInt32() { return new Int32Operand(unchecked((int)Number), ConstantKind.Int32); }
             public override Int32Operand AsUInt32() { return new Int32Operand(unchecked((uint)Number), ConstantKind.UInt32); }
             public override Int64Operand AsInt64() { return new Int64Operand((long)Number, ConstantKind.Int64); }
             public override Int64Operand AsUInt64() { return new Int64Operand((ulong)Number, ConstantKind.UInt64); }
@@ -317,7 +317,7 @@ Kind = b;
             public override Int32Operand AsSByteCheckedUnsigned() => new Int32Operand((int)checked((sbyte)Number), ConstantKind.SByte);
             public override Int32Operand AsInt16Checked() => new Int32Operand((int)checked((short)Number), ConstantKind.Int16);
             public override Int32Operand AsInt16CheckedUnsigned() => new Int32Operand((int)checked((short)Number), ConstantKind.Int16);
-            public override Int32Operand AsInt32Checked() => new Int32Operand((int)checked((int)Number), ConstantKind.Int32);
+            public override Int32Operand AsInt32Checked() => new Int32Operand(checked((int)Number), ConstantKind.Int32);
 		}
 		private struct Int32Payload { public int Signed; public uint Unsigned => (uint)Signed; public int Int32Value => Signed; public uint UInt32Value => (uint)Signed; public sbyte SByteValue => (sbyte)Signed; public byte ByteValue => (byte)Signed; public short Int16Value => (short)Signed; public ushort UInt16Value => (ushort)Signed; }
 		private partial class Int32Operand : ArgumentBase {

@@ -20,7 +20,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+                return new DoubleValue(Number + ((DoubleValue) value).Number);
             }
 
             public override IConstantValue AddChecked(IConstantValue a)
@@ -36,7 +36,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+                return new DoubleValue(Number + ((DoubleValue) value).Number);
             }
 
             public override IConstantValue AddCheckedUnsigned(IConstantValue a)
@@ -52,7 +52,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+                return new DoubleValue(Number + ((DoubleValue) value).Number);
             }
 
             public override IConstantValue Subtract(IConstantValue a)
@@ -68,7 +68,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+                return new DoubleValue(Number - ((DoubleValue) value).Number);
             }
 
             public override IConstantValue SubtractChecked(IConstantValue a)
@@ -84,7 +84,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+                return new DoubleValue(Number - ((DoubleValue) value).Number);
             }
 
             public override IConstantValue SubtractCheckedUnsigned(IConstantValue a)
@@ -100,7 +100,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+                return new DoubleValue(Number - ((DoubleValue) value).Number);
             }
 
             public override IConstantValue Multiply(IConstantValue a)
@@ -118,7 +118,7 @@ namespace Evaluation
 
                 if (value.IsFloat() == true) 
                 {
-                    return new DoubleValue((double) Number * ((DoubleValue) value).Number);
+                    return new DoubleValue(Number * ((DoubleValue) value).Number);
                 }
 
                 throw new ConstantOperationException();
@@ -137,7 +137,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number * ((DoubleValue) value).Number);
+                return new DoubleValue(Number * ((DoubleValue) value).Number);
             }
 
             public override IConstantValue MultiplyCheckedUnsigned(IConstantValue a)
@@ -153,7 +153,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number * ((DoubleValue) value).Number);
+                return new DoubleValue(Number * ((DoubleValue) value).Number);
             }
 
             public override IConstantValue Divide(IConstantValue a)
@@ -169,7 +169,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number / ((DoubleValue) value).Number);
+                return new DoubleValue(Number / ((DoubleValue) value).Number);
             }
 
             public override IConstantValue DivideUnsigned(IConstantValue a)
@@ -185,7 +185,7 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number / ((DoubleValue) value).Number);
+                return new DoubleValue(Number / ((DoubleValue) value).Number);
             }
 
             public override IConstantValue Remainder(IConstantValue a)
@@ -262,7 +262,7 @@ namespace Evaluation
                     return new DoubleValue((float) (-Number));
                 }
 
-                return new DoubleValue((double) (-Number));
+                return new DoubleValue(-Number);
             }
 
             public override ConstantFolder.Int32Operand AsInt32CheckedUnsigned()
@@ -327,12 +327,12 @@ namespace Evaluation
 
             public override DoubleValue AsDouble()
             {
-                return new ConstantFolder.DoubleValue((double)this.Number, ConstantFolder.ConstantKind.Double);
+                return new ConstantFolder.DoubleValue(this.Number, ConstantFolder.ConstantKind.Double);
             }
 
             public override DoubleValue AsDoubleUnsigned()
             {
-                return new ConstantFolder.DoubleValue((double)this.Number);
+                return new ConstantFolder.DoubleValue(this.Number);
             }
 
             internal override IConstantValue Resolve() {
