@@ -252,8 +252,7 @@ namespace Evaluation
 
             public override ConstantFolder.IConstantValue Negate()
             {
-                ConstantFolder.ConstantKind kind = this.Kind;
-                switch (kind)
+                switch (this.Kind)
                 {
                     case ConstantFolder.ConstantKind.SByte:
                     case ConstantFolder.ConstantKind.Int16:

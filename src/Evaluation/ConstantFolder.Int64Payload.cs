@@ -58,9 +58,9 @@ namespace Evaluation {
                 if(a.IsNativeInt())
                 {
                     if(IntPtr.Size==8)
-                    {nint a1=new IntPtr(((Int64Operand)Inner).Payload.Signed);IntPtr a2=new IntPtr(((Int64Operand)((NativeIntOperand)a).Inner).Payload.Signed);*(long*)(nint)a1 = a2.ToInt64();}
+                    {nint ptr=new IntPtr(((Int64Operand)Inner).Payload.Signed);*(long*)ptr = ((Int64Operand)((NativeIntOperand)a).Inner).Payload.Signed;}
                     else
-                    {nint a1=new IntPtr(((Int32Operand)Inner).Value.Signed);IntPtr a2=new IntPtr(((Int32Operand)((NativeIntOperand)a).Inner).Value.Signed);*(int*)(nint)a1= a2.ToInt32();}
+                    {nint ptr=new IntPtr(((Int32Operand)Inner).Value.Signed);*(int*)ptr= ((Int32Operand)((NativeIntOperand)a).Inner).Value.Signed;}
                 }else
                 {
                     object p = a.ReadAs(null);

@@ -589,9 +589,8 @@ namespace Evaluation
             internal System.Object Detail;
 
             public override string ToString() {
-                System.Object tag = Tag;
-                if (Detail != null) return tag.ToString() + 'H'  + Detail;
-                return tag.ToString();
+                if (Detail != null) return Tag.ToString() + 'H'  + Detail;
+                return Tag.ToString();
             }
 
             public InstructionEntry()
@@ -635,8 +634,7 @@ namespace Evaluation
                 else {
                     ConstantFolder.ElementInfo element = this.owner.Body.Locals[this.Index];
                     if (a is ReferenceOperand && ((byte) element.Flags & 226) > 0) {
-                        IConstantValue resolved = (a as ReferenceOperand).Resolve();
-                        this.Store(resolved);
+                        this.Store(a.Resolve());
                     }
                     else {
                         this.Store(a);
