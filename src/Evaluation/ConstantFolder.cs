@@ -1,8 +1,5 @@
 namespace Evaluation
 {
-    using System;
-    using System.Runtime.CompilerServices;
-
     internal partial class ConstantFolder
     {
         private partial class DoubleValue : ArgumentBase
