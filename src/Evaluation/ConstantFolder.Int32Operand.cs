@@ -106,7 +106,7 @@ namespace Evaluation
                 return new ConstantFolder.Int32Operand((int)checked((sbyte)this.Value.Int32Value), ConstantFolder.ConstantKind.SByte);
             }
 
-            public override ConstantFolder.Int32Operand AsSByteStrict()
+            public override ConstantFolder.Int32Operand AsSByteCheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((sbyte)this.Value.UInt32Value), ConstantFolder.ConstantKind.SByte);
             }
@@ -116,7 +116,7 @@ namespace Evaluation
                 return new ConstantFolder.Int32Operand((int)checked((short)this.Value.Int32Value), ConstantFolder.ConstantKind.Int16);
             }
 
-            public override ConstantFolder.Int32Operand AsInt16Strict()
+            public override ConstantFolder.Int32Operand AsInt16CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((short)this.Value.UInt32Value), ConstantFolder.ConstantKind.Int16);
             }
@@ -126,7 +126,7 @@ namespace Evaluation
                 return new ConstantFolder.Int32Operand(this.Value.Int32Value, ConstantFolder.ConstantKind.Int32);
             }
 
-            public override ConstantFolder.Int32Operand AsInt32Wrapped()
+            public override ConstantFolder.Int32Operand AsInt32CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand(checked((int)this.Value.UInt32Value), ConstantFolder.ConstantKind.Int32);
             }
@@ -136,47 +136,47 @@ namespace Evaluation
                 return new ConstantFolder.Int64Operand((long)this.Value.Int32Value, ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Strict()
+            public override ConstantFolder.Int64Operand AsInt64CheckedUnsigned()
             {
                 return new ConstantFolder.Int64Operand((long)this.Value.UInt32Value, ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt32Checked()
+            public override ConstantFolder.Int32Operand AsByteChecked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Value.Int32Value), ConstantFolder.ConstantKind.Byte);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Checked()
+            public override ConstantFolder.Int32Operand AsByteCheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Value.UInt32Value), ConstantFolder.ConstantKind.Byte);
             }
 
-            public override ConstantFolder.Int32Operand AsByteChecked()
+            public override ConstantFolder.Int32Operand AsUInt16Checked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((ushort)this.Value.Int32Value), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsSByteWrapped()
+            public override ConstantFolder.Int32Operand AsUInt16CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((ushort)this.Value.UInt32Value), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsInt16Wrapped()
+            public override ConstantFolder.Int32Operand AsUInt32Checked()
             {
                 return new ConstantFolder.Int32Operand(checked((uint)this.Value.Int32Value), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Wrapped()
+            public override ConstantFolder.Int32Operand AsUInt32CheckedUnsigned()
             {
-                return new ConstantFolder.Int32Operand((uint)this.Value.UInt32Value, ConstantFolder.ConstantKind.UInt32);
+                return new ConstantFolder.Int32Operand(this.Value.UInt32Value, ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Wrapped()
+            public override ConstantFolder.Int64Operand AsUInt64Checked()
             {
                 return new ConstantFolder.Int64Operand(checked((ulong)this.Value.Int32Value), ConstantFolder.ConstantKind.UInt64);
             }
 
-            public override ConstantFolder.Int64Operand AsUInt64Wrapped()
+            public override ConstantFolder.Int64Operand AsUInt64CheckedUnsigned()
             {
                 return new ConstantFolder.Int64Operand((ulong)this.Value.UInt32Value, ConstantFolder.ConstantKind.UInt64);
             }
@@ -191,69 +191,68 @@ namespace Evaluation
                 return new ConstantFolder.DoubleValue((double)this.Value.Int32Value);
             }
 
-            public override ConstantFolder.DoubleValue AsReal()
+            public override ConstantFolder.DoubleValue AsDoubleUnsigned()
             {
                 return new ConstantFolder.DoubleValue((double)this.Value.UInt32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToIntComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeInt()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Direct().Payload.Int64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Direct().Payload.Int64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Direct().Value.Int32Value);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Direct().Value.Int32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToUIntComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUInt()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsUInt64Direct().Payload.UInt64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Direct().Payload.UInt64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsUInt32Direct().Value.UInt32Value);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Direct().Value.UInt32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToLongComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeIntChecked()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Checked().Payload.Int64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Checked().Payload.Int64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Checked().Value.Int32Value);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Checked().Value.Int32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToULongComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUIntChecked()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Wrapped().Payload.UInt64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Checked().Payload.UInt64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsInt16Wrapped().Value.UInt32Value);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Checked().Value.UInt32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToShortComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeIntCheckedUnsigned()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Strict().Payload.Int64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64CheckedUnsigned().Payload.Int64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Wrapped().Value.Int32Value);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32CheckedUnsigned().Value.Int32Value);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToDoubleComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUIntCheckedUnsigned()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsUInt64Wrapped().Payload.UInt64Value);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64CheckedUnsigned().Payload.UInt64Value);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsUInt16Wrapped().Value.UInt32Value);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32CheckedUnsigned().Value.UInt32Value);
             }
 
-            public override ConstantFolder.IConstantValue OnesComplement()
+            public override ConstantFolder.IConstantValue Negate()
             {
-                ConstantFolder.ConstantKind kind = this.Kind;
-                switch (kind)
+                switch (this.Kind)
                 {
                     case ConstantFolder.ConstantKind.SByte:
                     case ConstantFolder.ConstantKind.Int16:
@@ -277,7 +276,41 @@ namespace Evaluation
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).Add(this);
+                    return ((ConstantFolder.NativeIntOperand)a).Add(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue AddChecked(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value + ((ConstantFolder.Int32Operand)a).Value.Int32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)a).AddChecked(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue AddCheckedUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value + ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)a).AddCheckedUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -290,11 +323,45 @@ namespace Evaluation
                 }
                 if (a.IsInt32())
                 {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value + ((ConstantFolder.Int32Operand)a).Value.Int32Value));
+                    return new ConstantFolder.Int32Operand(this.Value.Int32Value - ((ConstantFolder.Int32Operand)a).Value.Int32Value);
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).Subtract(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseSubtract(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue SubtractChecked(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value - ((ConstantFolder.Int32Operand)a).Value.Int32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseSubtractChecked(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue SubtractCheckedUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value - ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseSubtractCheckedUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -307,11 +374,45 @@ namespace Evaluation
                 }
                 if (a.IsInt32())
                 {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value + ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
+                    return new ConstantFolder.Int32Operand(this.Value.Int32Value * ((ConstantFolder.Int32Operand)a).Value.Int32Value);
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).Multiply(this);
+                    return ((ConstantFolder.NativeIntOperand)a).Multiply(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue MultiplyChecked(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value * ((ConstantFolder.Int32Operand)a).Value.Int32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)a).MultiplyChecked(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue MultiplyCheckedUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value * ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)a).MultiplyCheckedUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -324,11 +425,28 @@ namespace Evaluation
                 }
                 if (a.IsInt32())
                 {
-                    return new ConstantFolder.Int32Operand(this.Value.Int32Value - ((ConstantFolder.Int32Operand)a).Value.Int32Value);
+                    return new ConstantFolder.Int32Operand(this.Value.Int32Value / ((ConstantFolder.Int32Operand)a).Value.Int32Value);
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseDivide(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseDivide(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue DivideUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(this.Value.UInt32Value / ((ConstantFolder.Int32Operand)a).Value.UInt32Value);
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseDivideUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -341,11 +459,28 @@ namespace Evaluation
                 }
                 if (a.IsInt32())
                 {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value - ((ConstantFolder.Int32Operand)a).Value.Int32Value));
+                    return new ConstantFolder.Int32Operand(this.Value.Int32Value % ((ConstantFolder.Int32Operand)a).Value.Int32Value);
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseRemainder(this);
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseRemainder(this);
+                }
+                throw new ConstantFolder.ConstantOperationException();
+            }
+
+            public override ConstantFolder.IConstantValue RemainderUnsigned(ConstantFolder.IConstantValue a)
+            {
+                if (a.IsReference())
+                {
+                    a = a.Resolve();
+                }
+                if (a.IsInt32())
+                {
+                    return new ConstantFolder.Int32Operand(this.Value.UInt32Value % ((ConstantFolder.Int32Operand)a).Value.UInt32Value);
+                }
+                if (a.IsNativeInt())
+                {
+                    return ((ConstantFolder.NativeIntOperand)a).ReverseRemainderUnsigned(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }
@@ -358,147 +493,11 @@ namespace Evaluation
                 }
                 if (a.IsInt32())
                 {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value - ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseBitwiseAnd(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue BitwiseOr(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.Int32Value * ((ConstantFolder.Int32Operand)a).Value.Int32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).BitwiseOr(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue BitwiseXor(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.Int32Value * ((ConstantFolder.Int32Operand)a).Value.Int32Value));
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).BitwiseXor(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue ShiftLeft(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(checked(this.Value.UInt32Value * ((ConstantFolder.Int32Operand)a).Value.UInt32Value));
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ShiftLeft(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue ShiftRight(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.Int32Value / ((ConstantFolder.Int32Operand)a).Value.Int32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseShiftRight(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue Modulo(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.UInt32Value / ((ConstantFolder.Int32Operand)a).Value.UInt32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseModulo(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue Power(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.Int32Value % ((ConstantFolder.Int32Operand)a).Value.Int32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReversePower(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue Negate(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
-                    return new ConstantFolder.Int32Operand(this.Value.UInt32Value % ((ConstantFolder.Int32Operand)a).Value.UInt32Value);
-                }
-                if (a.IsNativeInt())
-                {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).ReverseNegate(this);
-                }
-                throw new ConstantFolder.ConstantOperationException();
-            }
-
-            public override ConstantFolder.IConstantValue UnaryPlus(ConstantFolder.IConstantValue a)
-            {
-                if (a.IsReference())
-                {
-                    a = a.Resolve();
-                }
-                if (a.IsInt32())
-                {
                     return new ConstantFolder.Int32Operand(this.Value.Int32Value & ((ConstantFolder.Int32Operand)a).Value.Int32Value);
                 }
                 if (a.IsNativeInt())
                 {
-                    return ((ConstantFolder.IConstantDispatcher)(object)a).UnaryPlus(this);
+                    return ((ConstantFolder.NativeIntOperand)a).BitwiseAnd(this);
                 }
                 throw new ConstantFolder.ConstantOperationException();
             }

@@ -9,7 +9,7 @@ namespace Evaluation {
                 return new ConstantFolder.Int32Operand((int)checked((short)this.Payload.Signed), ConstantFolder.ConstantKind.Int16);
             }
 
-            public override ConstantFolder.Int32Operand AsInt16Strict()
+            public override ConstantFolder.Int32Operand AsInt16CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((short)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int16);
             }
@@ -19,7 +19,7 @@ namespace Evaluation {
                 return new ConstantFolder.Int32Operand(checked((int)this.Payload.Signed), ConstantFolder.ConstantKind.Int32);
             }
 
-            public override ConstantFolder.Int32Operand AsInt32Wrapped()
+            public override ConstantFolder.Int32Operand AsInt32CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand(checked((int)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int32);
             }
@@ -29,47 +29,47 @@ namespace Evaluation {
                 return new ConstantFolder.Int64Operand(this.Payload.Signed, ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Strict()
+            public override ConstantFolder.Int64Operand AsInt64CheckedUnsigned()
             {
                 return new ConstantFolder.Int64Operand(checked((long)this.Payload.Unsigned), ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt32Checked()
+            public override ConstantFolder.Int32Operand AsByteChecked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Payload.Signed), ConstantFolder.ConstantKind.Byte);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Checked()
+            public override ConstantFolder.Int32Operand AsByteCheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((byte)this.Payload.Unsigned), ConstantFolder.ConstantKind.Byte);
             }
 
-            public override ConstantFolder.Int32Operand AsByteChecked()
+            public override ConstantFolder.Int32Operand AsUInt16Checked()
             {
                 return new ConstantFolder.Int32Operand((int)checked((ushort)this.Payload.Signed), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsSByteWrapped()
+            public override ConstantFolder.Int32Operand AsUInt16CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand((int)checked((ushort)this.Payload.Unsigned), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsInt16Wrapped()
+            public override ConstantFolder.Int32Operand AsUInt32Checked()
             {
                 return new ConstantFolder.Int32Operand(checked((uint)this.Payload.Signed), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Wrapped()
+            public override ConstantFolder.Int32Operand AsUInt32CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand(checked((uint)this.Payload.Unsigned), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Wrapped()
+            public override ConstantFolder.Int64Operand AsUInt64Checked()
             {
                 return new ConstantFolder.Int64Operand(checked((ulong)this.Payload.Signed), ConstantFolder.ConstantKind.UInt64);
             }
 
-            public override ConstantFolder.Int64Operand AsUInt64Wrapped()
+            public override ConstantFolder.Int64Operand AsUInt64CheckedUnsigned()
             {
                 return new ConstantFolder.Int64Operand(this.Payload.Unsigned, ConstantFolder.ConstantKind.UInt64);
             }
@@ -84,66 +84,66 @@ namespace Evaluation {
                 return new ConstantFolder.DoubleValue((double)this.Payload.Signed);
             }
 
-            public override ConstantFolder.DoubleValue AsReal()
+            public override ConstantFolder.DoubleValue AsDoubleUnsigned()
             {
                 return new ConstantFolder.DoubleValue((double)this.Payload.Unsigned);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToIntComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeInt()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Direct().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Direct().Payload.Signed);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Direct().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Direct().Value.Signed);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToUIntComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUInt()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsUInt64Direct().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Direct().Payload.Unsigned);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsUInt32Direct().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Direct().Value.Unsigned);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToLongComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeIntChecked()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Checked().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64Checked().Payload.Signed);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Checked().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32Checked().Value.Signed);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToULongComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUIntChecked()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Wrapped().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(this.AsUInt64Checked().Payload.Unsigned);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)this.AsInt16Wrapped().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong)this.AsUInt32Checked().Value.Unsigned);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToShortComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeIntCheckedUnsigned()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.AsInt64Strict().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(this.AsInt64CheckedUnsigned().Payload.Signed);
                 }
-                return new ConstantFolder.IConstantDispatcher((long)this.AsInt32Wrapped().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long)this.AsInt32CheckedUnsigned().Value.Signed);
             }
 
-            public override ConstantFolder.IConstantDispatcher ToDoubleComparer()
+            public override ConstantFolder.NativeIntOperand AsNativeUIntCheckedUnsigned()
             {
                 if (IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(this.Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(this.Payload.Unsigned);
                 }
-                return new ConstantFolder.IConstantDispatcher((ulong)checked((uint)this.Payload.Unsigned));
+                return new ConstantFolder.NativeIntOperand((ulong)checked((uint)this.Payload.Unsigned));
             }
 
-            public override ConstantFolder.IConstantValue OnesComplement()
+            public override ConstantFolder.IConstantValue Negate()
             {
                 return new ConstantFolder.Int64Operand(-this.Payload.Signed);
             }
@@ -161,7 +161,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Subtract(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue AddChecked(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -174,7 +174,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Multiply(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue AddCheckedUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -187,7 +187,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Divide(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Subtract(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -200,7 +200,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Remainder(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue SubtractChecked(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -213,7 +213,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue BitwiseAnd(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue SubtractCheckedUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -226,7 +226,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue BitwiseOr(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Multiply(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -239,7 +239,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue BitwiseXor(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue MultiplyChecked(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -252,7 +252,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue ShiftLeft(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue MultiplyCheckedUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -265,7 +265,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue ShiftRight(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Divide(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -278,7 +278,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Modulo(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue DivideUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -291,7 +291,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Power(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue Remainder(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -304,7 +304,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Negate(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue RemainderUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -317,7 +317,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue UnaryPlus(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue BitwiseAnd(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -330,7 +330,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue LogicalNot(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue BitwiseOr(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -343,12 +343,12 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Increment()
+            public override ConstantFolder.IConstantValue OnesComplement()
             {
                 return new ConstantFolder.Int64Operand(~this.Payload.Signed);
             }
 
-            public override ConstantFolder.IConstantValue Decrement(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue BitwiseXor(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -361,7 +361,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Maximum(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue ShiftLeft(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -378,7 +378,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue Minimum(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue ShiftRight(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -395,7 +395,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override ConstantFolder.IConstantValue RoundTo(ConstantFolder.IConstantValue a)
+            public override ConstantFolder.IConstantValue ShiftRightUnsigned(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -435,7 +435,7 @@ namespace Evaluation {
             {
                 if (a.IsNull())
                 {
-                    return ((ConstantFolder.ErrorConstant)a).EqualsValue(this);
+                    return ((ConstantFolder.NullConstant)a).EqualsValue(this);
                 }
                 if (a.IsReference())
                 {
@@ -459,7 +459,7 @@ namespace Evaluation {
                 return b.IsInt64() && this.Payload.Unsigned != ((ConstantFolder.Int64Operand)b).Payload.Unsigned;
             }
 
-            public override bool IsEqualTo(ConstantFolder.IConstantValue a)
+            public override bool IsGreaterOrEqualInt(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -472,7 +472,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override bool IsNotEqualTo(ConstantFolder.IConstantValue a)
+            public override bool IsGreaterOrEqualUInt(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -485,7 +485,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override bool IsGreaterThan(ConstantFolder.IConstantValue a)
+            public override bool IsGreaterThanInt(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {
@@ -498,7 +498,7 @@ namespace Evaluation {
                 throw new ConstantFolder.ConstantOperationException();
             }
 
-            public override bool IsGreaterOrEqual(ConstantFolder.IConstantValue a)
+            public override bool IsGreaterThanUInt(ConstantFolder.IConstantValue a)
             {
                 if (a.IsReference())
                 {

@@ -2,7 +2,7 @@ using System;
 
 namespace Evaluation {
 	internal partial class ConstantFolder {
-		private partial class IConstantDispatcher : ArgumentBase
+		private partial class NativeIntOperand : ArgumentBase
 		{
 			public override bool IsLessOrEqualInt(IConstantValue a)
 			{
@@ -24,9 +24,9 @@ namespace Evaluation {
 				}
 				if (IntPtr.Size == 8)
 				{
-					return this.AsInt64().Payload.Signed <= ((IConstantDispatcher)a).AsInt64().Payload.Signed;
+					return this.AsInt64().Payload.Signed <= ((NativeIntOperand)a).AsInt64().Payload.Signed;
 				}
-				return this.AsInt32().Value.Signed <= ((IConstantDispatcher)a).AsInt32().Value.Signed;
+				return this.AsInt32().Value.Signed <= ((NativeIntOperand)a).AsInt32().Value.Signed;
 			}
 
 			public override bool IsLessOrEqualUInt(IConstantValue a)
@@ -49,9 +49,9 @@ namespace Evaluation {
 				}
 				if (IntPtr.Size == 8)
 				{
-					return this.AsInt64().Payload.Unsigned <= ((IConstantDispatcher)a).AsInt64().Payload.Unsigned;
+					return this.AsInt64().Payload.Unsigned <= ((NativeIntOperand)a).AsInt64().Payload.Unsigned;
 				}
-				return this.AsInt32().Value.Unsigned <= ((IConstantDispatcher)a).AsInt32().Value.Unsigned;
+				return this.AsInt32().Value.Unsigned <= ((NativeIntOperand)a).AsInt32().Value.Unsigned;
 			}
 
 			public override bool IsLessThanInt(IConstantValue a)
@@ -74,9 +74,9 @@ namespace Evaluation {
 				}
 				if (IntPtr.Size == 8)
 				{
-					return this.AsInt64().Payload.Signed < ((IConstantDispatcher)a).AsInt64().Payload.Signed;
+					return this.AsInt64().Payload.Signed < ((NativeIntOperand)a).AsInt64().Payload.Signed;
 				}
-				return this.AsInt32().Value.Signed < ((IConstantDispatcher)a).AsInt32().Value.Signed;
+				return this.AsInt32().Value.Signed < ((NativeIntOperand)a).AsInt32().Value.Signed;
 			}
 
 			public override bool IsLessThanUInt(IConstantValue a)
@@ -99,9 +99,9 @@ namespace Evaluation {
 				}
 				if (IntPtr.Size == 8)
 				{
-					return this.AsInt64().Payload.Unsigned < ((IConstantDispatcher)a).AsInt64().Payload.Unsigned;
+					return this.AsInt64().Payload.Unsigned < ((NativeIntOperand)a).AsInt64().Payload.Unsigned;
 				}
-				return this.AsInt32().Value.Unsigned < ((IConstantDispatcher)a).AsInt32().Value.Unsigned;
+				return this.AsInt32().Value.Unsigned < ((NativeIntOperand)a).AsInt32().Value.Unsigned;
 			}
 		}
 		internal abstract class IConstantValue {
@@ -113,7 +113,7 @@ namespace Evaluation {
 			internal bool IsInt32() => this is Int32Operand;
 			internal virtual bool IsInt64() => false;
 			internal virtual bool IsNativeInt() => false;
-			internal bool IsNull() => this is ErrorConstant;
+			internal bool IsNull() => this is NullConstant;
 			internal virtual bool IsTrue() => throw new ConstantOperationException();
 			internal virtual IConstantValue Resolve() => this;
 			internal virtual bool EqualsValue(IConstantValue a) => throw new ConstantOperationException();
@@ -145,56 +145,56 @@ public abstract Int32Operand AsUInt16Direct();
 public abstract Int32Operand AsUInt32Direct();
 public abstract Int64Operand AsUInt64Direct();
 public abstract Int32Operand AsSByteChecked();
-public abstract Int32Operand AsSByteStrict();
+public abstract Int32Operand AsSByteCheckedUnsigned();
 public abstract Int32Operand AsInt16Checked();
-public abstract Int32Operand AsInt16Strict();
+public abstract Int32Operand AsInt16CheckedUnsigned();
 public abstract Int32Operand AsInt32Checked();
-public abstract Int32Operand AsInt32Wrapped();
+public abstract Int32Operand AsInt32CheckedUnsigned();
 public abstract Int64Operand AsInt64Checked();
-public abstract Int64Operand AsInt64Strict();
-public abstract Int32Operand AsUInt32Checked();
-public abstract Int32Operand AsUInt16Checked();
+public abstract Int64Operand AsInt64CheckedUnsigned();
 public abstract Int32Operand AsByteChecked();
-public abstract Int32Operand AsSByteWrapped();
-public abstract Int32Operand AsInt16Wrapped();
-public abstract Int32Operand AsUInt16Wrapped();
-public abstract Int64Operand AsInt64Wrapped();
-public abstract Int64Operand AsUInt64Wrapped();
+public abstract Int32Operand AsByteCheckedUnsigned();
+public abstract Int32Operand AsUInt16Checked();
+public abstract Int32Operand AsUInt16CheckedUnsigned();
+public abstract Int32Operand AsUInt32Checked();
+public abstract Int32Operand AsUInt32CheckedUnsigned();
+public abstract Int64Operand AsUInt64Checked();
+public abstract Int64Operand AsUInt64CheckedUnsigned();
 public abstract DoubleValue AsSingle();
 public abstract DoubleValue AsDouble();
-public abstract DoubleValue AsReal();
-public abstract IConstantDispatcher ToIntComparer();
-public abstract IConstantDispatcher ToUIntComparer();
-public abstract IConstantDispatcher ToLongComparer();
-public abstract IConstantDispatcher ToULongComparer();
-public abstract IConstantDispatcher ToShortComparer();
-public abstract IConstantDispatcher ToDoubleComparer();
-public abstract IConstantValue OnesComplement();
+public abstract DoubleValue AsDoubleUnsigned();
+public abstract NativeIntOperand AsNativeInt();
+public abstract NativeIntOperand AsNativeUInt();
+public abstract NativeIntOperand AsNativeIntChecked();
+public abstract NativeIntOperand AsNativeUIntChecked();
+public abstract NativeIntOperand AsNativeIntCheckedUnsigned();
+public abstract NativeIntOperand AsNativeUIntCheckedUnsigned();
+public abstract IConstantValue Negate();
 public abstract IConstantValue Add(IConstantValue p0);
+public abstract IConstantValue AddChecked(IConstantValue p0);
+public abstract IConstantValue AddCheckedUnsigned(IConstantValue p0);
 public abstract IConstantValue Subtract(IConstantValue p0);
+public abstract IConstantValue SubtractChecked(IConstantValue p0);
+public abstract IConstantValue SubtractCheckedUnsigned(IConstantValue p0);
 public abstract IConstantValue Multiply(IConstantValue p0);
+public abstract IConstantValue MultiplyChecked(IConstantValue p0);
+public abstract IConstantValue MultiplyCheckedUnsigned(IConstantValue p0);
 public abstract IConstantValue Divide(IConstantValue p0);
+public abstract IConstantValue DivideUnsigned(IConstantValue p0);
 public abstract IConstantValue Remainder(IConstantValue p0);
+public abstract IConstantValue RemainderUnsigned(IConstantValue p0);
 public abstract IConstantValue BitwiseAnd(IConstantValue p0);
 public abstract IConstantValue BitwiseOr(IConstantValue p0);
+public abstract IConstantValue OnesComplement();
 public abstract IConstantValue BitwiseXor(IConstantValue p0);
+public abstract ArgumentBase Clone();
 public abstract IConstantValue ShiftLeft(IConstantValue p0);
 public abstract IConstantValue ShiftRight(IConstantValue p0);
-public abstract IConstantValue Modulo(IConstantValue p0);
-public abstract IConstantValue Power(IConstantValue p0);
-public abstract IConstantValue Negate(IConstantValue p0);
-public abstract IConstantValue UnaryPlus(IConstantValue p0);
-public abstract IConstantValue LogicalNot(IConstantValue p0);
-public abstract IConstantValue Increment();
-public abstract IConstantValue Decrement(IConstantValue p0);
-public abstract ArgumentBase Clone();
-public abstract IConstantValue Maximum(IConstantValue p0);
-public abstract IConstantValue Minimum(IConstantValue p0);
-public abstract IConstantValue RoundTo(IConstantValue p0);
-public abstract bool IsEqualTo(IConstantValue p0);
-public abstract bool IsNotEqualTo(IConstantValue p0);
-public abstract bool IsGreaterThan(IConstantValue p0);
-public abstract bool IsGreaterOrEqual(IConstantValue p0);
+public abstract IConstantValue ShiftRightUnsigned(IConstantValue p0);
+public abstract bool IsGreaterOrEqualInt(IConstantValue p0);
+public abstract bool IsGreaterOrEqualUInt(IConstantValue p0);
+public abstract bool IsGreaterThanInt(IConstantValue p0);
+public abstract bool IsGreaterThanUInt(IConstantValue p0);
 public abstract bool IsLessOrEqualInt(IConstantValue p0);
 public abstract bool IsLessOrEqualUInt(IConstantValue p0);
 public abstract bool IsLessThanInt(IConstantValue p0);
@@ -220,7 +220,7 @@ State = a.State;
 Kind = a.Kind;
 Number = a.Number;
 }
-            public override ArgumentBase Clone() => new DoubleValue((DoubleValue)this);
+            public override ArgumentBase Clone() => new DoubleValue(this);
 			public DoubleValue(double a, ConstantKind b) {
 State = ConstantState.Numeric;
 Number = a;
@@ -301,7 +301,7 @@ Kind = b;
             public override Int32Operand AsByte() { return new Int32Operand((uint)(byte)Number, ConstantKind.Byte); }
             public override Int32Operand AsInt16() { return new Int32Operand((int)unchecked((short)Number), ConstantKind.Int16); }
             public override Int32Operand AsUInt16() { return new Int32Operand((uint)(ushort)Number, ConstantKind.UInt16); }
-            public override Int32Operand AsInt32() { return new Int32Operand((int)unchecked((int)Number), ConstantKind.Int32); }
+            public override Int32Operand AsInt32() { return new Int32Operand(unchecked((int)Number), ConstantKind.Int32); }
             public override Int32Operand AsUInt32() { return new Int32Operand(unchecked((uint)Number), ConstantKind.UInt32); }
             public override Int64Operand AsInt64() { return new Int64Operand((long)Number, ConstantKind.Int64); }
             public override Int64Operand AsUInt64() { return new Int64Operand((ulong)Number, ConstantKind.UInt64); }
@@ -314,10 +314,10 @@ Kind = b;
             public override Int32Operand AsUInt32Direct() => AsUInt32();
             public override Int64Operand AsUInt64Direct() => AsUInt64();
             public override Int32Operand AsSByteChecked() => new Int32Operand((int)checked((sbyte)Number), ConstantKind.SByte);
-            public override Int32Operand AsSByteStrict() => new Int32Operand((int)checked((sbyte)Number), ConstantKind.SByte);
+            public override Int32Operand AsSByteCheckedUnsigned() => new Int32Operand((int)checked((sbyte)Number), ConstantKind.SByte);
             public override Int32Operand AsInt16Checked() => new Int32Operand((int)checked((short)Number), ConstantKind.Int16);
-            public override Int32Operand AsInt16Strict() => new Int32Operand((int)checked((short)Number), ConstantKind.Int16);
-            public override Int32Operand AsInt32Checked() => new Int32Operand((int)checked((int)Number), ConstantKind.Int32);
+            public override Int32Operand AsInt16CheckedUnsigned() => new Int32Operand((int)checked((short)Number), ConstantKind.Int16);
+            public override Int32Operand AsInt32Checked() => new Int32Operand(checked((int)Number), ConstantKind.Int32);
 		}
 		private struct Int32Payload { public int Signed; public uint Unsigned => (uint)Signed; public int Int32Value => Signed; public uint UInt32Value => (uint)Signed; public sbyte SByteValue => (sbyte)Signed; public byte ByteValue => (byte)Signed; public short Int16Value => (short)Signed; public ushort UInt16Value => (ushort)Signed; }
 		private partial class Int32Operand : ArgumentBase {
@@ -331,20 +331,20 @@ Kind = b;
 			public override bool IsNonZero() => !IsZero();
 			public override ArgumentBase Clone() => new Int32Operand(Value.Signed, Kind);
 			public override IConstantValue ConvertTo(ConstantKind a) => a switch { ConstantKind.Single => AsSingle(), ConstantKind.Double => AsDouble(), ConstantKind.Boolean => AsBoolean(), ConstantKind.SByte => AsSByte(), ConstantKind.Byte => AsByte(), ConstantKind.Int16 => AsInt16(), ConstantKind.UInt16 => AsUInt16(), ConstantKind.Int32 => AsInt32(), ConstantKind.UInt32 => AsUInt32(), ConstantKind.Int64 => AsInt64(), ConstantKind.UInt64 => AsUInt64(), _ => throw new Exception(ErrorCode.InvalidConversion.ToString()) };
-			public override IConstantValue LogicalNot(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed | ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((IConstantDispatcher)a).LogicalNot(this); throw new ConstantOperationException(); }
-			public override IConstantValue Increment() => new Int32Operand(~Value.Signed);
-			public override IConstantValue Decrement(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed ^ ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((IConstantDispatcher)a).Decrement(this); throw new ConstantOperationException(); }
-			public override IConstantValue Maximum(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed << ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
-			public override IConstantValue Minimum(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
-			public override IConstantValue RoundTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Unsigned >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
-			public override bool IsEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed >= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessOrEqualInt(this); throw new ConstantOperationException(); }
-			public override bool IsNotEqualTo(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned >= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessOrEqualUInt(this); throw new ConstantOperationException(); }
-			public override bool IsGreaterThan(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed > ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessThanInt(this); throw new ConstantOperationException(); }
-			public override bool IsGreaterOrEqual(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned > ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsLessThanUInt(this); throw new ConstantOperationException(); }
-			public override bool IsLessOrEqualInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed <= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsEqualTo(this); throw new ConstantOperationException(); }
-			public override bool IsLessOrEqualUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned <= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsNotEqualTo(this); throw new ConstantOperationException(); }
-			public override bool IsLessThanInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed < ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsGreaterThan(this); throw new ConstantOperationException(); }
-			public override bool IsLessThanUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned < ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((IConstantDispatcher)a).IsGreaterOrEqual(this); throw new ConstantOperationException(); }
+			public override IConstantValue BitwiseOr(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed | ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((NativeIntOperand)a).BitwiseOr(this); throw new ConstantOperationException(); }
+			public override IConstantValue OnesComplement() => new Int32Operand(~Value.Signed);
+			public override IConstantValue BitwiseXor(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return new Int32Operand(Value.Signed ^ ((Int32Operand)a).Value.Signed); if (a.IsNativeInt()) return ((NativeIntOperand)a).BitwiseXor(this); throw new ConstantOperationException(); }
+			public override IConstantValue ShiftLeft(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed << ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
+			public override IConstantValue ShiftRight(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Signed >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
+			public override IConstantValue ShiftRightUnsigned(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32() || a.IsNativeInt()) return new Int32Operand(Value.Unsigned >> ((ArgumentBase)a).AsInt32().Value.Signed); throw new ConstantOperationException(); }
+			public override bool IsGreaterOrEqualInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed >= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterOrEqualUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned >= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessOrEqualUInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterThanInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed > ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessThanInt(this); throw new ConstantOperationException(); }
+			public override bool IsGreaterThanUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned > ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsLessThanUInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessOrEqualInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed <= ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterOrEqualInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessOrEqualUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned <= ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterOrEqualUInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessThanInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Signed < ((Int32Operand)a).Value.Signed; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterThanInt(this); throw new ConstantOperationException(); }
+			public override bool IsLessThanUInt(IConstantValue a) { if (a.IsReference()) a = a.Resolve(); if (a.IsInt32()) return Value.Unsigned < ((Int32Operand)a).Value.Unsigned; if (a.IsNativeInt()) return ((NativeIntOperand)a).IsGreaterThanUInt(this); throw new ConstantOperationException(); }
 		}
 	}
 }

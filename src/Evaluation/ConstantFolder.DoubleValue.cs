@@ -1,8 +1,5 @@
 namespace Evaluation
 {
-    using System;
-    using System.Runtime.CompilerServices;
-
     internal partial class ConstantFolder
     {
         private partial class DoubleValue : ArgumentBase
@@ -20,7 +17,39 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+                return new DoubleValue(Number + ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue AddChecked(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue(Number + ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue AddCheckedUnsigned(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue(Number + ((DoubleValue) value).Number);
             }
 
             public override IConstantValue Subtract(IConstantValue a)
@@ -36,7 +65,39 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+                return new DoubleValue(Number - ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue SubtractChecked(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue(Number - ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue SubtractCheckedUnsigned(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue(Number - ((DoubleValue) value).Number);
             }
 
             public override IConstantValue Multiply(IConstantValue a)
@@ -52,7 +113,44 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number + ((DoubleValue) value).Number);
+                if (value.IsFloat() == true) 
+                {
+                    return new DoubleValue(Number * ((DoubleValue) value).Number);
+                }
+
+                throw new ConstantOperationException();
+            }
+
+            public override IConstantValue MultiplyChecked(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue(Number * ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue MultiplyCheckedUnsigned(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue(Number * ((DoubleValue) value).Number);
             }
 
             public override IConstantValue Divide(IConstantValue a)
@@ -68,7 +166,23 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+                return new DoubleValue(Number / ((DoubleValue) value).Number);
+            }
+
+            public override IConstantValue DivideUnsigned(IConstantValue a)
+            {
+                IConstantValue value = a;
+                if (value.IsReference() == true) 
+                {
+                    value = value.Resolve();
+                }
+
+                if (value.IsFloat() == false) 
+                {
+                    throw new ConstantOperationException();
+                }
+
+                return new DoubleValue(Number / ((DoubleValue) value).Number);
             }
 
             public override IConstantValue Remainder(IConstantValue a)
@@ -84,111 +198,10 @@ namespace Evaluation
                     throw new ConstantOperationException();
                 }
 
-                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
+                return new DoubleValue(Number % ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue BitwiseAnd(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue((double) Number - ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue BitwiseOr(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                if (value.IsFloat() == true) 
-                {
-                    return new DoubleValue((double) Number * ((DoubleValue) value).Number);
-                }
-
-                throw new ConstantOperationException();
-            }
-
-            public override IConstantValue BitwiseXor(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue((double) Number * ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue ShiftLeft(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue((double) Number * ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue ShiftRight(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue((double) Number / ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue Modulo(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue((double) Number / ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue Power(IConstantValue a)
+            public override IConstantValue RemainderUnsigned(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (value.IsReference() == true) 
@@ -204,68 +217,52 @@ namespace Evaluation
                 return new DoubleValue(Number % ((DoubleValue) value).Number);
             }
 
-            public override IConstantValue Negate(IConstantValue a)
-            {
-                IConstantValue value = a;
-                if (value.IsReference() == true) 
-                {
-                    value = value.Resolve();
-                }
-
-                if (value.IsFloat() == false) 
-                {
-                    throw new ConstantOperationException();
-                }
-
-                return new DoubleValue(Number % ((DoubleValue) value).Number);
-            }
-
-            public override IConstantValue UnaryPlus(IConstantValue a) 
+            public override IConstantValue BitwiseAnd(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue LogicalNot(IConstantValue a) 
+            public override IConstantValue BitwiseOr(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue Increment() 
+            public override IConstantValue OnesComplement() 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue Decrement(IConstantValue a) 
+            public override IConstantValue BitwiseXor(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue Maximum(IConstantValue a) 
+            public override IConstantValue ShiftLeft(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue Minimum(IConstantValue a) 
+            public override IConstantValue ShiftRight(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue RoundTo(IConstantValue a) 
+            public override IConstantValue ShiftRightUnsigned(IConstantValue a) 
             {
                 throw new ConstantOperationException();
             }
 
-            public override IConstantValue OnesComplement()
+            public override IConstantValue Negate()
             {
                 if (Kind == ConstantFolder.ConstantKind.Single)
                 {
                     return new DoubleValue((float) (-Number));
                 }
 
-                return new DoubleValue((double) (-Number));
+                return new DoubleValue(-Number);
             }
 
-            public override ConstantFolder.Int32Operand AsInt32Wrapped()
+            public override ConstantFolder.Int32Operand AsInt32CheckedUnsigned()
             {
                 return new ConstantFolder.Int32Operand(checked((int) this.Number), ConstantFolder.ConstantKind.Int32);
             }
@@ -275,47 +272,47 @@ namespace Evaluation
                 return new ConstantFolder.Int64Operand(checked((long) this.Number), ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Strict() 
+            public override ConstantFolder.Int64Operand AsInt64CheckedUnsigned() 
             {
                 return new ConstantFolder.Int64Operand(checked((long) this.Number), ConstantFolder.ConstantKind.Int64);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt32Checked() 
+            public override ConstantFolder.Int32Operand AsByteChecked() 
+            {
+                return new ConstantFolder.Int32Operand((int) checked((byte) this.Number), ConstantFolder.ConstantKind.Byte);
+            }
+
+            public override ConstantFolder.Int32Operand AsByteCheckedUnsigned() 
             {
                 return new ConstantFolder.Int32Operand((int) checked((byte) this.Number), ConstantFolder.ConstantKind.Byte);
             }
 
             public override ConstantFolder.Int32Operand AsUInt16Checked() 
             {
-                return new ConstantFolder.Int32Operand((int) checked((byte) this.Number), ConstantFolder.ConstantKind.Byte);
+                return new ConstantFolder.Int32Operand((int) checked((ushort) this.Number), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsByteChecked() 
+            public override ConstantFolder.Int32Operand AsUInt16CheckedUnsigned() 
             {
                 return new ConstantFolder.Int32Operand((int) checked((ushort) this.Number), ConstantFolder.ConstantKind.UInt16);
             }
 
-            public override ConstantFolder.Int32Operand AsSByteWrapped() 
-            {
-                return new ConstantFolder.Int32Operand((int) checked((ushort) this.Number), ConstantFolder.ConstantKind.UInt16);
-            }
-
-            public override ConstantFolder.Int32Operand AsInt16Wrapped() 
+            public override ConstantFolder.Int32Operand AsUInt32Checked() 
             {
                 return new ConstantFolder.Int32Operand(checked((uint) this.Number), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int32Operand AsUInt16Wrapped() 
+            public override ConstantFolder.Int32Operand AsUInt32CheckedUnsigned() 
             {
                 return new ConstantFolder.Int32Operand(checked((uint) this.Number), ConstantFolder.ConstantKind.UInt32);
             }
 
-            public override ConstantFolder.Int64Operand AsInt64Wrapped() 
+            public override ConstantFolder.Int64Operand AsUInt64Checked() 
             {
                 return new ConstantFolder.Int64Operand(checked((ulong) this.Number), ConstantFolder.ConstantKind.UInt64);
             }
 
-            public override ConstantFolder.Int64Operand AsUInt64Wrapped() 
+            public override ConstantFolder.Int64Operand AsUInt64CheckedUnsigned() 
             {
                 return new ConstantFolder.Int64Operand(checked((ulong) this.Number), ConstantFolder.ConstantKind.UInt64);
             }
@@ -327,76 +324,76 @@ namespace Evaluation
 
             public override DoubleValue AsDouble()
             {
-                return new ConstantFolder.DoubleValue((double)this.Number, ConstantFolder.ConstantKind.Double);
+                return new ConstantFolder.DoubleValue(this.Number, ConstantFolder.ConstantKind.Double);
             }
 
-            public override DoubleValue AsReal()
+            public override DoubleValue AsDoubleUnsigned()
             {
-                return new ConstantFolder.DoubleValue((double)this.Number);
+                return new ConstantFolder.DoubleValue(this.Number);
             }
 
             internal override IConstantValue Resolve() {
                 return this;
             }
 
-            public override IConstantDispatcher ToIntComparer()
+            public override NativeIntOperand AsNativeInt()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsInt64Direct().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(AsInt64Direct().Payload.Signed);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((long) AsInt32Direct().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long) AsInt32Direct().Value.Signed);
             }
 
-            public override IConstantDispatcher ToUIntComparer()
+            public override NativeIntOperand AsNativeUInt()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsUInt64Direct().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(AsUInt64Direct().Payload.Unsigned);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((ulong) AsUInt32Direct().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong) AsUInt32Direct().Value.Unsigned);
             }
 
-            public override IConstantDispatcher ToLongComparer()
+            public override NativeIntOperand AsNativeIntChecked()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsInt64Checked().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(AsInt64Checked().Payload.Signed);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((long) AsInt32Checked().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long) AsInt32Checked().Value.Signed);
             }
 
-            public override IConstantDispatcher ToULongComparer()
+            public override NativeIntOperand AsNativeUIntChecked()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsInt64Wrapped().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(AsUInt64Checked().Payload.Unsigned);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((ulong) AsInt16Wrapped().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong) AsUInt32Checked().Value.Unsigned);
             }
 
-            public override IConstantDispatcher ToShortComparer()
+            public override NativeIntOperand AsNativeIntCheckedUnsigned()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsInt64Strict().Payload.Signed);
+                    return new ConstantFolder.NativeIntOperand(AsInt64CheckedUnsigned().Payload.Signed);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((long) AsInt32Wrapped().Value.Signed);
+                return new ConstantFolder.NativeIntOperand((long) AsInt32CheckedUnsigned().Value.Signed);
             }
 
-            public override IConstantDispatcher ToDoubleComparer()
+            public override NativeIntOperand AsNativeUIntCheckedUnsigned()
             {
                 if (System.IntPtr.Size == 8)
                 {
-                    return new ConstantFolder.IConstantDispatcher(AsUInt64Wrapped().Payload.Unsigned);
+                    return new ConstantFolder.NativeIntOperand(AsUInt64CheckedUnsigned().Payload.Unsigned);
                 }
 
-                return new ConstantFolder.IConstantDispatcher((ulong) AsUInt16Wrapped().Value.Unsigned);
+                return new ConstantFolder.NativeIntOperand((ulong) AsUInt32CheckedUnsigned().Value.Unsigned);
             }
 
             internal override bool EqualsValue(IConstantValue a)
@@ -443,7 +440,7 @@ namespace Evaluation
                 return !(this.Number == ((DoubleValue) value).Number);
             }
 
-            public override bool IsEqualTo(IConstantValue a)
+            public override bool IsGreaterOrEqualInt(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (a.IsReference() == true) 
@@ -459,7 +456,7 @@ namespace Evaluation
                 return Number >= ((DoubleValue) value).Number;
             }
 
-            public override bool IsNotEqualTo(IConstantValue a)
+            public override bool IsGreaterOrEqualUInt(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (a.IsReference() == true) 
@@ -475,7 +472,7 @@ namespace Evaluation
                 return Number >= ((DoubleValue) value).Number;
             }
 
-            public override bool IsGreaterThan(IConstantValue a)
+            public override bool IsGreaterThanInt(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (a.IsReference() == true) 
@@ -491,7 +488,7 @@ namespace Evaluation
                 return Number > ((DoubleValue) value).Number;
             }
 
-            public override bool IsGreaterOrEqual(IConstantValue a)
+            public override bool IsGreaterThanUInt(IConstantValue a)
             {
                 IConstantValue value = a;
                 if (a.IsReference() == true) 
@@ -589,9 +586,8 @@ namespace Evaluation
             internal System.Object Detail;
 
             public override string ToString() {
-                System.Object tag = Tag;
-                if (Detail != null) return tag.ToString() + 'H'  + Detail;
-                return tag.ToString();
+                if (Detail != null) return Tag.ToString() + 'H'  + Detail;
+                return Tag.ToString();
             }
 
             public InstructionEntry()
@@ -635,8 +631,7 @@ namespace Evaluation
                 else {
                     ConstantFolder.ElementInfo element = this.owner.Body.Locals[this.Index];
                     if (a is ReferenceOperand && ((byte) element.Flags & 226) > 0) {
-                        IConstantValue resolved = (a as ReferenceOperand).Resolve();
-                        this.Store(resolved);
+                        this.Store(a.Resolve());
                     }
                     else {
                         this.Store(a);
@@ -669,6 +664,6 @@ namespace Evaluation
         internal class CallFrame { internal FrameBody Body; internal IConstantValue[] Values; }
         internal class FrameBody { internal ElementInfo[] Locals; }
         internal class ElementInfo { internal byte Flags; }
-        private class ErrorConstant : IConstantValue { internal override bool EqualsValue(IConstantValue a) { return a.IsNull(); } }
+        private class NullConstant : IConstantValue { internal override bool EqualsValue(IConstantValue a) { return a.IsNull(); } }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using System.Runtime;
-using System.Runtime.CompilerServices;
 
 namespace Evaluation {
     internal partial class ConstantFolder {
@@ -38,9 +36,9 @@ namespace Evaluation {
             public override Int32Operand AsUInt32Direct()=>AsUInt32();
             public override Int64Operand AsUInt64Direct()=>AsUInt64();
             public override Int32Operand AsSByteChecked()=>new Int32Operand((int)checked((sbyte)Payload.Signed), ConstantKind.SByte);
-            public override Int32Operand AsSByteStrict()=>new Int32Operand((int)checked((sbyte)Payload.Unsigned), ConstantKind.SByte);
+            public override Int32Operand AsSByteCheckedUnsigned()=>new Int32Operand((int)checked((sbyte)Payload.Unsigned), ConstantKind.SByte);
         }
-        partial class IConstantDispatcher : ArgumentBase
+        partial class NativeIntOperand : ArgumentBase
         {
             public ArgumentBase Inner;
             public ConstantKind Kind;
@@ -48,8 +46,8 @@ namespace Evaluation {
             {
                 if(a.IsNativeInt())
                 {
-                    Inner = ((IConstantDispatcher)a).Inner;
-                    Kind = ((IConstantDispatcher)a).Kind;
+                    Inner = ((NativeIntOperand)a).Inner;
+                    Kind = ((NativeIntOperand)a).Kind;
                 }else
                     WriteValue(a);
             }
@@ -58,9 +56,9 @@ namespace Evaluation {
                 if(a.IsNativeInt())
                 {
                     if(IntPtr.Size==8)
-                    {nint a1=new IntPtr(((Int64Operand)Inner).Payload.Signed);IntPtr a2=new IntPtr(((Int64Operand)((IConstantDispatcher)a).Inner).Payload.Signed);*(long*)(nint)a1 = a2.ToInt64();}
+                    {nint ptr=new IntPtr(((Int64Operand)Inner).Payload.Signed);*(long*)ptr = ((Int64Operand)((NativeIntOperand)a).Inner).Payload.Signed;}
                     else
-                    {nint a1=new IntPtr(((Int32Operand)Inner).Value.Signed);IntPtr a2=new IntPtr(((Int32Operand)((IConstantDispatcher)a).Inner).Value.Signed);*(int*)(nint)a1= a2.ToInt32();}
+                    {nint ptr=new IntPtr(((Int32Operand)Inner).Value.Signed);*(int*)ptr= ((Int32Operand)((NativeIntOperand)a).Inner).Value.Signed;}
                 }else
                 {
                     object p = a.ReadAs(null);
@@ -75,38 +73,38 @@ namespace Evaluation {
                     if(pt==typeof(string))
                     ;
                     else if(pt==typeof(byte))
-                        *(byte*)(nint)ptr=(byte)p;
+                        *(byte*)ptr=(byte)p;
                     else if(pt==typeof(sbyte))
-                        *(sbyte*)(nint)ptr=(sbyte)p;
+                        *(sbyte*)ptr=(sbyte)p;
                     else if(pt==typeof(short))
-                        *(short*)(nint)ptr=(short)p;
+                        *(short*)ptr=(short)p;
                     else if(pt==typeof(ushort))
-                        *(ushort*)(nint)ptr=(ushort)p;
+                        *(ushort*)ptr=(ushort)p;
                     else if(pt==typeof(int))
-                        *(int*)(nint)ptr=(int)p;
+                        *(int*)ptr=(int)p;
                     else if(pt==typeof(uint))
-                        *(int*)(nint)ptr=(int)(uint)p;
+                        *(int*)ptr=(int)(uint)p;
                     else if(pt==typeof(long))
-                        *(long*)(nint)ptr=(long)p;
+                        *(long*)ptr=(long)p;
                     else if(pt==typeof(ulong))
-                        *(long*)(nint)ptr=(long)(ulong)p;
+                        *(long*)ptr=(long)(ulong)p;
                     else if(pt==typeof(float))
-                        *(float*)(nint)ptr=(float)p;
+                        *(float*)ptr=(float)p;
                     else if(pt==typeof(double))
-                        *(double*)(nint)ptr=(double)p;
+                        *(double*)ptr=(double)p;
                     else if(pt==typeof(bool))
-                        *(bool*)(nint)ptr=(bool)p;
+                        *(bool*)ptr=(bool)p;
                     else if(pt==typeof(nint))
-                        *(nint*)(nint)ptr=(nint)p;
+                        *(nint*)ptr=(nint)p;
                     else if(pt==typeof(nuint))
-                        *(nint*)(nint)ptr=(nint)(nuint)p;
+                        *(nint*)ptr=(nint)(nuint)p;
                     else if(pt==typeof(char))
-                        *(char*)(nint)ptr=(char)p;
+                        *(char*)ptr=(char)p;
                     else throw new ConstantOperationException();
                 }
             }
             internal override void AssignFrom(IConstantValue a)=>WriteValue(a);
-            public IConstantDispatcher(IntPtr a):base()
+            public NativeIntOperand(IntPtr a):base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -119,7 +117,7 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeInt;
                 }
             }
-            public IConstantDispatcher(UIntPtr a):base()
+            public NativeIntOperand(UIntPtr a):base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -132,7 +130,7 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeInt;
                 }
             }
-            public IConstantDispatcher():base()
+            public NativeIntOperand():base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -145,8 +143,8 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeInt;
                 }
             }
-            public override ArgumentBase Clone()=>new IConstantDispatcher(){Inner=Inner.Clone(), Kind=Kind, State=State};
-            public IConstantDispatcher(long a):base()
+            public override ArgumentBase Clone()=>new NativeIntOperand(){Inner=Inner.Clone(), Kind=Kind, State=State};
+            public NativeIntOperand(long a):base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -159,7 +157,7 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeInt;
                 }
             }
-            public IConstantDispatcher(long a, ConstantKind b):base()
+            public NativeIntOperand(long a, ConstantKind b):base()
             {
                 State=ConstantState.NativeInt;
                 if(IntPtr.Size==8)
@@ -172,7 +170,7 @@ namespace Evaluation {
                     Kind=b;
                 }
             }
-            public IConstantDispatcher(ulong a):base()
+            public NativeIntOperand(ulong a):base()
             {
                 State=ConstantState.NativeUInt;
                 if(IntPtr.Size==8)
@@ -185,7 +183,7 @@ namespace Evaluation {
                     Kind=ConstantKind.NativeUInt;
                 }
             }
-            public IConstantDispatcher(ulong a, ConstantKind b):base()
+            public NativeIntOperand(ulong a, ConstantKind b):base()
             {
                 State=ConstantState.NativeUInt;
                 if(IntPtr.Size==8)
@@ -270,64 +268,64 @@ namespace Evaluation {
             public override Int32Operand AsUInt32Direct()=>AsUInt32();
             public override Int64Operand AsUInt64Direct()=>AsUInt64();
             public override Int32Operand AsSByteChecked()=>Inner.AsSByteChecked();
-            public override Int32Operand AsSByteStrict()=>Inner.AsSByteStrict();
+            public override Int32Operand AsSByteCheckedUnsigned()=>Inner.AsSByteCheckedUnsigned();
             public override Int32Operand AsInt16Checked()=>Inner.AsInt16Checked();
-            public override Int32Operand AsInt16Strict()=>Inner.AsInt16Strict();
+            public override Int32Operand AsInt16CheckedUnsigned()=>Inner.AsInt16CheckedUnsigned();
             public override Int32Operand AsInt32Checked()=>Inner.AsInt32Checked();
-            public override Int32Operand AsInt32Wrapped()=>Inner.AsInt32Wrapped();
+            public override Int32Operand AsInt32CheckedUnsigned()=>Inner.AsInt32CheckedUnsigned();
             public override Int64Operand AsInt64Checked()=>Inner.AsInt64Checked();
-            public override Int64Operand AsInt64Strict()=>Inner.AsInt64Strict();
-            public override Int32Operand AsUInt32Checked()=>Inner.AsUInt32Checked();
-            public override Int32Operand AsUInt16Checked()=>Inner.AsUInt16Checked();
+            public override Int64Operand AsInt64CheckedUnsigned()=>Inner.AsInt64CheckedUnsigned();
             public override Int32Operand AsByteChecked()=>Inner.AsByteChecked();
-            public override Int32Operand AsSByteWrapped()=>Inner.AsSByteWrapped();
-            public override Int32Operand AsInt16Wrapped()=>Inner.AsInt16Wrapped();
-            public override Int32Operand AsUInt16Wrapped()=>Inner.AsUInt16Wrapped();
-            public override Int64Operand AsInt64Wrapped()=>Inner.AsInt64Wrapped();
-            public override Int64Operand AsUInt64Wrapped()=>Inner.AsUInt64Wrapped();
+            public override Int32Operand AsByteCheckedUnsigned()=>Inner.AsByteCheckedUnsigned();
+            public override Int32Operand AsUInt16Checked()=>Inner.AsUInt16Checked();
+            public override Int32Operand AsUInt16CheckedUnsigned()=>Inner.AsUInt16CheckedUnsigned();
+            public override Int32Operand AsUInt32Checked()=>Inner.AsUInt32Checked();
+            public override Int32Operand AsUInt32CheckedUnsigned()=>Inner.AsUInt32CheckedUnsigned();
+            public override Int64Operand AsUInt64Checked()=>Inner.AsUInt64Checked();
+            public override Int64Operand AsUInt64CheckedUnsigned()=>Inner.AsUInt64CheckedUnsigned();
             public override DoubleValue AsSingle()=>Inner.AsSingle();
             public override DoubleValue AsDouble()=>Inner.AsDouble();
-            public override DoubleValue AsReal()=>Inner.AsReal();
-            public override IConstantDispatcher ToIntComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Direct().Payload.Signed);return new IConstantDispatcher((long)AsInt32Direct().Value.Signed);}
-            public override IConstantDispatcher ToUIntComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsUInt64Direct().Payload.Unsigned);return new IConstantDispatcher((ulong)AsUInt32Direct().Value.Unsigned);}
-            public override IConstantDispatcher ToLongComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Checked().Payload.Signed);return new IConstantDispatcher((long)AsInt32Checked().Value.Signed);}
-            public override IConstantDispatcher ToULongComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Wrapped().Payload.Unsigned);return new IConstantDispatcher((ulong)AsInt16Wrapped().Value.Unsigned);}
-            public override IConstantDispatcher ToShortComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64Strict().Payload.Signed);return new IConstantDispatcher((long)AsInt32Wrapped().Value.Signed);}
-            public override IConstantDispatcher ToDoubleComparer(){if(IntPtr.Size==8) return new IConstantDispatcher(AsUInt64Wrapped().Payload.Unsigned);return new IConstantDispatcher((ulong)AsUInt16Wrapped().Value.Unsigned);}
-            public override IConstantValue OnesComplement(){if(IntPtr.Size==8) return new IConstantDispatcher(-((Int64Operand)Inner).Payload.Signed);return new IConstantDispatcher((long)(-((Int32Operand)Inner).Value.Signed));}
-            public override IConstantValue Add(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(a.IsInt32()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((Int32Operand)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((Int32Operand)a).Value.Signed));}if(a.IsNativeInt()) {if(IntPtr.Size==8) return new IConstantDispatcher(AsInt64().Payload.Signed+((IConstantDispatcher)a).AsInt64().Payload.Signed);return new IConstantDispatcher((long)(AsInt32().Value.Signed+((IConstantDispatcher)a).AsInt32().Value.Signed));}else throw new ConstantOperationException();}
+            public override DoubleValue AsDoubleUnsigned()=>Inner.AsDoubleUnsigned();
+            public override NativeIntOperand AsNativeInt(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Direct().Payload.Signed);return new NativeIntOperand((long)AsInt32Direct().Value.Signed);}
+            public override NativeIntOperand AsNativeUInt(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64Direct().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt32Direct().Value.Unsigned);}
+            public override NativeIntOperand AsNativeIntChecked(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64Checked().Payload.Signed);return new NativeIntOperand((long)AsInt32Checked().Value.Signed);}
+            public override NativeIntOperand AsNativeUIntChecked(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64Checked().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt32Checked().Value.Unsigned);}
+            public override NativeIntOperand AsNativeIntCheckedUnsigned(){if(IntPtr.Size==8) return new NativeIntOperand(AsInt64CheckedUnsigned().Payload.Signed);return new NativeIntOperand((long)AsInt32CheckedUnsigned().Value.Signed);}
+            public override NativeIntOperand AsNativeUIntCheckedUnsigned(){if(IntPtr.Size==8) return new NativeIntOperand(AsUInt64CheckedUnsigned().Payload.Unsigned);return new NativeIntOperand((ulong)AsUInt32CheckedUnsigned().Value.Unsigned);}
+            public override IConstantValue Negate(){if(IntPtr.Size==8) return new NativeIntOperand(-((Int64Operand)Inner).Payload.Signed);return new NativeIntOperand((long)(-((Int32Operand)Inner).Value.Signed));}
+            public override IConstantValue Add(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(a.IsInt32()) {if(IntPtr.Size==8) return new NativeIntOperand(AsInt64().Payload.Signed+((Int32Operand)a).AsInt64().Payload.Signed);return new NativeIntOperand((long)(AsInt32().Value.Signed+((Int32Operand)a).Value.Signed));}if(a.IsNativeInt()) {if(IntPtr.Size==8) return new NativeIntOperand(AsInt64().Payload.Signed+((NativeIntOperand)a).AsInt64().Payload.Signed);return new NativeIntOperand((long)(AsInt32().Value.Signed+((NativeIntOperand)a).AsInt32().Value.Signed));}else throw new ConstantOperationException();}
             private static ArgumentBase Arg(IConstantValue a){if(a.IsReference()) a = a.Resolve(); if(!a.IsInt32() && !a.IsNativeInt()) throw new ConstantOperationException(); if(IntPtr.Size==8) return ((ArgumentBase)a).AsInt64(); return ((ArgumentBase)a).AsInt32();}
-            private static IConstantDispatcher Wrap(IConstantValue a){if(IntPtr.Size==8) return new IConstantDispatcher(((Int64Operand)a).Payload.Signed); return new IConstantDispatcher((long)((Int32Operand)a).Value.Signed);}
+            private static NativeIntOperand Wrap(IConstantValue a){if(IntPtr.Size==8) return new NativeIntOperand(((Int64Operand)a).Payload.Signed); return new NativeIntOperand((long)((Int32Operand)a).Value.Signed);}
+            public override IConstantValue AddChecked(IConstantValue a)=>Wrap(Inner.AddChecked(Arg(a)));
+            public override IConstantValue AddCheckedUnsigned(IConstantValue a)=>Wrap(Inner.AddCheckedUnsigned(Arg(a)));
             public override IConstantValue Subtract(IConstantValue a)=>Wrap(Inner.Subtract(Arg(a)));
+            public override IConstantValue SubtractChecked(IConstantValue a)=>Wrap(Inner.SubtractChecked(Arg(a)));
+            public override IConstantValue SubtractCheckedUnsigned(IConstantValue a)=>Wrap(Inner.SubtractCheckedUnsigned(Arg(a)));
             public override IConstantValue Multiply(IConstantValue a)=>Wrap(Inner.Multiply(Arg(a)));
+            public override IConstantValue MultiplyChecked(IConstantValue a)=>Wrap(Inner.MultiplyChecked(Arg(a)));
+            public override IConstantValue MultiplyCheckedUnsigned(IConstantValue a)=>Wrap(Inner.MultiplyCheckedUnsigned(Arg(a)));
             public override IConstantValue Divide(IConstantValue a)=>Wrap(Inner.Divide(Arg(a)));
+            public override IConstantValue DivideUnsigned(IConstantValue a)=>Wrap(Inner.DivideUnsigned(Arg(a)));
             public override IConstantValue Remainder(IConstantValue a)=>Wrap(Inner.Remainder(Arg(a)));
+            public override IConstantValue RemainderUnsigned(IConstantValue a)=>Wrap(Inner.RemainderUnsigned(Arg(a)));
             public override IConstantValue BitwiseAnd(IConstantValue a)=>Wrap(Inner.BitwiseAnd(Arg(a)));
             public override IConstantValue BitwiseOr(IConstantValue a)=>Wrap(Inner.BitwiseOr(Arg(a)));
+            public override IConstantValue OnesComplement()=>Wrap(Inner.OnesComplement());
             public override IConstantValue BitwiseXor(IConstantValue a)=>Wrap(Inner.BitwiseXor(Arg(a)));
             public override IConstantValue ShiftLeft(IConstantValue a)=>Wrap(Inner.ShiftLeft(Arg(a)));
             public override IConstantValue ShiftRight(IConstantValue a)=>Wrap(Inner.ShiftRight(Arg(a)));
-            public override IConstantValue Modulo(IConstantValue a)=>Wrap(Inner.Modulo(Arg(a)));
-            public override IConstantValue Power(IConstantValue a)=>Wrap(Inner.Power(Arg(a)));
-            public override IConstantValue Negate(IConstantValue a)=>Wrap(Inner.Negate(Arg(a)));
-            public override IConstantValue UnaryPlus(IConstantValue a)=>Wrap(Inner.UnaryPlus(Arg(a)));
-            public override IConstantValue LogicalNot(IConstantValue a)=>Wrap(Inner.LogicalNot(Arg(a)));
-            public override IConstantValue Increment()=>Wrap(Inner.Increment());
-            public override IConstantValue Decrement(IConstantValue a)=>Wrap(Inner.Decrement(Arg(a)));
-            public override IConstantValue Maximum(IConstantValue a)=>Wrap(Inner.Maximum(Arg(a)));
-            public override IConstantValue Minimum(IConstantValue a)=>Wrap(Inner.Minimum(Arg(a)));
-            public override IConstantValue RoundTo(IConstantValue a)=>Wrap(Inner.RoundTo(Arg(a)));
-            public override bool IsEqualTo(IConstantValue a)=>Inner.IsEqualTo(Arg(a));
-            public override bool IsNotEqualTo(IConstantValue a)=>Inner.IsNotEqualTo(Arg(a));
-            public override bool IsGreaterThan(IConstantValue a)=>Inner.IsGreaterThan(Arg(a));
-            public override bool IsGreaterOrEqual(IConstantValue a)=>Inner.IsGreaterOrEqual(Arg(a));
+            public override IConstantValue ShiftRightUnsigned(IConstantValue a)=>Wrap(Inner.ShiftRightUnsigned(Arg(a)));
+            public override bool IsGreaterOrEqualInt(IConstantValue a)=>Inner.IsGreaterOrEqualInt(Arg(a));
+            public override bool IsGreaterOrEqualUInt(IConstantValue a)=>Inner.IsGreaterOrEqualUInt(Arg(a));
+            public override bool IsGreaterThanInt(IConstantValue a)=>Inner.IsGreaterThanInt(Arg(a));
+            public override bool IsGreaterThanUInt(IConstantValue a)=>Inner.IsGreaterThanUInt(Arg(a));
+            public IConstantValue ReverseSubtract(IConstantValue a)=>Wrap(Arg(a).Subtract(Inner));
+            public IConstantValue ReverseSubtractChecked(IConstantValue a)=>Wrap(Arg(a).SubtractChecked(Inner));
+            public IConstantValue ReverseSubtractCheckedUnsigned(IConstantValue a)=>Wrap(Arg(a).SubtractCheckedUnsigned(Inner));
             public IConstantValue ReverseDivide(IConstantValue a)=>Wrap(Arg(a).Divide(Inner));
+            public IConstantValue ReverseDivideUnsigned(IConstantValue a)=>Wrap(Arg(a).DivideUnsigned(Inner));
             public IConstantValue ReverseRemainder(IConstantValue a)=>Wrap(Arg(a).Remainder(Inner));
-            public IConstantValue ReverseBitwiseAnd(IConstantValue a)=>Wrap(Arg(a).BitwiseAnd(Inner));
-            public IConstantValue ReverseShiftRight(IConstantValue a)=>Wrap(Arg(a).ShiftRight(Inner));
-            public IConstantValue ReverseModulo(IConstantValue a)=>Wrap(Arg(a).Modulo(Inner));
-            public IConstantValue ReversePower(IConstantValue a)=>Wrap(Arg(a).Power(Inner));
-            public IConstantValue ReverseNegate(IConstantValue a)=>Wrap(Arg(a).Negate(Inner));
+            public IConstantValue ReverseRemainderUnsigned(IConstantValue a)=>Wrap(Arg(a).RemainderUnsigned(Inner));
         }
     }
 }
