@@ -23,7 +23,7 @@ namespace CompressionLib.Codec
             }
         }
 
-        internal static string DecompressStringToBase64(string base64)
+        internal static string DecompressStringFromBase64(string base64)
         {
             using (GZipStream gzip = new GZipStream(new MemoryStream(Convert.FromBase64String(base64)), CompressionMode.Decompress))
             using (StreamReader reader = new StreamReader(gzip, Encoding.UTF8))

@@ -190,7 +190,7 @@ namespace GALVOVEL.Functions
                     continue;
 
 
-                string decompressString = CompressionLib.Codec.ColumnCodec.DecompressStringToBase64(row[key].ToString());
+                string decompressString = CompressionLib.Codec.ColumnCodec.DecompressStringFromBase64(row[key].ToString());
 
 
 
