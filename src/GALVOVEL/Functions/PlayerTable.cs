@@ -88,7 +88,7 @@ namespace GALVOVEL.Functions
             return success;
         }
 
-        internal void CompressResponses(List<string> tables, GalvovelReturnObject returnCallback)
+        internal void DecompressResponses(List<string> tables, GalvovelReturnObject returnCallback)
         {
             try
             {
@@ -124,11 +124,11 @@ namespace GALVOVEL.Functions
             }
         }
 
-        internal void CompressResponsesAsync(List<string> tables, GalvovelReturnObject returnCallback, System.Action decompressCallback)
+        internal void DecompressResponsesAsync(List<string> tables, GalvovelReturnObject returnCallback, System.Action decompressCallback)
         {
             Galvovel.GetNetworkManager().SendTask
             (
-               () => CompressResponses(tables, returnCallback),
+               () => DecompressResponses(tables, returnCallback),
                decompressCallback
             );
         }
@@ -577,7 +577,7 @@ namespace GALVOVEL.Functions
 
         #endregion
         #region Get Data
-        private static readonly string whereOwnnerInDate = "where={{\"owner_inDate\":{{\"operator\":\"EQ\",\"value\":\"{0}\"}}}}";
+        private static readonly string whereOwnerInDate = "where={{\"owner_inDate\":{{\"operator\":\"EQ\",\"value\":\"{0}\"}}}}";
         private readonly string whereBlank = "where={}";
         private SortedList CreateOwnWhere()
         {
@@ -628,7 +628,7 @@ namespace GALVOVEL.Functions
                     throw new Exception("ownerInDate is null or empty");
                 }
 
-                return string.Format(whereOwnnerInDate, ownerInDate);
+                return string.Format(whereOwnerInDate, ownerInDate);
             }
         }
 
@@ -716,11 +716,11 @@ namespace GALVOVEL.Functions
             }
         }
 
-        private GalvovelReturnObject GetDataCmd(string tableName, TableQuery paramString, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, TableReadScope getDataType)
+        private GalvovelReturnObject GetDataCmd(string tableName, TableQuery query, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, TableReadScope getDataType)
         {
             try
             {
-                string wherePlusLimit = paramString.BuildQuery();
+                string wherePlusLimit = query.BuildQuery();
 
                 return GetData(tableName, wherePlusLimit, select, limit, firstKey, tableSortOrder, getDataType);
             }
@@ -755,11 +755,11 @@ namespace GALVOVEL.Functions
         }
 
 
-        private void GetDataCmd(string tableName, TableQuery paramString, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, TableReadScope getDataType, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        private void GetDataCmd(string tableName, TableQuery query, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, TableReadScope getDataType, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
             try
             {
-                string wherePlusLimit = paramString.BuildQuery();
+                string wherePlusLimit = query.BuildQuery();
 
                 GetData(tableName, wherePlusLimit, select, limit, firstKey, tableSortOrder, getDataType, callback);
             }
@@ -1465,7 +1465,7 @@ namespace GALVOVEL.Functions
                     return compressGalvovelReturnObject;
                 }
 
-                CompressResponses(tables, returnCallback);
+                DecompressResponses(tables, returnCallback);
 
                 return returnCallback;
             }
@@ -1519,7 +1519,7 @@ namespace GALVOVEL.Functions
                                         tables.Add(transactionData.table);
                                     }
 
-                                    CompressResponsesAsync(tables, bro, () => galvovelCallback(bro));
+                                    DecompressResponsesAsync(tables, bro, () => galvovelCallback(bro));
 
                                 }
                                 catch (Exception e)
@@ -1598,9 +1598,9 @@ namespace GALVOVEL.Functions
         /// <summary>
         /// Query multiple tables simultaneously (Write)
         /// </summary>  
-        /// <param name="transactionRead">Transaction query setting values</param>
+        /// <param name="transactionWrite">Transaction query setting values</param>
         /// <returns></returns>
-        public GalvovelReturnObject TransactionWrite(PlayerTableTransactionWrite transactionRead)
+        public GalvovelReturnObject TransactionWrite(PlayerTableTransactionWrite transactionWrite)
         {
             GalvovelReturnObject compressGalvovelReturnObject;
             if (TryLoadTableInfo(out compressGalvovelReturnObject) == false)
@@ -1608,15 +1608,15 @@ namespace GALVOVEL.Functions
                 return compressGalvovelReturnObject;
             }
 
-            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(GetTransactionWriteCmd(transactionRead.playerDataTransactionDatas.ToArray()), true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(GetTransactionWriteCmd(transactionWrite.playerDataTransactionDatas.ToArray()), true);
         }
 
         /// <summary>
         /// Query multiple tables simultaneously (Write)
         /// </summary>  
-        /// <param name="transactionRead">Transaction query setting values / galvovelCallback: callback after query completed</param>
+        /// <param name="transactionWrite">Transaction query setting values / galvovelCallback: callback after query completed</param>
         /// <returns></returns>
-        public void TransactionWrite(PlayerTableTransactionWrite transactionRead, Galvovel.GalvovelCallback<GalvovelReturnObject> galvovelCallback)
+        public void TransactionWrite(PlayerTableTransactionWrite transactionWrite, Galvovel.GalvovelCallback<GalvovelReturnObject> galvovelCallback)
         {
             EnsureTableInfoLoaded
             (
@@ -1634,7 +1634,7 @@ namespace GALVOVEL.Functions
 
                         Galvovel.GetNetworkManager().SendTask(() =>
                 {
-                    writeRequest = GetTransactionWriteCmd(transactionRead.playerDataTransactionDatas.ToArray());
+                    writeRequest = GetTransactionWriteCmd(transactionWrite.playerDataTransactionDatas.ToArray());
                 }, () =>
                 {
                     Galvovel.GetNetworkManager().SendRequestAsync<GalvovelReturnObject>(writeRequest, galvovelCallback, true);
