@@ -39,21 +39,21 @@ namespace GALVOVEL.Functions
         internal void CompressTableAsync(string tableName, Param data, System.Action<GalvovelReturnObject> compressCallback)
         {
 
-            GalvovelReturnObject callback = null;
+            GalvovelReturnObject errorBro = null;
 
             Galvovel.GetNetworkManager().SendTask(() =>
                {
-                   TryCompressParams(tableName, data, out callback);
+                   TryCompressParams(tableName, data, out errorBro);
                },
                () =>
                {
-                   compressCallback(callback);
+                   compressCallback(errorBro);
                }
             );
         }
-        internal bool TryCompressParams(string tableName, Param param, out GalvovelReturnObject callback)
+        internal bool TryCompressParams(string tableName, Param param, out GalvovelReturnObject errorBro)
         {
-            callback = null;
+            errorBro = null;
             bool success = false;
 
             try
@@ -78,21 +78,21 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                callback = new GalvovelReturnObject();
-                callback.StatusCode = 400;
-                callback.ErrorCode = "Exception";
-                callback.Message = e.Message + " in " + tableName + " table";
+                errorBro = new GalvovelReturnObject();
+                errorBro.StatusCode = 400;
+                errorBro.ErrorCode = "Exception";
+                errorBro.Message = e.Message + " in " + tableName + " table";
                 success = false;
             }
 
             return success;
         }
 
-        internal void DecompressResponses(List<string> tables, GalvovelReturnObject returnCallback)
+        internal void DecompressResponses(List<string> tables, GalvovelReturnObject bro)
         {
             try
             {
-                JsonData json = returnCallback.GetFlattenJSON();
+                JsonData json = bro.GetFlattenJSON();
 
                 bool hasDecompress = false;
                 for (int i = 0; i < tables.Count; ++i)
@@ -111,40 +111,40 @@ namespace GALVOVEL.Functions
                         return ((char)int.Parse(m.Groups["Value"].Value, NumberStyles.HexNumber)).ToString();
                     });
 
-                    returnCallback.SetReturnValue(jsonString);
+                    bro.SetReturnValue(jsonString);
                 }
             }
             catch (Exception e)
             {
-                returnCallback.StatusCode = 400;
-                returnCallback.ErrorCode = "CompressionError";
-                returnCallback.Message = e.Message;
-                returnCallback.ClearReturnValue();
+                bro.StatusCode = 400;
+                bro.ErrorCode = "CompressionError";
+                bro.Message = e.Message;
+                bro.ClearReturnValue();
 
             }
         }
 
-        internal void DecompressResponsesAsync(List<string> tables, GalvovelReturnObject returnCallback, System.Action decompressCallback)
+        internal void DecompressResponsesAsync(List<string> tables, GalvovelReturnObject bro, System.Action decompressCallback)
         {
             Galvovel.GetNetworkManager().SendTask
             (
-               () => DecompressResponses(tables, returnCallback),
+               () => DecompressResponses(tables, bro),
                decompressCallback
             );
         }
-        internal void DecompressResponseAsync(string tableName, GalvovelReturnObject returnCallback, System.Action<GalvovelReturnObject> decompressCallback)
+        internal void DecompressResponseAsync(string tableName, GalvovelReturnObject bro, System.Action<GalvovelReturnObject> decompressCallback)
         {
             Galvovel.GetNetworkManager().SendTask
             (
-               () => DecompressResponse(tableName, returnCallback),
-               () => decompressCallback(returnCallback)
+               () => DecompressResponse(tableName, bro),
+               () => decompressCallback(bro)
             );
         }
-        internal void DecompressResponse(string tableName, GalvovelReturnObject returnCallback)
+        internal void DecompressResponse(string tableName, GalvovelReturnObject bro)
         {
             try
             {
-                JsonData json = returnCallback.GetFlattenJSON();
+                JsonData json = bro.GetFlattenJSON();
 
                 if (json.ContainsKey("row"))
                 {
@@ -168,15 +168,15 @@ namespace GALVOVEL.Functions
                     return ((char)int.Parse(m.Groups["Value"].Value, NumberStyles.HexNumber)).ToString();
                 });
 
-                returnCallback.SetReturnValue(jsonString);
+                bro.SetReturnValue(jsonString);
 
             }
             catch (Exception e)
             {
-                returnCallback.StatusCode = 400;
-                returnCallback.ErrorCode = "CompressionError";
-                returnCallback.Message = e.Message;
-                returnCallback.ClearReturnValue();
+                bro.StatusCode = 400;
+                bro.ErrorCode = "CompressionError";
+                bro.Message = e.Message;
+                bro.ClearReturnValue();
 
             }
         }
@@ -224,11 +224,11 @@ namespace GALVOVEL.Functions
                 checkTableResultCallback(true, null);
             }
             else
-                GetTableInfoAsync((callback) =>
+                GetTableInfoAsync((bro) =>
                 {
-                    if (callback.IsSuccess())
+                    if (bro.IsSuccess())
                     {
-                        JsonData jsonData = callback.GetReturnValuetoJSON();
+                        JsonData jsonData = bro.GetReturnValuetoJSON();
 
                         foreach (JsonData table in jsonData["tables"])
                         {
@@ -247,7 +247,7 @@ namespace GALVOVEL.Functions
                     }
                     else
                     {
-                        checkTableResultCallback(false, callback);
+                        checkTableResultCallback(false, bro);
                     }
                 }
                 );
@@ -393,18 +393,18 @@ namespace GALVOVEL.Functions
             realBody.Add("tableName", tableName);
             realBody.Add("params", copyParam);
 
-            GalvovelReturnObject callback;
+            GalvovelReturnObject errorBro;
 
-            if (!TryLoadTableInfo(out callback))
+            if (!TryLoadTableInfo(out errorBro))
             {
-                return callback;
+                return errorBro;
             }
 
             if (HasCompressColumns(tableName))
             {
-                if (TryCompressParams(tableName, copyParam, out callback) == false)
+                if (TryCompressParams(tableName, copyParam, out errorBro) == false)
                 {
-                    return callback;
+                    return errorBro;
                 }
             }
 
@@ -773,11 +773,11 @@ namespace GALVOVEL.Functions
         {
             Galvovel.GetNetworkManager().SendRequestAsync<GalvovelReturnObject>(GetDataCmd(tableName, wherePlusLimit, select, limit, firstKey, tableSortOrder, getDataType),
 
-              (getDataCallback) =>
+              (bro) =>
               {
-                  if (getDataCallback.IsSuccess() == false)
+                  if (bro.IsSuccess() == false)
                   {
-                      callback(getDataCallback);
+                      callback(bro);
                       return;
                   }
 
@@ -791,11 +791,11 @@ namespace GALVOVEL.Functions
                           }
                           else if (HasCompressColumns(tableName))
                           {
-                              DecompressResponseAsync(tableName, getDataCallback, (decompressBro) => callback(decompressBro));
+                              DecompressResponseAsync(tableName, bro, (decompressBro) => callback(decompressBro));
                           }
                           else
                           {
-                              callback(getDataCallback);
+                              callback(bro);
                           }
                       }
                   );
@@ -1443,13 +1443,13 @@ namespace GALVOVEL.Functions
         /// <returns></returns>
         public GalvovelReturnObject TransactionRead(PlayerTableTransactionRead transactionRead)
         {
-            GalvovelReturnObject returnCallback = Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(GetTransactionReadCmd(transactionRead.playerDataTransactionDatas.ToArray()), true);
+            GalvovelReturnObject bro = Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(GetTransactionReadCmd(transactionRead.playerDataTransactionDatas.ToArray()), true);
 
             try
             {
-                if (returnCallback.IsSuccess() == false)
+                if (bro.IsSuccess() == false)
                 {
-                    return returnCallback;
+                    return bro;
                 }
 
                 List<string> tables = new List<string>();
@@ -1465,9 +1465,9 @@ namespace GALVOVEL.Functions
                     return compressGalvovelReturnObject;
                 }
 
-                DecompressResponses(tables, returnCallback);
+                DecompressResponses(tables, bro);
 
-                return returnCallback;
+                return bro;
             }
             catch (Exception e)
             {
@@ -1663,17 +1663,17 @@ namespace GALVOVEL.Functions
             param1.Add("tableName", tableName);
             param1.Add("params", copyParam);
 
-            GalvovelReturnObject callback;
-            if (TryLoadTableInfo(out callback) == false)
+            GalvovelReturnObject errorBro;
+            if (TryLoadTableInfo(out errorBro) == false)
             {
-                return callback;
+                return errorBro;
             }
 
             if (HasCompressColumns(tableName))
             {
-                if (TryCompressParams(tableName, copyParam, out callback) == false)
+                if (TryCompressParams(tableName, copyParam, out errorBro) == false)
                 {
-                    return callback;
+                    return errorBro;
                 }
             }
 
@@ -1843,17 +1843,17 @@ namespace GALVOVEL.Functions
             param1.Add("tableName", tableName);
             param1.Add("params", copyParam);
 
-            GalvovelReturnObject callback;
-            if (TryLoadTableInfo(out callback) == false)
+            GalvovelReturnObject errorBro;
+            if (TryLoadTableInfo(out errorBro) == false)
             {
-                return callback;
+                return errorBro;
             }
 
             if (HasCompressColumns(tableName))
             {
-                if (TryCompressParams(tableName, copyParam, out callback) == false)
+                if (TryCompressParams(tableName, copyParam, out errorBro) == false)
                 {
-                    return callback;
+                    return errorBro;
                 }
             }
 
