@@ -319,8 +319,8 @@ namespace GALVOVEL.Functions
                         GalvovelTableInfoItem galvovelTableInfoItem = new GalvovelTableInfoItem();
                         galvovelTableInfoItem.tableName = tables[i]["tableName"].ToString();
                         galvovelTableInfoItem.tableExplaination = tables[i]["tableExplaination"].ToString();
-                        galvovelTableInfoItem.isChecked = tables[i]["isChecked"].ToString() == "true" ? true : false;
-                        galvovelTableInfoItem.hasSchema = tables[i]["hasSchema"].ToString() == "true" ? true : false;
+                        galvovelTableInfoItem.isChecked = tables[i]["isChecked"].ToString() == "true";
+                        galvovelTableInfoItem.hasSchema = tables[i]["hasSchema"].ToString() == "true";
 
                         tableList.Add(galvovelTableInfoItem);
                     }
