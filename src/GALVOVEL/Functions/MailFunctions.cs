@@ -244,26 +244,26 @@ namespace GALVOVEL.Functions
 					var postList = jsonPost["postList"];
 					for (var i = 0; i < postList.Count; i++)
 					{
-						var tmp = new GalvovelMailItem();
-						tmp.inDate = postList[i]["inDate"].ToString();
-						tmp.title = postList[i]["title"].ToString();
-						tmp.postType = mailType;
+						var mail = new GalvovelMailItem();
+						mail.inDate = postList[i]["inDate"].ToString();
+						mail.title = postList[i]["title"].ToString();
+						mail.postType = mailType;
 						if (mailType == MailType.Admin || mailType == MailType.User || mailType == MailType.Rank)
 						{
-							tmp.content = postList[i]["content"].ToString();
-							tmp.expirationDate = postList[i]["expirationDate"].ToString();
-							tmp.reservationDate = postList[i]["reservationDate"].ToString();
-							tmp.nickname = postList[i]["nickname"]?.ToString();
-							tmp.sentDate = postList[i]["sentDate"].ToString();
+							mail.content = postList[i]["content"].ToString();
+							mail.expirationDate = postList[i]["expirationDate"].ToString();
+							mail.reservationDate = postList[i]["reservationDate"].ToString();
+							mail.nickname = postList[i]["nickname"]?.ToString();
+							mail.sentDate = postList[i]["sentDate"].ToString();
 
 							if (postList[i].ContainsKey("author"))
 							{
-								tmp.author = postList[i]["author"].ToString();
+								mail.author = postList[i]["author"].ToString();
 							}
 
 							if (postList[i].ContainsKey("rankType"))
 							{
-								tmp.rankType = postList[i]["rankType"].ToString();
+								mail.rankType = postList[i]["rankType"].ToString();
 							}
 						}
 
@@ -272,20 +272,20 @@ namespace GALVOVEL.Functions
 							for (var j = 0; j < postList[i]["items"].Count; j++)
 							{
 								var json = postList[i]["items"][j];
-								var count = new GalvovelMailContentItem();
-								count.itemCount = json["itemCount"].ToString();
-								count.chartName = (json.ContainsKey("chartName")) ? json["chartName"].ToString() : string.Empty;
-								count.chartFileName = json["item"]["chartFileName"].ToString();
+								var item = new GalvovelMailContentItem();
+								item.itemCount = json["itemCount"].ToString();
+								item.chartName = (json.ContainsKey("chartName")) ? json["chartName"].ToString() : string.Empty;
+								item.chartFileName = json["item"]["chartFileName"].ToString();
 								foreach (string key in json["item"].Keys)
 								{
-									count.itemInfo.Add(key, json["item"][key].ToString());
+									item.itemInfo.Add(key, json["item"][key].ToString());
 								}
 
-								tmp.items.Add(count);
+								mail.items.Add(item);
 							}
 						}
 
-						this._list.Add(tmp);
+						this._list.Add(mail);
 					}
 				}
 				catch (Exception e)
@@ -302,32 +302,32 @@ namespace GALVOVEL.Functions
 			/// <returns>Return only Success Response</returns>
 			public List<List<GalvovelMailContentItem>> GetReturnValueByMailContentItemListList(MailType mailType)
 			{
-				var switchResult = new List<List<GalvovelMailContentItem>>();
+				var itemLists = new List<List<GalvovelMailContentItem>>();
 				try
 				{
 					if (IsSuccess())
 					{
-						foreach (JsonData accountInfos in GetFlattenJSON()["postItems"])
+						foreach (JsonData mailItems in GetFlattenJSON()["postItems"])
 						{
 							var itemList = new List<GalvovelMailContentItem>();
-							if (accountInfos.Count > 0)
+							if (mailItems.Count > 0)
 							{
-								foreach (JsonData json in accountInfos)
+								foreach (JsonData json in mailItems)
 								{
-									var count = new GalvovelMailContentItem();
-									count.chartFileName = json["item"]["chartFileName"].ToString();
-									count.chartName = (json.ContainsKey("chartName")) ? json["chartName"].ToString() : string.Empty;
-									count.itemCount = json["itemCount"].ToString();
+									var item = new GalvovelMailContentItem();
+									item.chartFileName = json["item"]["chartFileName"].ToString();
+									item.chartName = (json.ContainsKey("chartName")) ? json["chartName"].ToString() : string.Empty;
+									item.itemCount = json["itemCount"].ToString();
 									foreach (string key in json["item"].Keys)
 									{
-										count.itemInfo.Add(key, json["item"][key].ToString());
+										item.itemInfo.Add(key, json["item"][key].ToString());
 									}
 
-									itemList.Add(count);
+									itemList.Add(item);
 								}
 							}
 
-							switchResult.Add(itemList);
+							itemLists.Add(itemList);
 						}
 					}
 				}
@@ -336,7 +336,7 @@ namespace GALVOVEL.Functions
 					Diagnostics2.Logger.LogError("GetReturnValueByMailContentItemListList : " + e.Message);
 				}
 
-				return switchResult;
+				return itemLists;
 			}
 		}
 
@@ -345,7 +345,7 @@ namespace GALVOVEL.Functions
 			/// <returns>Return only Success Response</returns>
 			public List<GalvovelMailContentItem> GetReturnValueByMailContentItemList(MailType mailType)
 			{
-				var switchResult = new List<GalvovelMailContentItem>();
+				var items = new List<GalvovelMailContentItem>();
 				try
 				{
 					if (IsSuccess())
@@ -353,16 +353,16 @@ namespace GALVOVEL.Functions
 						JsonData contents = GetFlattenJSON()["postItems"];
 						foreach (JsonData json in contents)
 						{
-							var count = new GalvovelMailContentItem();
-							count.itemCount = json["itemCount"].ToString();
-							count.chartName = (json.ContainsKey("chartName")) ? json["chartName"].ToString() : string.Empty;
-							count.chartFileName = json["item"]["chartFileName"].ToString();
+							var item = new GalvovelMailContentItem();
+							item.itemCount = json["itemCount"].ToString();
+							item.chartName = (json.ContainsKey("chartName")) ? json["chartName"].ToString() : string.Empty;
+							item.chartFileName = json["item"]["chartFileName"].ToString();
 							foreach (string key in json["item"].Keys)
 							{
-								count.itemInfo.Add(key, json["item"][key].ToString());
+								item.itemInfo.Add(key, json["item"][key].ToString());
 							}
 
-							switchResult.Add(count);
+							items.Add(item);
 						}
 					}
 				}
@@ -371,7 +371,7 @@ namespace GALVOVEL.Functions
 					Diagnostics2.Logger.LogError("GetReturnValueByMailContentItemList : " + e.Message);
 				}
 
-				return switchResult;
+				return items;
 			}
 		}
 	}
