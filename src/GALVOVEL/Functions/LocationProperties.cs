@@ -99,12 +99,12 @@ namespace GALVOVEL.Functions
 			}
 
 			var url = locationBro.GetReturnValuetoJSON()["url"].ToString();
-			var r1 = Galvovel.GetNetworkManager().SendRequestWithoutBro(new Messages.ApiRequest(new App.Sessions.SessionKey(
+			var response = Galvovel.GetNetworkManager().SendRequestWithoutBro(new Messages.ApiRequest(new App.Sessions.SessionKey(
 				ApiRoutes.HttpMethod2.GET, ApiRoutes.RequestFlag.Non, url, "Galvovel.Utils.LoadLocalProperties"), null), true);
 
 			try
 			{
-				ApplyLocationResponse(r1);
+				ApplyLocationResponse(response);
 			}
 			catch (Exception e)
 			{
