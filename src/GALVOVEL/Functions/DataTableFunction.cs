@@ -111,9 +111,9 @@ namespace GALVOVEL.Functions
                 if (string.IsNullOrEmpty(dataTableName)) AddAndSaveLocalAsync(fileId, bro, onCompleted);
                 else AddAndSaveLocalAsync(dataTableName, bro, onCompleted);
             }
-            catch (Exception e2)
+            catch (Exception e)
             {
-                Diagnostics2.Logger.LogWarning(string.Format("Fail To Save Chart\n{0}", e2.ToString()));
+                Diagnostics2.Logger.LogWarning(string.Format("Fail To Save Chart\n{0}", e.ToString()));
                 onCompleted();
             }
         }
@@ -150,9 +150,9 @@ namespace GALVOVEL.Functions
 
                     string dataTableName = (useChartName ? table.chartName : table.selectedChartFileId);
 
-                    Galvovel.GetNetworkManager().SendRequestAsync<GalvovelDataTableReturnObject>(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetChartTableContent, new object[] { fileId }), bro2 =>
+                    Galvovel.GetNetworkManager().SendRequestAsync<GalvovelDataTableReturnObject>(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetChartTableContent, new object[] { fileId }), contentBro =>
                     {
-                        SaveContentToLocalAsync(bro2, fileId, dataTableName, () => SaveTableQueueAsync(useChartName, queue, galvovelCallback, bro));
+                        SaveContentToLocalAsync(contentBro, fileId, dataTableName, () => SaveTableQueueAsync(useChartName, queue, galvovelCallback, bro));
                     }, true);
                 }
                 else
