@@ -20,8 +20,7 @@ namespace GALVOVEL.Functions {
                 throw new Exception("Failed to get server time");
             }
             string s_time = GetReturnValuetoJSON()["utcTime"].ToString();
-            DateTime converted_time = TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(s_time));
-            return converted_time;
+            return TimeZoneInfo.ConvertTimeToUtc(DateTime.Parse(s_time));
         }
         public DateTime GetServerTimeByCurrentDateTime()
         {
