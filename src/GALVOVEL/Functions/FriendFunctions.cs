@@ -330,7 +330,7 @@ namespace GALVOVEL.Functions
 
 
 
-        #region 7. GetSentFriendRequestList
+        #region 7. GalvovelFriendRequestItem
 
         public class GalvovelFriendRequestItem
         {
