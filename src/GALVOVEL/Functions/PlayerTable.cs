@@ -39,21 +39,21 @@ namespace GALVOVEL.Functions
         internal void CompressTableAsync(string tableName, Param data, System.Action<GalvovelReturnObject> compressCallback)
         {
 
-            GalvovelReturnObject callback = null;
+            GalvovelReturnObject errorBro = null;
 
             Galvovel.GetNetworkManager().SendTask(() =>
                {
-                   TryCompressParams(tableName, data, out callback);
+                   TryCompressParams(tableName, data, out errorBro);
                },
                () =>
                {
-                   compressCallback(callback);
+                   compressCallback(errorBro);
                }
             );
         }
-        internal bool TryCompressParams(string tableName, Param param, out GalvovelReturnObject callback)
+        internal bool TryCompressParams(string tableName, Param param, out GalvovelReturnObject errorBro)
         {
-            callback = null;
+            errorBro = null;
             bool success = false;
 
             try
@@ -78,21 +78,21 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                callback = new GalvovelReturnObject();
-                callback.StatusCode = 400;
-                callback.ErrorCode = "Exception";
-                callback.Message = e.Message + " in " + tableName + " table";
+                errorBro = new GalvovelReturnObject();
+                errorBro.StatusCode = 400;
+                errorBro.ErrorCode = "Exception";
+                errorBro.Message = e.Message + " in " + tableName + " table";
                 success = false;
             }
 
             return success;
         }
 
-        internal void CompressResponses(List<string> tables, GalvovelReturnObject returnCallback)
+        internal void DecompressResponses(List<string> tables, GalvovelReturnObject bro)
         {
             try
             {
-                JsonData json = returnCallback.GetFlattenJSON();
+                JsonData json = bro.GetFlattenJSON();
 
                 bool hasDecompress = false;
                 for (int i = 0; i < tables.Count; ++i)
@@ -111,40 +111,40 @@ namespace GALVOVEL.Functions
                         return ((char)int.Parse(m.Groups["Value"].Value, NumberStyles.HexNumber)).ToString();
                     });
 
-                    returnCallback.SetReturnValue(jsonString);
+                    bro.SetReturnValue(jsonString);
                 }
             }
             catch (Exception e)
             {
-                returnCallback.StatusCode = 400;
-                returnCallback.ErrorCode = "CompressionError";
-                returnCallback.Message = e.Message;
-                returnCallback.ClearReturnValue();
+                bro.StatusCode = 400;
+                bro.ErrorCode = "CompressionError";
+                bro.Message = e.Message;
+                bro.ClearReturnValue();
 
             }
         }
 
-        internal void CompressResponsesAsync(List<string> tables, GalvovelReturnObject returnCallback, System.Action decompressCallback)
+        internal void DecompressResponsesAsync(List<string> tables, GalvovelReturnObject bro, System.Action decompressCallback)
         {
             Galvovel.GetNetworkManager().SendTask
             (
-               () => CompressResponses(tables, returnCallback),
+               () => DecompressResponses(tables, bro),
                decompressCallback
             );
         }
-        internal void DecompressResponseAsync(string tableName, GalvovelReturnObject returnCallback, System.Action<GalvovelReturnObject> decompressCallback)
+        internal void DecompressResponseAsync(string tableName, GalvovelReturnObject bro, System.Action<GalvovelReturnObject> decompressCallback)
         {
             Galvovel.GetNetworkManager().SendTask
             (
-               () => DecompressResponse(tableName, returnCallback),
-               () => decompressCallback(returnCallback)
+               () => DecompressResponse(tableName, bro),
+               () => decompressCallback(bro)
             );
         }
-        internal void DecompressResponse(string tableName, GalvovelReturnObject returnCallback)
+        internal void DecompressResponse(string tableName, GalvovelReturnObject bro)
         {
             try
             {
-                JsonData json = returnCallback.GetFlattenJSON();
+                JsonData json = bro.GetFlattenJSON();
 
                 if (json.ContainsKey("row"))
                 {
@@ -168,15 +168,15 @@ namespace GALVOVEL.Functions
                     return ((char)int.Parse(m.Groups["Value"].Value, NumberStyles.HexNumber)).ToString();
                 });
 
-                returnCallback.SetReturnValue(jsonString);
+                bro.SetReturnValue(jsonString);
 
             }
             catch (Exception e)
             {
-                returnCallback.StatusCode = 400;
-                returnCallback.ErrorCode = "CompressionError";
-                returnCallback.Message = e.Message;
-                returnCallback.ClearReturnValue();
+                bro.StatusCode = 400;
+                bro.ErrorCode = "CompressionError";
+                bro.Message = e.Message;
+                bro.ClearReturnValue();
 
             }
         }
@@ -190,7 +190,7 @@ namespace GALVOVEL.Functions
                     continue;
 
 
-                string decompressString = CompressionLib.Codec.ColumnCodec.DecompressStringToBase64(row[key].ToString());
+                string decompressString = CompressionLib.Codec.ColumnCodec.DecompressStringFromBase64(row[key].ToString());
 
 
 
@@ -224,11 +224,11 @@ namespace GALVOVEL.Functions
                 checkTableResultCallback(true, null);
             }
             else
-                GetTableInfoAsync((callback) =>
+                GetTableInfoAsync((bro) =>
                 {
-                    if (callback.IsSuccess())
+                    if (bro.IsSuccess())
                     {
-                        JsonData jsonData = callback.GetReturnValuetoJSON();
+                        JsonData jsonData = bro.GetReturnValuetoJSON();
 
                         foreach (JsonData table in jsonData["tables"])
                         {
@@ -247,7 +247,7 @@ namespace GALVOVEL.Functions
                     }
                     else
                     {
-                        checkTableResultCallback(false, callback);
+                        checkTableResultCallback(false, bro);
                     }
                 }
                 );
@@ -319,8 +319,8 @@ namespace GALVOVEL.Functions
                         GalvovelTableInfoItem galvovelTableInfoItem = new GalvovelTableInfoItem();
                         galvovelTableInfoItem.tableName = tables[i]["tableName"].ToString();
                         galvovelTableInfoItem.tableExplaination = tables[i]["tableExplaination"].ToString();
-                        galvovelTableInfoItem.isChecked = tables[i]["isChecked"].ToString() == "true" ? true : false;
-                        galvovelTableInfoItem.hasSchema = tables[i]["hasSchema"].ToString() == "true" ? true : false;
+                        galvovelTableInfoItem.isChecked = tables[i]["isChecked"].ToString() == "true";
+                        galvovelTableInfoItem.hasSchema = tables[i]["hasSchema"].ToString() == "true";
 
                         tableList.Add(galvovelTableInfoItem);
                     }
@@ -393,18 +393,18 @@ namespace GALVOVEL.Functions
             realBody.Add("tableName", tableName);
             realBody.Add("params", copyParam);
 
-            GalvovelReturnObject callback;
+            GalvovelReturnObject errorBro;
 
-            if (!TryLoadTableInfo(out callback))
+            if (!TryLoadTableInfo(out errorBro))
             {
-                return callback;
+                return errorBro;
             }
 
             if (HasCompressColumns(tableName))
             {
-                if (TryCompressParams(tableName, copyParam, out callback) == false)
+                if (TryCompressParams(tableName, copyParam, out errorBro) == false)
                 {
-                    return callback;
+                    return errorBro;
                 }
             }
 
@@ -577,7 +577,7 @@ namespace GALVOVEL.Functions
 
         #endregion
         #region Get Data
-        private static readonly string whereOwnnerInDate = "where={{\"owner_inDate\":{{\"operator\":\"EQ\",\"value\":\"{0}\"}}}}";
+        private static readonly string whereOwnerInDate = "where={{\"owner_inDate\":{{\"operator\":\"EQ\",\"value\":\"{0}\"}}}}";
         private readonly string whereBlank = "where={}";
         private SortedList CreateOwnWhere()
         {
@@ -628,7 +628,7 @@ namespace GALVOVEL.Functions
                     throw new Exception("ownerInDate is null or empty");
                 }
 
-                return string.Format(whereOwnnerInDate, ownerInDate);
+                return string.Format(whereOwnerInDate, ownerInDate);
             }
         }
 
@@ -716,11 +716,11 @@ namespace GALVOVEL.Functions
             }
         }
 
-        private GalvovelReturnObject GetDataCmd(string tableName, TableQuery paramString, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, TableReadScope getDataType)
+        private GalvovelReturnObject GetDataCmd(string tableName, TableQuery query, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, TableReadScope getDataType)
         {
             try
             {
-                string wherePlusLimit = paramString.BuildQuery();
+                string wherePlusLimit = query.BuildQuery();
 
                 return GetData(tableName, wherePlusLimit, select, limit, firstKey, tableSortOrder, getDataType);
             }
@@ -755,11 +755,11 @@ namespace GALVOVEL.Functions
         }
 
 
-        private void GetDataCmd(string tableName, TableQuery paramString, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, TableReadScope getDataType, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
+        private void GetDataCmd(string tableName, TableQuery query, string[] select, int limit, FirstKey firstKey, TableSortOrder tableSortOrder, TableReadScope getDataType, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
             try
             {
-                string wherePlusLimit = paramString.BuildQuery();
+                string wherePlusLimit = query.BuildQuery();
 
                 GetData(tableName, wherePlusLimit, select, limit, firstKey, tableSortOrder, getDataType, callback);
             }
@@ -773,11 +773,11 @@ namespace GALVOVEL.Functions
         {
             Galvovel.GetNetworkManager().SendRequestAsync<GalvovelReturnObject>(GetDataCmd(tableName, wherePlusLimit, select, limit, firstKey, tableSortOrder, getDataType),
 
-              (getDataCallback) =>
+              (bro) =>
               {
-                  if (getDataCallback.IsSuccess() == false)
+                  if (bro.IsSuccess() == false)
                   {
-                      callback(getDataCallback);
+                      callback(bro);
                       return;
                   }
 
@@ -791,11 +791,11 @@ namespace GALVOVEL.Functions
                           }
                           else if (HasCompressColumns(tableName))
                           {
-                              DecompressResponseAsync(tableName, getDataCallback, (decompressBro) => callback(decompressBro));
+                              DecompressResponseAsync(tableName, bro, (decompressBro) => callback(decompressBro));
                           }
                           else
                           {
-                              callback(getDataCallback);
+                              callback(bro);
                           }
                       }
                   );
@@ -1443,13 +1443,13 @@ namespace GALVOVEL.Functions
         /// <returns></returns>
         public GalvovelReturnObject TransactionRead(PlayerTableTransactionRead transactionRead)
         {
-            GalvovelReturnObject returnCallback = Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(GetTransactionReadCmd(transactionRead.playerDataTransactionDatas.ToArray()), true);
+            GalvovelReturnObject bro = Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(GetTransactionReadCmd(transactionRead.playerDataTransactionDatas.ToArray()), true);
 
             try
             {
-                if (returnCallback.IsSuccess() == false)
+                if (bro.IsSuccess() == false)
                 {
-                    return returnCallback;
+                    return bro;
                 }
 
                 List<string> tables = new List<string>();
@@ -1465,9 +1465,9 @@ namespace GALVOVEL.Functions
                     return compressGalvovelReturnObject;
                 }
 
-                CompressResponses(tables, returnCallback);
+                DecompressResponses(tables, bro);
 
-                return returnCallback;
+                return bro;
             }
             catch (Exception e)
             {
@@ -1519,7 +1519,7 @@ namespace GALVOVEL.Functions
                                         tables.Add(transactionData.table);
                                     }
 
-                                    CompressResponsesAsync(tables, bro, () => galvovelCallback(bro));
+                                    DecompressResponsesAsync(tables, bro, () => galvovelCallback(bro));
 
                                 }
                                 catch (Exception e)
@@ -1598,9 +1598,9 @@ namespace GALVOVEL.Functions
         /// <summary>
         /// Query multiple tables simultaneously (Write)
         /// </summary>  
-        /// <param name="transactionRead">Transaction query setting values</param>
+        /// <param name="transactionWrite">Transaction query setting values</param>
         /// <returns></returns>
-        public GalvovelReturnObject TransactionWrite(PlayerTableTransactionWrite transactionRead)
+        public GalvovelReturnObject TransactionWrite(PlayerTableTransactionWrite transactionWrite)
         {
             GalvovelReturnObject compressGalvovelReturnObject;
             if (TryLoadTableInfo(out compressGalvovelReturnObject) == false)
@@ -1608,15 +1608,15 @@ namespace GALVOVEL.Functions
                 return compressGalvovelReturnObject;
             }
 
-            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(GetTransactionWriteCmd(transactionRead.playerDataTransactionDatas.ToArray()), true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(GetTransactionWriteCmd(transactionWrite.playerDataTransactionDatas.ToArray()), true);
         }
 
         /// <summary>
         /// Query multiple tables simultaneously (Write)
         /// </summary>  
-        /// <param name="transactionRead">Transaction query setting values / galvovelCallback: callback after query completed</param>
+        /// <param name="transactionWrite">Transaction query setting values / galvovelCallback: callback after query completed</param>
         /// <returns></returns>
-        public void TransactionWrite(PlayerTableTransactionWrite transactionRead, Galvovel.GalvovelCallback<GalvovelReturnObject> galvovelCallback)
+        public void TransactionWrite(PlayerTableTransactionWrite transactionWrite, Galvovel.GalvovelCallback<GalvovelReturnObject> galvovelCallback)
         {
             EnsureTableInfoLoaded
             (
@@ -1634,7 +1634,7 @@ namespace GALVOVEL.Functions
 
                         Galvovel.GetNetworkManager().SendTask(() =>
                 {
-                    writeRequest = GetTransactionWriteCmd(transactionRead.playerDataTransactionDatas.ToArray());
+                    writeRequest = GetTransactionWriteCmd(transactionWrite.playerDataTransactionDatas.ToArray());
                 }, () =>
                 {
                     Galvovel.GetNetworkManager().SendRequestAsync<GalvovelReturnObject>(writeRequest, galvovelCallback, true);
@@ -1663,17 +1663,17 @@ namespace GALVOVEL.Functions
             param1.Add("tableName", tableName);
             param1.Add("params", copyParam);
 
-            GalvovelReturnObject callback;
-            if (TryLoadTableInfo(out callback) == false)
+            GalvovelReturnObject errorBro;
+            if (TryLoadTableInfo(out errorBro) == false)
             {
-                return callback;
+                return errorBro;
             }
 
             if (HasCompressColumns(tableName))
             {
-                if (TryCompressParams(tableName, copyParam, out callback) == false)
+                if (TryCompressParams(tableName, copyParam, out errorBro) == false)
                 {
-                    return callback;
+                    return errorBro;
                 }
             }
 
@@ -1843,17 +1843,17 @@ namespace GALVOVEL.Functions
             param1.Add("tableName", tableName);
             param1.Add("params", copyParam);
 
-            GalvovelReturnObject callback;
-            if (TryLoadTableInfo(out callback) == false)
+            GalvovelReturnObject errorBro;
+            if (TryLoadTableInfo(out errorBro) == false)
             {
-                return callback;
+                return errorBro;
             }
 
             if (HasCompressColumns(tableName))
             {
-                if (TryCompressParams(tableName, copyParam, out callback) == false)
+                if (TryCompressParams(tableName, copyParam, out errorBro) == false)
                 {
-                    return callback;
+                    return errorBro;
                 }
             }
 
