@@ -339,9 +339,7 @@ namespace GALVOVEL.Functions
         /// <param name="callback"> 콜백 함수 </param>
         public void GetAllLeaderboards(Galvovel.GalvovelCallback<GalvovelGuildLeaderboardTableReturnObject> callback)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetAllGuildLeaderboards, null);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetAllGuildLeaderboards, null), callback, true);
         }
 
         /// <summary>
@@ -349,9 +347,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardTableReturnObject GetAllLeaderboards()
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetAllGuildLeaderboards, null);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardTableReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardTableReturnObject>(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetAllGuildLeaderboards, null), true);
         }
 
         private ApiRequest SetGetLeaderboard(string uuid, int limit, int offset)
@@ -386,9 +382,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetLeaderboard(string uuid, int limit, int offset, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = SetGetLeaderboard(uuid, limit, offset);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetGetLeaderboard(uuid, limit, offset), callback, true);
         }
 
         /// <summary>
@@ -396,9 +390,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetLeaderboard(string uuid, int limit, int offset)
         {
-            var param = SetGetLeaderboard(uuid, limit, offset);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(SetGetLeaderboard(uuid, limit, offset), true);
         }
 
         /// <summary>
@@ -406,9 +398,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetLeaderboard(string uuid, int limit, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = SetGetLeaderboard(uuid, limit, 0);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetGetLeaderboard(uuid, limit, 0), callback, true);
         }
 
         /// <summary>
@@ -416,9 +406,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetLeaderboard(string uuid, int limit)
         {
-            var param = SetGetLeaderboard(uuid, limit, 0);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(SetGetLeaderboard(uuid, limit, 0), true);
         }
 
         /// <summary>
@@ -426,9 +414,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetLeaderboard(string uuid, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = SetGetLeaderboard(uuid, 10, 0);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetGetLeaderboard(uuid, 10, 0), callback, true);
         }
 
         /// <summary>
@@ -436,9 +422,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetLeaderboard(string uuid)
         {
-            var param = SetGetLeaderboard(uuid, 10, 0);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(SetGetLeaderboard(uuid, 10, 0), true);
         }
 
         /// <summary>
@@ -446,10 +430,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetLeaderboardByScore(string uuid, int score, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
-
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score), callback, true);
         }
 
         /// <summary>
@@ -457,10 +438,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, int score)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
-
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score), true);
         }
 
         /// <summary>
@@ -468,9 +446,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetLeaderboardByScore(string uuid, long score, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score), callback, true);
         }
 
         /// <summary>
@@ -478,9 +454,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, long score)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score), true);
         }
 
         /// <summary>
@@ -488,9 +462,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetLeaderboardByScore(string uuid, float score, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score), callback, true);
         }
 
         /// <summary>
@@ -498,9 +470,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, float score)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score), true);
         }
 
         /// <summary>
@@ -508,9 +478,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetLeaderboardByScore(string uuid, double score, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score), callback, true);
         }
 
         /// <summary>
@@ -518,9 +486,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetLeaderboardByScore(string uuid, double score)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardByScore, uuid, score), true);
         }
 
         /// <summary>
@@ -528,10 +494,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetLeaderboardReward(string uuid, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardRewardReturnObject> callback)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardReward, uuid);
-
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardReward, uuid), callback, true);
         }
 
         /// <summary>
@@ -539,10 +502,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardRewardReturnObject GetLeaderboardReward(string uuid)
         {
-            var param = RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardReward, uuid);
-
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardRewardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardRewardReturnObject>(RequestBuilder.CreateAuthenticatedRequest(ApiRoutes.ApiEndpoints.GetGuildLeaderboardReward, uuid), true);
         }
 
         private ApiRequest SetGetMyLeaderboard(string uuid, int gap)
@@ -574,9 +534,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetMyLeaderboard(string uuid, int gap, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = SetGetMyLeaderboard(uuid, gap);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetGetMyLeaderboard(uuid, gap), callback, true);
         }
 
         /// <summary>
@@ -586,9 +544,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetMyLeaderboard(string uuid, int gap)
         {
-            var param = SetGetMyLeaderboard(uuid, gap);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(SetGetMyLeaderboard(uuid, gap), true);
         }
 
         /// <summary>
@@ -597,9 +553,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetMyLeaderboard(string uuid, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = SetGetMyLeaderboard(uuid, 0);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetGetMyLeaderboard(uuid, 0), callback, true);
         }
 
         /// <summary>
@@ -608,9 +562,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetMyLeaderboard(string uuid)
         {
-            var param = SetGetMyLeaderboard(uuid, 0);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(SetGetMyLeaderboard(uuid, 0), true);
         }
 
         private ApiRequest SetGetOtherGuildLeaderboardPlace(string uuid, string guildInDate, int gap)
@@ -650,9 +602,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetOtherGuildLeaderboardPlace(string uuid, string guildInDate, int gap, Galvovel.GalvovelCallback<GalvovelGuildLeaderboardReturnObject> callback)
         {
-            var param = SetGetOtherGuildLeaderboardPlace(uuid, guildInDate, gap);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetGetOtherGuildLeaderboardPlace(uuid, guildInDate, gap), callback, true);
         }
 
         /// <summary>
@@ -660,9 +610,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildLeaderboardReturnObject GetOtherGuildLeaderboardPlace(string uuid, string guildInDate, int gap)
         {
-            var param = SetGetOtherGuildLeaderboardPlace(uuid, guildInDate, gap);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildLeaderboardReturnObject>(SetGetOtherGuildLeaderboardPlace(uuid, guildInDate, gap), true);
         }
 
         private ApiRequest SetGetLeaderboardReward(string uuid, int limit, int offset)
@@ -702,9 +650,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void GetLeaderboardReward(string uuid, int limit, int offset, Galvovel.GalvovelCallback<GalvovelGuildPastLeaderboardReturnObject> callback)
         {
-            var param = SetGetLeaderboardReward(uuid, limit, offset);
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetGetLeaderboardReward(uuid, limit, offset), callback, true);
         }
 
         /// <summary>
@@ -712,9 +658,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelGuildPastLeaderboardReturnObject GetLeaderboardReward(string uuid, int limit = 10, int offset = 0)
         {
-            var param = SetGetLeaderboardReward(uuid, limit, offset);
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelGuildPastLeaderboardReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelGuildPastLeaderboardReturnObject>(SetGetLeaderboardReward(uuid, limit, offset), true);
         }
 
         private ApiRequest SetUpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, string metaValue)
@@ -744,9 +688,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, int metaValue, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
-            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString());
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), callback, true);
         }
 
         /// <summary>
@@ -754,9 +696,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, int metaValue)
         {
-            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString());
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), true);
         }
 
         /// <summary>
@@ -764,9 +704,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, long metaValue, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
-            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString());
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), callback, true);
         }
 
         /// <summary>
@@ -774,9 +712,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, long metaValue)
         {
-            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString());
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString()), true);
         }
 
         /// <summary>
@@ -784,9 +720,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, float metaValue, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
-            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture));
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture)), callback, true);
         }
 
         /// <summary>
@@ -794,9 +728,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, float metaValue)
         {
-            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture));
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture)), true);
         }
 
         /// <summary>
@@ -804,9 +736,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, double metaValue, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
-            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture));
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture)), callback, true);
         }
 
         /// <summary>
@@ -814,9 +744,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelReturnObject UpdateGuildInfoAndRefreshLeaderboard(string uuid, string metaKey, double metaValue)
         {
-            var param = SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture));
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(SetUpdateGuildInfoAndRefreshLeaderboard(uuid, metaKey, metaValue.ToString(CultureInfo.InvariantCulture)), true);
         }
 
         private ApiRequest SetUpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, string value)
@@ -860,9 +788,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, int value, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
-            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString());
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString()), callback, true);
         }
 
         /// <summary>
@@ -870,9 +796,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelReturnObject UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, int value)
         {
-            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString());
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString()), true);
         }
 
         /// <summary>
@@ -880,9 +804,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, long value, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
-            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString());
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString()), callback, true);
         }
 
         /// <summary>
@@ -890,9 +812,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelReturnObject UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, long value)
         {
-            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString());
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString()), true);
         }
 
         /// <summary>
@@ -900,9 +820,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, float value, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
-            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture));
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture)), callback, true);
         }
 
         /// <summary>
@@ -910,9 +828,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelReturnObject UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, float value)
         {
-            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture));
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture)), true);
         }
 
         /// <summary>
@@ -920,9 +836,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public void UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, double value, Galvovel.GalvovelCallback<GalvovelReturnObject> callback)
         {
-            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture));
-            var backendReceive = Galvovel.GetNetworkManager();
-            backendReceive.SendRequestAsync(param, callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture)), callback, true);
         }
 
         /// <summary>
@@ -930,9 +844,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         public GalvovelReturnObject UpdateMyGuildCurrencyAndRefreshLeaderboard(string uuid, GoodsType goodsType, GoodsUse goodsUse, double value)
         {
-            var param = SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture));
-            var backendReceive = Galvovel.GetNetworkManager();
-            return backendReceive.SendRequest<GalvovelReturnObject>(param, true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(SetUpdateMyGuildCurrencyAndRefreshLeaderboard(uuid, goodsType, goodsUse, value.ToString(CultureInfo.InvariantCulture)), true);
         }
 	}
 }
