@@ -101,27 +101,27 @@ namespace GALVOVEL.Functions
             /// <returns>길드 리더보드 테이블</returns>
             private GalvovelGuildLeaderboardTableItem SetGuildLeaderboardTableItem(JsonData rowElement)
             {
-                var GalvovelGuildLeaderboardItem = new GalvovelGuildLeaderboardTableItem();
-                GalvovelGuildLeaderboardItem.rankType = rowElement["rankType"].ToString();
-                GalvovelGuildLeaderboardItem.date = rowElement["date"].ToString();
-                GalvovelGuildLeaderboardItem.uuid = rowElement["uuid"].ToString();
-                GalvovelGuildLeaderboardItem.order = rowElement["order"].ToString();
-                GalvovelGuildLeaderboardItem.isReset = rowElement["isReset"].ToString() == "true" ? true : false;
-                GalvovelGuildLeaderboardItem.title = rowElement["title"].ToString();
-                GalvovelGuildLeaderboardItem.table = rowElement["table"].ToString();
-                GalvovelGuildLeaderboardItem.column = rowElement["column"].ToString();
+                var tableItem = new GalvovelGuildLeaderboardTableItem();
+                tableItem.rankType = rowElement["rankType"].ToString();
+                tableItem.date = rowElement["date"].ToString();
+                tableItem.uuid = rowElement["uuid"].ToString();
+                tableItem.order = rowElement["order"].ToString();
+                tableItem.isReset = rowElement["isReset"].ToString() == "true" ? true : false;
+                tableItem.title = rowElement["title"].ToString();
+                tableItem.table = rowElement["table"].ToString();
+                tableItem.column = rowElement["column"].ToString();
                 if(rowElement.ContainsKey("rankStartDateAndTime"))
                 {
-                    GalvovelGuildLeaderboardItem.rankStartDateAndTime = DateTime.Parse(rowElement["rankStartDateAndTime"].ToString());
-                    GalvovelGuildLeaderboardItem.rankEndDateAndTime = DateTime.Parse(rowElement["rankEndDateAndTime"].ToString());
+                    tableItem.rankStartDateAndTime = DateTime.Parse(rowElement["rankStartDateAndTime"].ToString());
+                    tableItem.rankEndDateAndTime = DateTime.Parse(rowElement["rankEndDateAndTime"].ToString());
                 }
                 if (rowElement.ContainsKey("extraDataColumn"))
                 {
-                    GalvovelGuildLeaderboardItem.extraDataColumn = rowElement["extraDataColumn"].ToString();
-                    GalvovelGuildLeaderboardItem.extraDataType = rowElement["extraDataType"].ToString();
+                    tableItem.extraDataColumn = rowElement["extraDataColumn"].ToString();
+                    tableItem.extraDataType = rowElement["extraDataType"].ToString();
                 }
 
-                return GalvovelGuildLeaderboardItem;
+                return tableItem;
             }
         }
 
@@ -304,13 +304,13 @@ namespace GALVOVEL.Functions
             /// </summary>
             public List<GalvovelPastGuildLeaderboardItem> GetReturnValueByPastLeaderboardList()
             {
-                List<GalvovelPastGuildLeaderboardItem> GuildLeaderboardList = new List<GalvovelPastGuildLeaderboardItem>();
+                List<GalvovelPastGuildLeaderboardItem> pastLeaderboardList = new List<GalvovelPastGuildLeaderboardItem>();
 
                 try
                 {
                     if (!IsSuccess())
                     {
-                        return GuildLeaderboardList;
+                        return pastLeaderboardList;
                     }
 
                     foreach (JsonData rowElement in Rows())
@@ -321,7 +321,7 @@ namespace GALVOVEL.Functions
                         galvovelPastGuildLeaderboardItem.score = rowElement["score"].ToString();
                         galvovelPastGuildLeaderboardItem.rank = rowElement["rank"].ToString();
 
-                        GuildLeaderboardList.Add(galvovelPastGuildLeaderboardItem);
+                        pastLeaderboardList.Add(galvovelPastGuildLeaderboardItem);
                     }
                 }
                 catch (Exception exception)
@@ -329,7 +329,7 @@ namespace GALVOVEL.Functions
                     Diagnostics2.Logger.LogError(exception.Message);
                 }
 
-                return GuildLeaderboardList;
+                return pastLeaderboardList;
             }
         }
 
