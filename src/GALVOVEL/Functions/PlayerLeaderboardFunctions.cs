@@ -92,7 +92,7 @@ namespace GALVOVEL.Functions
         
         ApiRequest CreateGetLeaderboardHead(string uuid, int limit, int offset)
         {
-            var typeIndex = ApiRoutes.ApiEndpoints.GetPlayerLeaderboard;
+            var endpoint = ApiRoutes.ApiEndpoints.GetPlayerLeaderboard;
             
             try
             {
@@ -108,11 +108,11 @@ namespace GALVOVEL.Functions
                 {
                     offset = 0;
                 }
-                return RequestBuilder.CreateAuthenticatedRequest(typeIndex, new object[] { uuid, limit, offset });
+                return RequestBuilder.CreateAuthenticatedRequest(endpoint, new object[] { uuid, limit, offset });
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(typeIndex, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -182,7 +182,7 @@ namespace GALVOVEL.Functions
 
         ApiRequest CreateGetMyLeaderboardHead(string uuid, int gap)
         {
-            var typeIndex = ApiRoutes.ApiEndpoints.GetMyPlayerLeaderboard;
+            var endpoint = ApiRoutes.ApiEndpoints.GetMyPlayerLeaderboard;
             
             try
             {
@@ -194,11 +194,11 @@ namespace GALVOVEL.Functions
                 {
                     gap = 100;
                 }
-                return RequestBuilder.CreateAuthenticatedRequest(typeIndex, new object[] { uuid, gap });
+                return RequestBuilder.CreateAuthenticatedRequest(endpoint, new object[] { uuid, gap });
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(typeIndex, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
             }
         }
         
@@ -229,7 +229,7 @@ namespace GALVOVEL.Functions
 
         ApiRequest CreateGetOtherPlayerLeaderboardPlaceHead(string uuid, string playerInDate, int gap)
         {
-            var typeIndex = ApiRoutes.ApiEndpoints.GetOtherPlayerLeaderboard;
+            var endpoint = ApiRoutes.ApiEndpoints.GetOtherPlayerLeaderboard;
             
             try
             {
@@ -252,11 +252,11 @@ namespace GALVOVEL.Functions
                     gap = 100;
                 }
                 
-                return RequestBuilder.CreateAuthenticatedRequest(typeIndex, new object[] { uuid, playerInDate, gap });
+                return RequestBuilder.CreateAuthenticatedRequest(endpoint, new object[] { uuid, playerInDate, gap });
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(typeIndex, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
             }
         }
         
@@ -283,7 +283,7 @@ namespace GALVOVEL.Functions
 
         ApiRequest CreateGetLeaderboardRewardHead(string uuid, int limit, int offset)
         {
-            var typeIndex = ApiRoutes.ApiEndpoints.GetPlayerPastLeaderboard;
+            var endpoint = ApiRoutes.ApiEndpoints.GetPlayerPastLeaderboard;
             
             try
             {
@@ -307,11 +307,11 @@ namespace GALVOVEL.Functions
                 }
                 
                 
-                return RequestBuilder.CreateAuthenticatedRequest(typeIndex, new object[] { uuid, limit, offset });
+                return RequestBuilder.CreateAuthenticatedRequest(endpoint, new object[] { uuid, limit, offset });
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(typeIndex, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
             }
         }
         
