@@ -400,9 +400,9 @@ namespace GALVOVEL.Functions
             rankParamDic.Add("params", baseParam);
             rankParamDic.Add("inDate", rowInDate);
 
-            if (!Galvovel.PlayerTable.TryLoadTableInfo(out var pcbro))
+            if (!Galvovel.PlayerTable.TryLoadTableInfo(out var tableInfoBro))
             {
-                return pcbro;
+                return tableInfoBro;
             }
             
             if (Galvovel.PlayerTable.HasCompressColumns(tableName))
@@ -547,13 +547,13 @@ namespace GALVOVEL.Functions
 
                     if (GetReturnValuetoJSON().ContainsKey("row"))
                     {
-                        _galvovelPlayerLeaderboardTableList.Add(Format(GetFlattenJSON()["row"]));
+                        _galvovelPlayerLeaderboardTableList.Add(ParseLeaderboardTableItem(GetFlattenJSON()["row"]));
                     }
                     else
                     {
                         foreach (JsonData row in FlattenRows())
                         {
-                            _galvovelPlayerLeaderboardTableList.Add(Format(row));
+                            _galvovelPlayerLeaderboardTableList.Add(ParseLeaderboardTableItem(row));
                         }
                     }
                 }
@@ -565,7 +565,7 @@ namespace GALVOVEL.Functions
                 return _galvovelPlayerLeaderboardTableList;
             }
             
-            GalvovelPlayerLeaderboardTableItem Format(JsonData leaderboardRow)
+            GalvovelPlayerLeaderboardTableItem ParseLeaderboardTableItem(JsonData leaderboardRow)
             {
                 var leaderboardTableElementData = new GalvovelPlayerLeaderboardTableItem();
                 
