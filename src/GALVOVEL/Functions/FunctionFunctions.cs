@@ -32,7 +32,7 @@ namespace GALVOVEL.Functions
         
         #region Functions.InvokeFunction
 
-        private ApiRequest PackageServerRequestMessage(string funcName, Param body)
+        private ApiRequest PackageInvokeFunctionRequestMessage(string funcName, Param body)
         {
             SessionKey requestURI = ApiRoutes.ApiEndpoints.InvokeFunction;
 
@@ -61,7 +61,7 @@ namespace GALVOVEL.Functions
         /// <returns>GalvovelInvokeFunctionReturnObject</returns>
         public GalvovelInvokeFunctionReturnObject InvokeFunction(string funcName, Param body)
         {
-            return Galvovel.GetNetworkManager().SendRequest<GalvovelInvokeFunctionReturnObject>(PackageServerRequestMessage(funcName, body), true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelInvokeFunctionReturnObject>(PackageInvokeFunctionRequestMessage(funcName, body), true);
         }
         #endregion // Functions.InvokeFunction
 
@@ -87,7 +87,7 @@ namespace GALVOVEL.Functions
         /// <param name="galvovelCallback">백엔드 응답 콜백</param>
         public void InvokeFunction(string funcName, Param body, Galvovel.GalvovelCallback<GalvovelInvokeFunctionReturnObject> galvovelCallback)
         {
-            Galvovel.GetNetworkManager().SendRequestAsync<GalvovelInvokeFunctionReturnObject>(PackageServerRequestMessage(funcName, body), galvovelCallback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync<GalvovelInvokeFunctionReturnObject>(PackageInvokeFunctionRequestMessage(funcName, body), galvovelCallback, true);
         }
         #endregion // Asynchronous
 
