@@ -262,7 +262,7 @@ namespace GALVOVEL.Functions
         /// </summary>
         /// <param name="playerInDate">플레이어의 inDate</param>
         /// <param name="content">내용</param>
-        private Messages.ApiRequest DMSendMessage(string playerInDate, string content)
+        private Messages.ApiRequest CreateSendMessageRequest(string playerInDate, string content)
         {
             var endpoint = ApiRoutes.ApiEndpoints.SendMessage;
 
@@ -287,7 +287,7 @@ namespace GALVOVEL.Functions
         /// <param name="content">내용</param>
         public void SendMessage(string playerInDate, string content, GalvovelCallback<GalvovelReturnObject> callback)
         {
-            Galvovel.GetNetworkManager().SendRequestAsync(DMSendMessage(playerInDate, content), callback, true);
+            Galvovel.GetNetworkManager().SendRequestAsync(CreateSendMessageRequest(playerInDate, content), callback, true);
         }
 
         /// <summary>
@@ -297,7 +297,7 @@ namespace GALVOVEL.Functions
         /// <param name="content">내용</param>
         public GalvovelReturnObject SendMessage(string playerInDate, string content)
         {
-            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(DMSendMessage(playerInDate, content), true);
+            return Galvovel.GetNetworkManager().SendRequest<GalvovelReturnObject>(CreateSendMessageRequest(playerInDate, content), true);
         }
     }
 }
