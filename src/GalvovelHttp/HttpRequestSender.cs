@@ -72,7 +72,7 @@ namespace GalvovelHttp
             StaticInit();
             if (message.Error != null)
             {
-                Logger.DebugResponse(message.HttpMethod, message.Error, message.RequestPath);
+                Logger.DebugResponse(message.Label, message.Error, message.RequestPath);
                 T error = new T()
                 {
                     StatusCode = message.Error.StatusCode,
@@ -129,7 +129,7 @@ namespace GalvovelHttp
             StaticInit();
             if (message.Error != null)
             {
-                Logger.DebugResponse(message.HttpMethod, message.Error, message.RequestPath);
+                Logger.DebugResponse(message.Label, message.Error, message.RequestPath);
                 T error = new T()
                 {
                     StatusCode = message.Error.StatusCode,
@@ -281,7 +281,7 @@ namespace GalvovelHttp
             finally
             {
                 if (isDebugLog)
-                    Logger.DebugResponse(message.HttpMethod, returnBRO, message.RequestPath);
+                    Logger.DebugResponse(message.Label, returnBRO, message.RequestPath);
             }
             
             return returnBRO;
@@ -362,7 +362,7 @@ namespace GalvovelHttp
         private HttpRequestMessage GetMessage(ApiRequest message)
         {
             HttpMethod m = null;
-            switch (message.SigningAlgorithm)
+            switch (message.Method)
             {
                 case HttpMethod2.GET:
                     m = HttpMethod.Get;

@@ -26,8 +26,8 @@ namespace Messages
     internal class ApiRequest
     {
         internal string RequestPath;
-        internal string HttpMethod;
-        internal HttpMethod2 SigningAlgorithm;
+        internal string Label;
+        internal HttpMethod2 Method;
         internal Dictionary<string, string> Headers;
         internal string RawBody;
         internal DateTime CreatedAt;
@@ -39,7 +39,7 @@ namespace Messages
         internal byte[] BodyBytes;
         internal string SigningKey;
 
-        public ApiRequest(SessionKey header, object[] param = null)
+        public ApiRequest(SessionKey endpoint, object[] param = null)
         {
             Headers = new Dictionary<string, string>();
             RawBody = string.Empty;
@@ -53,15 +53,15 @@ namespace Messages
 
             if (param != null)
             {
-                RequestPath = string.Format(header.ResolveKey(), param);
+                RequestPath = string.Format(endpoint.ResolveUrl(), param);
             }
             else
             {
-                RequestPath = header.ResolveKey();
+                RequestPath = endpoint.ResolveUrl();
             }
 
-            HttpMethod = header.Label;
-            SigningAlgorithm = header.Context;
+            Label = endpoint.Label;
+            Method = endpoint.Method;
             CreatedAt = DateTime.Now;
         }
 
@@ -100,9 +100,9 @@ namespace Messages
             };
         }
 
-        public void SetSigning(RequestType withClientDate, string bodyParameter)
+        public void SetSigning(RequestType signingKind, string bodyParameter)
         {
-            SigningKind = withClientDate;
+            SigningKind = signingKind;
             SigningPayload = bodyParameter;
 
             ComputeSignature();
@@ -121,19 +121,19 @@ namespace Messages
                 case RequestType.None:
                     break;
                 case RequestType.With:
-                    SetHeader("signature", RequestSigner.BuildSignedQuery(RequestPath, SigningAlgorithm, SigningPayload, ClientDate));
+                    SetHeader("signature", RequestSigner.BuildSignedQuery(RequestPath, Method, SigningPayload, ClientDate));
                     break;
                 case RequestType.WithOut:
-                    SetHeader("signature", RequestSigner.BuildSignature(RequestPath, SigningAlgorithm, SigningPayload));
+                    SetHeader("signature", RequestSigner.BuildSignature(RequestPath, Method, SigningPayload));
                     break;
                 case RequestType.Function:
-                    SetHeader("signature", RequestSigner.BuildAuthenticatedQuery(RequestPath, SigningAlgorithm, SigningPayload, ClientDate));
+                    SetHeader("signature", RequestSigner.BuildAuthenticatedQuery(RequestPath, Method, SigningPayload, ClientDate));
                     break;
                 case RequestType.WithSignatureV3:
-                    SetHeader("signature_v3", RequestSigner.BuildKeyedQueryWithAction(RequestHelper.GetSecretKey(), SigningAlgorithm, RequestPath, SigningPayload, ClientDate));
+                    SetHeader("signature_v3", RequestSigner.BuildKeyedQueryWithAction(RequestHelper.GetSecretKey(), Method, RequestPath, SigningPayload, ClientDate));
                     break;
                 case RequestType.WithGameAuthTokenSignatureV3:
-                    SetHeader("signature_v3", RequestSigner.BuildKeyedQueryWithAction(RequestHelper.GetSecretKey(), SigningAlgorithm, SigningKey, SigningPayload, ClientDate));
+                    SetHeader("signature_v3", RequestSigner.BuildKeyedQueryWithAction(RequestHelper.GetSecretKey(), Method, SigningKey, SigningPayload, ClientDate));
                     break;
                 default:
                     throw new ArgumentOutOfRangeException("signatureType", SigningKind, null);

@@ -115,7 +115,7 @@ namespace RequestFactories {
 				{
 					inputParams = new SortedList ();
 				}
-				if (sessionKey.Context == ApiRoutes.HttpMethod2.POST) {
+				if (sessionKey.Method == ApiRoutes.HttpMethod2.POST) {
 					returnValue.RawBody = JsonMapper.ToJson (inputParams);
 					returnValue.SetHeader("Content-Type", "application/json");
 				}
@@ -210,7 +210,7 @@ namespace RequestFactories {
 						parameters [i] = RequestHelper.UrlEncode (parameters [i].ToString ());
 					}
 				}
-				string ___url = string.Format (sessionKey.ResolveKey(), parameters);
+				string ___url = string.Format (sessionKey.ResolveUrl(), parameters);
 
 				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
 				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
@@ -268,7 +268,7 @@ namespace RequestFactories {
 				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
 				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
 				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
-				if(sessionKey.Context != ApiRoutes.HttpMethod2.GET)
+				if(sessionKey.Method != ApiRoutes.HttpMethod2.GET)
 				{
 					returnValue.RawBody = JsonMapper.ToJson (payload);
 					returnValue.SetHeader("Content-Type", "application/json");

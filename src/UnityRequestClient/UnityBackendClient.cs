@@ -136,7 +136,7 @@ namespace UnityRequestClient
         {
             if (message.Error != null)
             {
-                Diagnostics2.Logger.DebugResponse(message.HttpMethod, message.Error, message.RequestPath);
+                Diagnostics2.Logger.DebugResponse(message.Label, message.Error, message.RequestPath);
 
                 T newtime = new T();
 
@@ -201,7 +201,7 @@ namespace UnityRequestClient
 
             if (isDebugLog)
             {
-                Diagnostics2.Logger.DebugResponse(message.HttpMethod, result, message.RequestPath);
+                Diagnostics2.Logger.DebugResponse(message.Label, result, message.RequestPath);
             }
 
             Galvovel.GetLogManager().SendLogRequest(message, DateTime.Now, result.StatusCode, result.Message);
@@ -213,7 +213,7 @@ namespace UnityRequestClient
         {
             if (message.Error != null)
             {
-                Diagnostics2.Logger.DebugResponse(message.HttpMethod, message.Error, message.RequestPath);
+                Diagnostics2.Logger.DebugResponse(message.Label, message.Error, message.RequestPath);
 
                 T newtime = new T();
 
@@ -289,7 +289,7 @@ namespace UnityRequestClient
 
             if (isDebugLog)
             {
-                Diagnostics2.Logger.DebugResponse(message.HttpMethod, result, message.RequestPath);
+                Diagnostics2.Logger.DebugResponse(message.Label, result, message.RequestPath);
             }
 
             Galvovel.GetLogManager().SendLogRequest(message, DateTime.Now, result.StatusCode, result.Message);
@@ -382,7 +382,7 @@ namespace UnityRequestClient
         }
         internal static UnityWebRequest CreateWebRequest(ApiRequest message)
         {
-            UnityWebRequest webRequest = new UnityWebRequest(message.RequestPath, message.SigningAlgorithm.ToString());
+            UnityWebRequest webRequest = new UnityWebRequest(message.RequestPath, message.Method.ToString());
 
             webRequest.downloadHandler = new DownloadHandlerBuffer();
             if (message.BodyBytes != null)

@@ -4,17 +4,17 @@ namespace App.Sessions
 {
     class SessionKey
     {
-        internal readonly RequestFlag Owner;
-        internal readonly string Suffix;
+        internal readonly RequestFlag Server;
+        internal readonly string Path;
         internal readonly string Label;
-        internal readonly HttpMethod2 Context;
+        internal readonly HttpMethod2 Method;
 
-        internal string ResolveKey() => ApiEndpoints.ServerUrl(ApiEndpoints.GetServerBaseUrl(Owner) + Suffix);
-        internal SessionKey(HttpMethod2 context, RequestFlag owner, string suffix, string label)
+        internal string ResolveUrl() => ApiEndpoints.ServerUrl(ApiEndpoints.GetServerBaseUrl(Server) + Path);
+        internal SessionKey(HttpMethod2 method, RequestFlag server, string path, string label)
         {
-            Context = context;
-            Owner = owner;
-            Suffix = suffix;
+            Method = method;
+            Server = server;
+            Path = path;
             Label = label;
         }
     }
