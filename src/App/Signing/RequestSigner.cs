@@ -8,39 +8,39 @@ namespace App.Signing
 {
     static class RequestSigner
     {
-        internal static string BuildSignedQuery(string appSecret, HttpMethod2 purchaseFlag, string charge_id, string notify_url)
+        internal static string BuildSignedQuery(string url, HttpMethod2 method, string payload, string clientDate)
         {
             var data = new StringBuilder();
-            string str_purchase = RequestHelpers.RequestHelper.UrlEncode(purchaseFlag.ToString());
-            string str_appSecret = RequestHelpers.RequestHelper.UrlEncode(appSecret);
-            data.Append(RequestHelpers.RequestHelper.UrlEncode(notify_url)).Append("&")
+            string str_method = RequestHelpers.RequestHelper.UrlEncode(method.ToString());
+            string str_url = RequestHelpers.RequestHelper.UrlEncode(url);
+            data.Append(RequestHelpers.RequestHelper.UrlEncode(clientDate)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.sdkVersion)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel)).Append("&")
-                .Append(str_purchase).Append("&")
-                .Append(str_appSecret).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(charge_id));
+                .Append(str_method).Append("&")
+                .Append(str_url).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(payload));
             return RequestHelpers.RequestHelper.ComputeHmacSha256(GALVOVEL.Galvovel.settings.Config.appSignatureKey, data.ToString()).ToLower();
         }
 
-        internal static string BuildSignature(string app_secret_key, HttpMethod2 purchase_flag, string openid)
+        internal static string BuildSignature(string url, HttpMethod2 method, string payload)
         {
             var append_code = new StringBuilder();
-            string str_purchase = RequestHelpers.RequestHelper.UrlEncode(purchase_flag.ToString());
-            string str_app_secret = RequestHelpers.RequestHelper.UrlEncode(app_secret_key);
+            string str_method = RequestHelpers.RequestHelper.UrlEncode(method.ToString());
+            string str_url = RequestHelpers.RequestHelper.UrlEncode(url);
             append_code.Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
-                .Append(str_purchase).Append("&")
-                .Append(str_app_secret).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(openid)).Append("&")
+                .Append(str_method).Append("&")
+                .Append(str_url).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(payload)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel));
             return RequestHelpers.RequestHelper.ComputeHmacSha256(GALVOVEL.Galvovel.settings.Config.appSignatureKey, append_code.ToString()).ToLower();
         }
 
-        internal static string BuildAuthenticatedQuery(string appSecret, HttpMethod2 purchaseFlag, string charge_id, string notify_url)
+        internal static string BuildAuthenticatedQuery(string url, HttpMethod2 method, string payload, string clientDate)
         {
             var data = new StringBuilder();
-            string str_purchase = RequestHelpers.RequestHelper.UrlEncode(purchaseFlag.ToString());
-            string str_appSecret = RequestHelpers.RequestHelper.UrlEncode(appSecret);
+            string str_method = RequestHelpers.RequestHelper.UrlEncode(method.ToString());
+            string str_url = RequestHelpers.RequestHelper.UrlEncode(url);
             string user_access_token = string.Empty;
             try
             {
@@ -50,25 +50,25 @@ namespace App.Signing
             {
                 throw new Exception(string.Format("The client not login yet. Please login first (0)\n{0}", ex.ToString()));
             }
-            data.Append(RequestHelpers.RequestHelper.UrlEncode(notify_url)).Append("&")
+            data.Append(RequestHelpers.RequestHelper.UrlEncode(clientDate)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.sdkVersion)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel)).Append("&")
-                .Append(str_purchase).Append("&")
-                .Append(str_appSecret).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(charge_id));
+                .Append(str_method).Append("&")
+                .Append(str_url).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(payload));
             return RequestHelpers.RequestHelper.ComputeHmacSha256(user_access_token, data.ToString()).ToLower();
         }
 
-        internal static string BuildKeyedQuery(byte[] origin_access_token, HttpMethod2 purchase_flag, string charge_id, string master_product_id)
+        internal static string BuildKeyedQuery(byte[] origin_access_token, HttpMethod2 method, string url, string clientDate)
         {
             var data = new StringBuilder();
 
-            var callbackInfo = new SortedList();
+            var parameters = new SortedList();
 
-            string callbackInfo_str = RequestHelpers.RequestHelper.BuildQueryString(callbackInfo);
-            string str_purchase = RequestHelpers.RequestHelper.UrlEncode(purchase_flag.ToString());
-            string _charge_id = RequestHelpers.RequestHelper.UrlEncode(charge_id);
+            string payload = RequestHelpers.RequestHelper.BuildQueryString(parameters);
+            string str_method = RequestHelpers.RequestHelper.UrlEncode(method.ToString());
+            string _url = RequestHelpers.RequestHelper.UrlEncode(url);
             string _user_access_token = string.Empty;
             try
             {
@@ -78,20 +78,20 @@ namespace App.Signing
             {
                 throw new Exception(string.Format("The client not login yet. Please login first (0)\n{0}", ex.ToString()));
             }
-            data.Append(RequestHelpers.RequestHelper.UrlEncode(master_product_id)).Append("&")
+            data.Append(RequestHelpers.RequestHelper.UrlEncode(clientDate)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.sdkVersion)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel)).Append("&")
-                .Append(str_purchase).Append("&")
-                .Append(_charge_id).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(callbackInfo_str));
+                .Append(str_method).Append("&")
+                .Append(_url).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(payload));
             return RequestHelpers.RequestHelper.ComputeHmacSha256(_user_access_token, data.ToString()).ToLower();
         }
-        internal static string BuildKeyedQueryWithAction(byte[] origin_access_token, HttpMethod2 purchase_flag, string charge_id, string notify_url, string master_product_id)
+        internal static string BuildKeyedQueryWithAction(byte[] origin_access_token, HttpMethod2 method, string url, string payload, string clientDate)
         {
             var data = new StringBuilder();
-            string str_purchase = RequestHelpers.RequestHelper.UrlEncode(purchase_flag.ToString());
-            string _charge_id = RequestHelpers.RequestHelper.UrlEncode(charge_id);
+            string str_method = RequestHelpers.RequestHelper.UrlEncode(method.ToString());
+            string _url = RequestHelpers.RequestHelper.UrlEncode(url);
             string _user_access_token = string.Empty;
             try
             {
@@ -101,13 +101,13 @@ namespace App.Signing
             {
                 throw new Exception(string.Format("The client not login yet. Please login first (0)\n{0}", ex.ToString()));
             }
-            data.Append(RequestHelpers.RequestHelper.UrlEncode(master_product_id)).Append("&")
+            data.Append(RequestHelpers.RequestHelper.UrlEncode(clientDate)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.osVersion)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.sdkVersion)).Append("&")
                 .Append(RequestHelpers.RequestHelper.UrlEncode(GALVOVEL.Galvovel.settings.deviceModel)).Append("&")
-                .Append(str_purchase).Append("&")
-                .Append(_charge_id).Append("&")
-                .Append(RequestHelpers.RequestHelper.UrlEncode(notify_url));
+                .Append(str_method).Append("&")
+                .Append(_url).Append("&")
+                .Append(RequestHelpers.RequestHelper.UrlEncode(payload));
             return RequestHelpers.RequestHelper.ComputeHmacSha256(_user_access_token, data.ToString()).ToLower();
         }
     }
