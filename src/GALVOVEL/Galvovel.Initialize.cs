@@ -106,7 +106,7 @@ namespace GALVOVEL
 
             try
             {
-                Singleton<FileManager>.GetInstance.w5245P4nIp();
+                Singleton<FileManager>.GetInstance.SetFilePath();
             }
             catch (Exception e2)
             {
@@ -163,7 +163,7 @@ namespace GALVOVEL
 
             try
             {
-                Singleton<FileManager>.GetInstance.lLw41jLgva(settings.Config.appSignatureKey);
+                Singleton<FileManager>.GetInstance.LoadFile(settings.Config.appSignatureKey);
                 TokenStore.accessToken        = Singleton<FileManager>.GetInstance.LoadData("access_token");
                 TokenStore.refreshToken       = Singleton<FileManager>.GetInstance.LoadData("refresh_token");
                 TokenStore.SetApiKey(Singleton<FileManager>.GetInstance.LoadData("account_access_token"));
@@ -232,7 +232,7 @@ namespace GALVOVEL
                 () =>
                 {
                     Singleton<RsaKeyManager>.GetInstance.GetPublicKeyPem();
-                    Singleton<FileManager>.GetInstance.lLw41jLgva(settings.Config.appSignatureKey);
+                    Singleton<FileManager>.GetInstance.LoadFile(settings.Config.appSignatureKey);
                 },
                 () =>
                 {

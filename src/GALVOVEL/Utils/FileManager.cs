@@ -16,12 +16,12 @@ namespace GALVOVEL.Utils
         private string filePath;
         private AesCipher cipher;
 
-        internal void w5245P4nIp()
+        internal void SetFilePath()
         {
             filePath = Path.Combine(Application.persistentDataPath, "galvovel.dat");
         }
 
-        internal void lLw41jLgva(string appSignatureKey)
+        internal void LoadFile(string appSignatureKey)
         {
             lock (syncRoot)
             {
