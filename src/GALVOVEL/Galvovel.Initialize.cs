@@ -29,19 +29,19 @@ namespace GALVOVEL
         #region Manager
 
         private static GameObject            _GalvovelGameObjectCached;
-        private static RequestDispatcherBase _UnityWebRequestManager;
+        private static RequestDispatcherBase _NetworkManager;
         private static InternalLogManager    _InternalLogManager;
-        private static DispatchPump          _HttpRequestHandler;
+        private static DispatchPump          _DispatchPump;
         internal static PlatformSettings     settings;
 
         internal static RequestDispatcherBase GetNetworkManager()
         {
-            if (_UnityWebRequestManager == null)
+            if (_NetworkManager == null)
             {
                 Debug.LogError("Galvovel is not initialized. Please call Galvovel.Initialize() first.");
             }
 
-            return _UnityWebRequestManager;
+            return _NetworkManager;
         }
 
         internal static InternalLogManager GetLogManager()
@@ -49,7 +49,7 @@ namespace GALVOVEL
             return _InternalLogManager;
         }
 
-        internal static MainThreadDispatcher GetDefaultSingleton()
+        internal static MainThreadDispatcher GetMainThreadDispatcher()
         {
             return Singleton<MainThreadDispatcher>.GetInstance;
         }
@@ -70,16 +70,16 @@ namespace GALVOVEL
                 
                 if (settings.Config.networkType == CustomNetworkType.UNITY_WEB_REQUEST)
                 {
-                    _UnityWebRequestManager = _GalvovelGameObjectCached.AddComponent<UnityBackendClient>();
+                    _NetworkManager         = _GalvovelGameObjectCached.AddComponent<UnityBackendClient>();
                     _InternalLogManager     = _GalvovelGameObjectCached.AddComponent<InternalLogUnityManager>();
                 }
                 else
                 {
-                    _UnityWebRequestManager = _GalvovelGameObjectCached.AddComponent<HttpRequestSender>();
+                    _NetworkManager         = _GalvovelGameObjectCached.AddComponent<HttpRequestSender>();
                     _InternalLogManager     = _GalvovelGameObjectCached.AddComponent<InternalLogHttpManager>();
                     
                     if (settings.Config.isDispatcherActive)
-                        _HttpRequestHandler = _GalvovelGameObjectCached.AddComponent<DispatchPump>();
+                        _DispatchPump = _GalvovelGameObjectCached.AddComponent<DispatchPump>();
                 }
             }
         }

@@ -81,7 +81,7 @@ namespace GalvovelHttp
                 };
 
                 Galvovel.GetLogManager().SendLogRequest(message, DateTime.Now, error.StatusCode, error.Message);
-                Galvovel.GetDefaultSingleton().Post(() => callback(error));
+                Galvovel.GetMainThreadDispatcher().Post(() => callback(error));
             }
             else
             {
@@ -119,7 +119,7 @@ namespace GalvovelHttp
 
                     Galvovel.GetLogManager()
                         .SendLogRequest(message, DateTime.Now, returnBRO.StatusCode, returnBRO.Message);
-                    Galvovel.GetDefaultSingleton().Post(() => callback(returnBRO));
+                    Galvovel.GetMainThreadDispatcher().Post(() => callback(returnBRO));
                 });
             }
         }
@@ -346,7 +346,7 @@ namespace GalvovelHttp
                 var result = task.Result;
                 Galvovel.GetLogManager()
                     .SendLogRequest(message, DateTime.Now, result.StatusCode, result.Message);
-                Galvovel.GetDefaultSingleton().Post(() => act(result));
+                Galvovel.GetMainThreadDispatcher().Post(() => act(result));
             });
         }
 
@@ -409,7 +409,7 @@ namespace GalvovelHttp
                 Task.Run(() =>
                 {
                     action();
-                    Galvovel.GetDefaultSingleton().Post(done);
+                    Galvovel.GetMainThreadDispatcher().Post(done);
                 });
             }
         }

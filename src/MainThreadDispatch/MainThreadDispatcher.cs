@@ -37,7 +37,7 @@ namespace DispatchRunner
     {
         void Update()
         {
-            if (Galvovel.GetDefaultSingleton().PendingCallbacks.TryDequeue(out var callback))
+            if (Galvovel.GetMainThreadDispatcher().PendingCallbacks.TryDequeue(out var callback))
                 callback();
         }
     }
