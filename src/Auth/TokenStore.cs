@@ -7,16 +7,16 @@ namespace Auth
     /// </summary>
     internal static class TokenStore
     {
-        private static string apiKey;
-        private static string apiSecret;
+        private static string accountAccessToken;
+        private static string accountRefreshToken;
 
         internal static string accessToken { get; set; }
         internal static string refreshToken { get; set; }
 
-        internal static string GetApiKey() { return apiKey; }
-        internal static void SetApiKey(string value) { apiKey = value; }
+        internal static string GetAccountAccessToken() { return accountAccessToken; }
+        internal static void SetAccountAccessToken(string value) { accountAccessToken = value; }
 
-        internal static string GetApiSecret() { return apiSecret; }
-        internal static void SetApiSecret(string value) { apiSecret = value; }
+        internal static string GetAccountRefreshToken() { return accountRefreshToken; }
+        internal static void SetAccountRefreshToken(string value) { accountRefreshToken = value; }
     }
 }

@@ -166,8 +166,8 @@ namespace GALVOVEL
                 Singleton<FileManager>.GetInstance.LoadFile(settings.Config.appSignatureKey);
                 TokenStore.accessToken        = Singleton<FileManager>.GetInstance.LoadData("access_token");
                 TokenStore.refreshToken       = Singleton<FileManager>.GetInstance.LoadData("refresh_token");
-                TokenStore.SetApiKey(Singleton<FileManager>.GetInstance.LoadData("account_access_token"));
-                TokenStore.SetApiSecret(Singleton<FileManager>.GetInstance.LoadData("account_refresh_token"));
+                TokenStore.SetAccountAccessToken(Singleton<FileManager>.GetInstance.LoadData("account_access_token"));
+                TokenStore.SetAccountRefreshToken(Singleton<FileManager>.GetInstance.LoadData("account_refresh_token"));
             }
             catch (Exception e2)
             {
@@ -240,8 +240,8 @@ namespace GALVOVEL
                     {
                         TokenStore.accessToken = Singleton<FileManager>.GetInstance.LoadData("access_token");
                         TokenStore.refreshToken = Singleton<FileManager>.GetInstance.LoadData("refresh_token");
-                        TokenStore.SetApiKey(Singleton<FileManager>.GetInstance.LoadData("account_access_token"));
-                        TokenStore.SetApiSecret(Singleton<FileManager>.GetInstance.LoadData("account_refresh_token"));
+                        TokenStore.SetAccountAccessToken(Singleton<FileManager>.GetInstance.LoadData("account_access_token"));
+                        TokenStore.SetAccountRefreshToken(Singleton<FileManager>.GetInstance.LoadData("account_refresh_token"));
                     }
                     catch (Exception e)
                     {
