@@ -28,13 +28,13 @@ namespace UnityRequestClient
                     return HandleUnityWebRequest<T>(unityWebRequest);
                 }
 
-                T newtime = new T();
+                T forbidden = new T();
 
-                newtime.StatusCode = 403;
-                newtime.ErrorCode = "Forbidden";
-                newtime.Message = "403 Forbidden by Local";
+                forbidden.StatusCode = 403;
+                forbidden.ErrorCode = "Forbidden";
+                forbidden.Message = "403 Forbidden by Local";
 
-                return newtime; 
+                return forbidden; 
             }
 
 
@@ -138,13 +138,11 @@ namespace UnityRequestClient
             {
                 Diagnostics2.Logger.DebugResponse(message.Label, message.Error, message.RequestPath);
 
-                T newtime = new T();
+                T bro = new T();
 
-                newtime.StatusCode = message.Error.StatusCode;
-                newtime.ErrorCode = message.Error.ErrorCode;
-                newtime.Message = message.Error.Message;
-
-                T bro = newtime;
+                bro.StatusCode = message.Error.StatusCode;
+                bro.ErrorCode = message.Error.ErrorCode;
+                bro.Message = message.Error.Message;
 
                 Galvovel.GetLogManager().SendLogRequest(message,DateTime.Now, bro.StatusCode, bro.Message);
 
@@ -215,13 +213,11 @@ namespace UnityRequestClient
             {
                 Diagnostics2.Logger.DebugResponse(message.Label, message.Error, message.RequestPath);
 
-                T newtime = new T();
+                T bro = new T();
 
-                newtime.StatusCode = message.Error.StatusCode;
-                newtime.ErrorCode = message.Error.ErrorCode;
-                newtime.Message = message.Error.Message;
-
-                T bro = newtime;
+                bro.StatusCode = message.Error.StatusCode;
+                bro.ErrorCode = message.Error.ErrorCode;
+                bro.Message = message.Error.Message;
 
                 Galvovel.GetLogManager().SendLogRequest(message, DateTime.Now, bro.StatusCode, bro.Message);
 
@@ -238,7 +234,7 @@ namespace UnityRequestClient
         {
             T result = default(T);
 
-            for (int i = 0; i < 3; i++)
+            for (int i = 0; i < ErrorHandler.RetryLimit; i++)
             {
                 UnityWebRequest unityWebRequest = CreateWebRequest(message);
 
@@ -304,7 +300,7 @@ namespace UnityRequestClient
             unityWebRequest.SendWebRequest();
             while (!unityWebRequest.isDone) { }
 
-            HttpResponse result = HandleUnityWebRequestWithBro(unityWebRequest, isHeaderContains);
+            HttpResponse result = HandleUnityWebRequestWithoutBro(unityWebRequest, isHeaderContains);
 
             Debug.Log(result);
 
@@ -324,7 +320,7 @@ namespace UnityRequestClient
 
             yield return unityWebRequest.SendWebRequest();
 
-            HttpResponse result = HandleUnityWebRequestWithBro(unityWebRequest, isHeaderContains);
+            HttpResponse result = HandleUnityWebRequestWithoutBro(unityWebRequest, isHeaderContains);
 
             Debug.Log(result);
 
@@ -333,14 +329,14 @@ namespace UnityRequestClient
             callback(result);
 
         }
-        private HttpResponse HandleUnityWebRequestWithBro(UnityWebRequest unityWebRequest, bool isHeaderContains)
+        private HttpResponse HandleUnityWebRequestWithoutBro(UnityWebRequest unityWebRequest, bool isHeaderContains)
         {
-            HttpResponse bro = new HttpResponse();
+            HttpResponse response = new HttpResponse();
             try
             {
                 int statusCode = (int)unityWebRequest.responseCode;
                 string responseBody = string.Empty;
-                bro.StatusCode = statusCode;
+                response.StatusCode = statusCode;
 
                 if (unityWebRequest.downloadHandler != null)
                 {
@@ -351,34 +347,34 @@ namespace UnityRequestClient
 
                 if (isHeaderContains)
                 {
-                    bro.Headers = new Dictionary<string, string>();
+                    response.Headers = new Dictionary<string, string>();
                     foreach (var key in unityWebRequest.GetResponseHeaders().Keys)
                     {
-                        bro.Headers.Add(key, unityWebRequest.GetResponseHeader(key));
+                        response.Headers.Add(key, unityWebRequest.GetResponseHeader(key));
                     }
                 }
 
                 if (!string.IsNullOrEmpty(responseBody))
                 {
-                    bro.JsonValue = responseBody;
+                    response.JsonValue = responseBody;
                 }
 
                 if (unityWebRequest.result != UnityWebRequest.Result.Success)
                 {
-                    bro.Message = unityWebRequest.error;
+                    response.Message = unityWebRequest.error;
                 }
             }
             catch (Exception e)
             {
-                if (bro.StatusCode <= 0)
+                if (response.StatusCode <= 0)
                 {
-                    bro.StatusCode = 400;
+                    response.StatusCode = 400;
                 }
 
-                bro.Message = e.Message;
+                response.Message = e.Message;
             }
 
-            return bro;
+            return response;
         }
         internal static UnityWebRequest CreateWebRequest(ApiRequest message)
         {
