@@ -48,11 +48,11 @@ namespace GalvovelHttp
                 ServicePointManager.SetTcpKeepAlive(false, 0, 0);
                 ServicePointManager.DefaultConnectionLimit = 8;
 
-                int min1 = 0, min2 = 0;
-                ThreadPool.GetMinThreads(out min1, out min2);
-                if (min1 < 16) min1 = 16;
-                if (min2 < 16) min2 = 16;
-                ThreadPool.SetMinThreads(min1, min2);
+                int minWorkerThreads = 0, minCompletionPortThreads = 0;
+                ThreadPool.GetMinThreads(out minWorkerThreads, out minCompletionPortThreads);
+                if (minWorkerThreads < 16) minWorkerThreads = 16;
+                if (minCompletionPortThreads < 16) minCompletionPortThreads = 16;
+                ThreadPool.SetMinThreads(minWorkerThreads, minCompletionPortThreads);
                 
                 ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls
                                                        | SecurityProtocolType.Tls11 | SecurityProtocolType.Tls12;
@@ -187,7 +187,7 @@ namespace GalvovelHttp
                 using (var response = await _client.SendAsync(httpRequestMessage).ConfigureAwait(false))
                 {
                     int statusCode = (int)response.StatusCode;
-                    var error = string.Empty;
+                    var responseBody = string.Empty;
 
                     if (response.Content != null)
                     {
@@ -195,7 +195,7 @@ namespace GalvovelHttp
                         {
                             using (var sr = new StreamReader(stream))
                             {
-                                error = sr.ReadToEnd();
+                                responseBody = sr.ReadToEnd();
                                 sr.Close();
                             }
 
@@ -207,13 +207,13 @@ namespace GalvovelHttp
                     {
                         returnBRO.StatusCode = statusCode;
                         returnBRO.Message = "Success";
-                        returnBRO.ReturnValue = error;
+                        returnBRO.ReturnValue = responseBody;
                     }
                     else
                     {
                         try
                         {
-                            JsonData errorJsonData = JsonMapper.ToObject(error);
+                            JsonData errorJsonData = JsonMapper.ToObject(responseBody);
                             returnBRO.StatusCode = statusCode;
                             returnBRO.ErrorCode = errorJsonData["errorCode"].ToString();
                             returnBRO.Message = errorJsonData["message"].ToString();
@@ -223,7 +223,7 @@ namespace GalvovelHttp
                             returnBRO.Clear();
                             returnBRO.StatusCode = 400;
                             returnBRO.ErrorCode = response.StatusCode.ToString();
-                            returnBRO.Message = !error.Equals(string.Empty) ? error : response.ReasonPhrase;
+                            returnBRO.Message = !responseBody.Equals(string.Empty) ? responseBody : response.ReasonPhrase;
                             returnBRO.Message += "\n" + e.Message;
                         }
                     }
@@ -297,7 +297,7 @@ namespace GalvovelHttp
                 using (var response = await _client.SendAsync(httpRequestMessage).ConfigureAwait(false))
                 {
                     int statusCode = (int)response.StatusCode;
-                    var error = string.Empty;
+                    var responseBody = string.Empty;
 
                     if (response.Content != null)
                     {
@@ -305,7 +305,7 @@ namespace GalvovelHttp
                         {
                             using (var sr = new StreamReader(stream))
                             {
-                                error = sr.ReadToEnd();
+                                responseBody = sr.ReadToEnd();
                                 sr.Close();
                             }
 
@@ -326,7 +326,7 @@ namespace GalvovelHttp
                     }
                     
                     responseMessage.StatusCode = statusCode;
-                    responseMessage.JsonValue = error;
+                    responseMessage.JsonValue = responseBody;
                 }
             }
             catch (Exception e)
