@@ -210,7 +210,7 @@ namespace RequestFactories {
 						parameters [i] = RequestHelper.UrlEncode (parameters [i].ToString ());
 					}
 				}
-				string ___url = string.Format (sessionKey.ResolveUrl(), parameters);
+				string url = string.Format (sessionKey.ResolveUrl(), parameters);
 
 				returnValue.SetHeader("client_app_id", Galvovel.settings.Config.clientAppId);
 				returnValue.SetHeader("sdk_version", Galvovel.settings.sdkVersion);
@@ -219,7 +219,7 @@ namespace RequestFactories {
 				returnValue.SetHeader("os_version", Galvovel.settings.osVersion);
 				returnValue.SetHeader("device", Galvovel.settings.deviceModel);
 				returnValue.SetHeader("device_unique_id", Galvovel.settings.deviceId);
-				returnValue.SetSignatureV3 (___url, RequestHelper.SerializeParams<SortedList>(new SortedList()));
+				returnValue.SetSignatureV3 (url, RequestHelper.SerializeParams<SortedList>(new SortedList()));
 			
 
 			} catch (Exception e) {
