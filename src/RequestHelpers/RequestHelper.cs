@@ -57,26 +57,26 @@ namespace RequestHelpers
             }
         }
 
-		internal static string UnescapeUnicode(string regexUncodePass)
+		internal static string UnescapeUnicode(string escaped)
 		{
-			StringBuilder newUncodePass = new StringBuilder();
+			StringBuilder unescaped = new StringBuilder();
 
 			char tempChar;
-            char[] tempCharArray = regexUncodePass.ToCharArray();
-			for (int i = 0; i < regexUncodePass.Length; i++)
+            char[] tempCharArray = escaped.ToCharArray();
+			for (int i = 0; i < escaped.Length; i++)
 			{
                 tempChar = tempCharArray[i];
-				if (tempChar == '\\' && i + 5 < regexUncodePass.Length && tempCharArray[i + 1] == 'u'
-					&& int.TryParse(regexUncodePass.Substring(i + 2, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out int char1))
+				if (tempChar == '\\' && i + 5 < escaped.Length && tempCharArray[i + 1] == 'u'
+					&& int.TryParse(escaped.Substring(i + 2, 4), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture, out int char1))
 				{
-					newUncodePass.Append((char)char1);
+					unescaped.Append((char)char1);
 					i += 5;
 					continue;
 				}
-				newUncodePass.Append(tempChar);
+				unescaped.Append(tempChar);
 			}
 
-			return newUncodePass.ToString();
+			return unescaped.ToString();
 		}
 
 		private static string ToHexString(byte[] bytes)
@@ -196,9 +196,9 @@ namespace RequestHelpers
 					 tmpChar == '~');
 		}
 
-		private static string ToHexByte(byte tmpChar)
+		private static string ToHexByte(byte value)
 		{
-			return tmpChar.ToString("x2").ToUpper();
+			return value.ToString("x2").ToUpper();
 		}
 	}
 
