@@ -9,7 +9,6 @@ namespace GALVOVEL
 
         public FirstKey(string firstKey)
         {
-            json = string.Empty;
             json = firstKey;
         }
     }

@@ -220,7 +220,7 @@ namespace GALVOVEL
                     param.Add("number", numAsDbl);
             }
             else
-                param.AddNumber("number", (Subtype)Convert.ChangeType(num, typeof(Subtype)));
+                param.AddNumber("number", num);
 
 
             this.Add(column, param);
