@@ -345,7 +345,7 @@ namespace ChatClient
         {
             uint seq = packet.ReadUInt32();
             var sessionId = packet.ReadSessionId();
-            var kind = packet.ReadStatusCode();
+            var kind = packet.ReadPacketKind();
 
             if (seq < lastReceivedSeq)
             {
@@ -369,7 +369,7 @@ namespace ChatClient
 
         bool HandleInform(SessionId sessionId, Messages2.MessageBuffer packet)
         {
-            var channelKind = packet.ReadMatchState();
+            var channelKind = packet.ReadChannelKind();
 
             switch (channelKind)
             {

@@ -208,7 +208,7 @@ namespace ChatClient
 
                     byte[] body = reader.Read(Convert.ToInt32(size));
                     PacketMessage packet = new PacketMessage(body, 0, body.Length);
-                    packet.Header = packet.Payload.ReadProtocolCode();
+                    packet.Header = packet.Payload.ReadPacketId();
                     packets.Add(packet);
                     receiveBuffer.Consume(reader.GetReadPosition());
                 }
@@ -1031,7 +1031,7 @@ namespace ChatClient
 
         private bool HandleMatchPacket(SessionId sessionId, MessageBuffer buffer)
         {
-            MatchPacketId packetId = buffer.ReadResultCode();
+            MatchPacketId packetId = buffer.ReadMatchPacketId();
             SessionInfo sender = FindSession(sessionId);
 
             switch (packetId)
@@ -1716,7 +1716,7 @@ namespace ChatClient
         {
             uint seq = buffer.ReadUInt32();
             SessionId sessionId = buffer.ReadSessionId();
-            PacketKind kind = buffer.ReadStatusCode();
+            PacketKind kind = buffer.ReadPacketKind();
 
             if (seq < lastReceivedSeq)
             {

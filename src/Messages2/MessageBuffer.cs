@@ -43,55 +43,55 @@ namespace Messages2
         }
 
         public byte ReadByte() {
-            skip(1);
+            ReadIntoTemp(1);
             return _tmpBuffer[0];
         }
 
         public sbyte ReadSByte() {
-            skip(1);
+            ReadIntoTemp(1);
             return (sbyte)_tmpBuffer[0];
         }
 
         public bool ReadBool() {
-            skip(1);
+            ReadIntoTemp(1);
             return BitConverter.ToBoolean(_tmpBuffer, 0);
         }
         
         public short ReadInt16() {
-            skip(2);
+            ReadIntoTemp(2);
             return BitConverter.ToInt16(_tmpBuffer, 0);
         }
 
         public ushort ReadUInt16() {
-            skip(2);
+            ReadIntoTemp(2);
             return BitConverter.ToUInt16(_tmpBuffer, 0);
         }
 
         public int ReadInt32() {
-            skip(4);
+            ReadIntoTemp(4);
             return BitConverter.ToInt32(_tmpBuffer, 0);
         }
 
         public uint ReadUInt32() {
-            skip(4);
+            ReadIntoTemp(4);
             return BitConverter.ToUInt32(_tmpBuffer, 0);
         }
         
         
         public long ReadInt64() {
-            skip(8);
+            ReadIntoTemp(8);
             return BitConverter.ToInt64(_tmpBuffer, 0);
         }
 
         public ulong ReadUInt64() {
-            skip(8);
+            ReadIntoTemp(8);
             return BitConverter.ToUInt64(_tmpBuffer, 0);
         }
         
         public string ReadString() {
             var len = ReadUInt16();
             if (0 == len) return string.Empty;
-            var tmpByte = Read((int)len);
+            var tmpByte = Read(len);
             return Encoding.UTF8.GetString(tmpByte);
         }
         
@@ -99,15 +99,15 @@ namespace Messages2
             return (GALVOVEL.Realtime.ChannelType)ReadByte();
         }
 
-        public Protocol.PacketId ReadProtocolCode() {
+        public Protocol.PacketId ReadPacketId() {
             return (Protocol.PacketId)ReadByte();
         }
 
-        public Status.PacketKind ReadStatusCode() {
+        public Status.PacketKind ReadPacketKind() {
             return (Status.PacketKind)ReadByte();
         }
 
-        public Results.MatchPacketId ReadResultCode() {
+        public Results.MatchPacketId ReadMatchPacketId() {
             return (Results.MatchPacketId)ReadByte();
         }
 
@@ -148,7 +148,7 @@ namespace Messages2
             return ret;
         }
 
-        public Lobby.ChannelKind ReadMatchState() {
+        public Lobby.ChannelKind ReadChannelKind() {
             return (Lobby.ChannelKind)ReadByte();
         }
 
@@ -175,7 +175,7 @@ namespace Messages2
         public List<MatchUserGameRecord> ReadMatchUserGameRecordList() {
             var len = ReadUInt16();
             if (0 == len) return new List<MatchUserGameRecord>();
-            var ret = new List<MatchUserGameRecord>((int)len);
+            var ret = new List<MatchUserGameRecord>(len);
             for (var i = 0; i < len; i++)
             {
                 ret.Add(ReadMatchUserGameRecord());
@@ -211,7 +211,7 @@ namespace Messages2
 
         public List<MatchMakingUserInfo> ReadMatchMakingUserInfoList()
         {
-            var numOfList = (int)ReadUInt16();
+            var numOfList = ReadUInt16();
             var ret = new List<MatchMakingUserInfo>();
             if (0 == numOfList) return ret;
             for (var i = 0; i < numOfList; i++)
@@ -330,11 +330,11 @@ namespace Messages2
         }
 
         public void Write(SessionId rhs) {
-            Write(System.Convert.ToUInt32((object)rhs));
+            Write(System.Convert.ToUInt32(rhs));
         }
 
         public void Write(ChannelId rhs) {
-            Write(System.Convert.ToUInt32((object)rhs));
+            Write(System.Convert.ToUInt32(rhs));
         }
 
         public void Write(AuthClientInfo rhs) {
@@ -439,7 +439,7 @@ namespace Messages2
         private byte[] _tmpBuffer = new byte[16];
         private byte[] _tmpBuffer2 = new byte[16];
         
-        private void skip(int numBytes) {
+        private void ReadIntoTemp(int numBytes) {
             if (null != _tmpBuffer && (numBytes < 0 || numBytes > _tmpBuffer.Length)) throw new ArgumentOutOfRangeException("numBytes");
             Read(_tmpBuffer, 0, numBytes);
         }

@@ -121,7 +121,7 @@ namespace StandIn
                     var message = new MessageBuffer(body, 0, body.Length);
                     lock (sessions)
                     {
-                        switch (message.ReadProtocolCode())
+                        switch (message.ReadPacketId())
                         {
                             case PacketId.Connect:
                                 session = Connect(client, stream, message);
@@ -131,13 +131,13 @@ namespace StandIn
                                 break;
                             case PacketId.SequencedSend:
                                 message.ReadUInt32();
-                                if (message.ReadStatusCode() == PacketKind.Match)
+                                if (message.ReadPacketKind() == PacketKind.Match)
                                 {
-                                    Match(session, message.ReadResultCode(), message);
+                                    Match(session, message.ReadMatchPacketId(), message);
                                 }
                                 else
                                 {
-                                    Chat(session, message.ReadMatchState(), message);
+                                    Chat(session, message.ReadChannelKind(), message);
                                 }
                                 break;
                         }
