@@ -285,10 +285,10 @@ namespace ChatClient
                     throw new Exception("Not connected. (0)");
                 }
 
-                if (System.Text.Encoding.UTF8.GetBytes(message).Length > Config.ProtocolLimits.LargePoolSize * 2)
+                if (System.Text.Encoding.UTF8.GetBytes(message).Length > Config.ProtocolLimits.MaxChatLength * 2)
                 {
                     throw new Exception(string.Format("Maximum chat size is {0} byte.", 
-						Config.ProtocolLimits.LargePoolSize));
+						Config.ProtocolLimits.MaxChatLength));
                 }
 
                 ChannelId value;
@@ -311,10 +311,10 @@ namespace ChatClient
                 }
 
                 if (System.Text.Encoding.UTF8.GetBytes(message).Length > 
-					Config.ProtocolLimits.SmallPoolSize * 2)
+					Config.ProtocolLimits.MaxWhisperLength * 2)
                 {
                     throw new Exception(string.Format("Maximum chat size is {0} byte.", 
-						Config.ProtocolLimits.SmallPoolSize));
+						Config.ProtocolLimits.MaxWhisperLength));
                 }
 
                 SendWhisperPacket(nickName, message);
@@ -331,10 +331,10 @@ namespace ChatClient
                 }
 
                 if (System.Text.Encoding.UTF8.GetBytes(message).Length > 
-					Config.ProtocolLimits.MediumPoolSize * 2)
+					Config.ProtocolLimits.MaxGlobalChatLength * 2)
                 {
                     throw new Exception(string.Format("Maximum chat size is {0} byte.", 
-						Config.ProtocolLimits.MediumPoolSize));
+						Config.ProtocolLimits.MaxGlobalChatLength));
                 }
 
                 SendGlobalChatPacket(message);

@@ -185,7 +185,7 @@ namespace ChatClient
                         receiveBuffer.GetReadOffset(),
                         receiveBuffer.GetCount()
                     );
-                    if (reader.GetLength() < Config.ProtocolLimits.ThreadCount || reader.GetRemaining() <= 0)
+                    if (reader.GetLength() < Config.ProtocolLimits.LengthPrefixSize || reader.GetRemaining() <= 0)
                     {
                         break;
                     }
@@ -277,12 +277,12 @@ namespace ChatClient
         }
 
 
-        private void SendConnect(ushort primaryPort, ushort secondaryPort, AuthClientInfo authInfo, RarsInfo reconnectInfo)
+        private void SendConnect(ushort versionMajor, ushort versionMinor, AuthClientInfo authInfo, RarsInfo reconnectInfo)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(Protocol.PacketId.Connect);
-            buffer.Write(primaryPort);
-            buffer.Write(secondaryPort);
+            buffer.Write(versionMajor);
+            buffer.Write(versionMinor);
             buffer.Write(authInfo);
             buffer.Write(reconnectInfo);
             buffer.WriteLength();
@@ -928,12 +928,12 @@ namespace ChatClient
                 }
 
                 if (Encoding.UTF8.GetBytes(message).Length >
-                    Config.ProtocolLimits.LargePoolSize * 2)
+                    Config.ProtocolLimits.MaxChatLength * 2)
                 {
                     throw new Exception(
                         String.Format(
                             "Maximum chat size is {0} byte.",
-                            Config.ProtocolLimits.LargePoolSize
+                            Config.ProtocolLimits.MaxChatLength
                         )
                     );
                 }
@@ -971,8 +971,8 @@ namespace ChatClient
                         throw new Exception(
                             String.Format(
                                 "The Size of user data can't exceed {0} Bytes In {1} sec",
-                                Config.ProtocolLimits.HugePoolSize,
-                                Config.ProtocolLimits.HeartbeatIntervalMs / 1000L
+                                Config.ProtocolLimits.MaxRelayBytes,
+                                Config.ProtocolLimits.RelayWindowMs / 1000L
                             )
                         );
                     }
@@ -980,8 +980,8 @@ namespace ChatClient
                     throw new Exception(
                         String.Format(
                             "The Size of user data can't exceed {0} Bytes In {1} sec",
-                            Config.ProtocolLimits.BulkPoolSize,
-                            Config.ProtocolLimits.HeartbeatIntervalMs / 1000L
+                            Config.ProtocolLimits.MaxSuperGamerRelayBytes,
+                            Config.ProtocolLimits.RelayWindowMs / 1000L
                         )
                     );
                 }
@@ -1000,12 +1000,12 @@ namespace ChatClient
                 }
 
                 if (Encoding.UTF8.GetBytes(message).Length >
-                    Config.ProtocolLimits.LargePoolSize * 2)
+                    Config.ProtocolLimits.MaxChatLength * 2)
                 {
                     throw new Exception(
                         String.Format(
                             "Maximum chat size is {0} byte.",
-                            Config.ProtocolLimits.LargePoolSize
+                            Config.ProtocolLimits.MaxChatLength
                         )
                     );
                 }
@@ -1938,7 +1938,7 @@ namespace ChatClient
                     return false;
                 }
 
-                if (ElapsedSinceSync() < Config.ProtocolLimits.ConnectTimeoutMs)
+                if (ElapsedSinceSync() < Config.ProtocolLimits.HeartbeatIntervalMs)
                 {
                     return false;
                 }
@@ -1988,7 +1988,7 @@ namespace ChatClient
 
                 long now = DateTime.Now.Ticks;
                 if (((now - reconnectStartTicks) / TimeSpan.TicksPerMillisecond) >=
-                    Config.ProtocolLimits.MaxMessageBytes)
+                    Config.ProtocolLimits.ReconnectTimeoutMs)
                 {
                     HandleError(ErrorInfo.From(ErrorCodeMatch.Close, "Fail To Reconnect"));
                     return false;
@@ -2028,7 +2028,7 @@ namespace ChatClient
             {
                 if (reconnectTimer.ElapsedMilliseconds > reconnectDelayMs)
                 {
-                    reconnectDelayMs *= Config.ProtocolLimits.MaxPendingRequests;
+                    reconnectDelayMs *= Config.ProtocolLimits.ReconnectBackoffFactor;
                     reconnectTimer.Stop();
                     reconnectTimer.Reset();
                     return true;
@@ -2257,8 +2257,8 @@ namespace ChatClient
                     SetState(ConnectionState.ConnectionState.Open);
 
                     SendConnect(
-                        joinArgs.primaryPort,
-                        joinArgs.secondaryPort,
+                        joinArgs.versionMajor,
+                        joinArgs.versionMinor,
                         joinArgs.AuthInfo,
                         rarsInfo
                     );
@@ -2366,7 +2366,7 @@ namespace ChatClient
             if (elapsedMs >=
                 Config
                     .ProtocolLimits
-                    .HeartbeatIntervalMs)
+                    .RelayWindowMs)
             {
                 relayWindowStartTicks = now;
                 relayBytesInWindow = 0;
@@ -2376,7 +2376,7 @@ namespace ChatClient
 
             if (!isSuperGamer)
             {
-                if (relayBytesInWindow > Config.ProtocolLimits.HugePoolSize)
+                if (relayBytesInWindow > Config.ProtocolLimits.MaxRelayBytes)
                 {
                     relayBytesInWindow -= count;
                     return false;
@@ -2384,7 +2384,7 @@ namespace ChatClient
             }
             else
             {
-                if (relayBytesInWindow > Config.ProtocolLimits.BulkPoolSize)
+                if (relayBytesInWindow > Config.ProtocolLimits.MaxSuperGamerRelayBytes)
                 {
                     relayBytesInWindow -= count;
                     return false;

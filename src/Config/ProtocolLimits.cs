@@ -4,12 +4,12 @@ namespace Config
 	{
 		#region Values 
 
-		#region Buffer
-		public static readonly ushort MaxRetries = 6;
-		public static readonly ushort MinRetries = 0;
+		#region Version
+		public static readonly ushort ChatVersionMajor = 6;
+		public static readonly ushort ChatVersionMinor = 0;
 
-		public static readonly ushort MaxReconnectAttempts = MaxRetries;
-		public static readonly ushort MinReconnectAttempts = MinRetries;
+		public static readonly ushort MatchVersionMajor = ChatVersionMajor;
+		public static readonly ushort MatchVersionMinor = ChatVersionMinor;
 		#endregion
 
 		#region Server
@@ -19,42 +19,42 @@ namespace Config
 		#endregion
 
 		#region HeartBeat
-		public static readonly long ConnectTimeoutMs = 3000;
+		public static readonly long HeartbeatIntervalMs = 3000;
 		public static readonly long IdleTimeoutMs = 95000; // about 1.5 minutes
 		#endregion
 
 		#region Date, Time
-		public static readonly int MaxPendingRequests = 2;
-		public static readonly int MaxMessageBytes = 175000;
+		public static readonly int ReconnectBackoffFactor = 2;
+		public static readonly int ReconnectTimeoutMs = 175000;
 		#endregion
 
 		#region Timer
 		public static readonly int MaxChannelsPerSession = 1;
 		#endregion
 
-		#region Ping
+		#region Packet
 		public static readonly int MaxPacketBytes = ReceiveBufferSize * 2;
 		#endregion
 		#endregion
 
 		#region Common
-		public static readonly int ThreadCount = 4;
+		public static readonly int LengthPrefixSize = 4;
 		#endregion
 
 		#region Internal		
-		public static readonly int SmallPoolSize = 256;
+		public static readonly int MaxWhisperLength = 256;
 
-		public static readonly int MediumPoolSize = 512;
-		public static readonly int LargePoolSize = 512;
+		public static readonly int MaxGlobalChatLength = 512;
+		public static readonly int MaxChatLength = 512;
 
 		public static readonly int XLargePoolSize = 1024;
 
-		public static readonly int HugePoolSize = 10 * 1024;
-		public static readonly int BulkPoolSize = HugePoolSize * 3;
+		public static readonly int MaxRelayBytes = 10 * 1024;
+		public static readonly int MaxSuperGamerRelayBytes = MaxRelayBytes * 3;
 		#endregion
 
 		#region Etc
-		public static readonly long HeartbeatIntervalMs = 1000;		
+		public static readonly long RelayWindowMs = 1000;		
 		#endregion
 		#endregion
 	}

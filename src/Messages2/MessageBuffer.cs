@@ -224,8 +224,7 @@ namespace Messages2
 
         public void WriteLength() {
             var buff = BitConverter.GetBytes(_pos);
-            var size = 4;
-            Write(buff, 0, size, true);
+            Write(buff, 0, Config.ProtocolLimits.LengthPrefixSize, true);
         }
 
         public void Write(byte[] rhs, int offset, int size, bool isPushFront=false) {

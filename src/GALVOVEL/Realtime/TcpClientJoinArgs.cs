@@ -53,9 +53,9 @@ namespace GALVOVEL.Realtime
 
         internal ServiceType connectionMode;
 
-        internal ushort primaryPort;
+        internal ushort versionMajor;
 
-        internal ushort secondaryPort;
+        internal ushort versionMinor;
 
         /// <summary>
         /// Clone 하는 function
@@ -78,13 +78,13 @@ namespace GALVOVEL.Realtime
 
             if (clone.connectionMode == ServiceType.Chat)
             {
-                clone.primaryPort = ProtocolLimits.MaxRetries;
-                clone.secondaryPort = ProtocolLimits.MinRetries;
+                clone.versionMajor = ProtocolLimits.ChatVersionMajor;
+                clone.versionMinor = ProtocolLimits.ChatVersionMinor;
             }
             else
             {
-                clone.primaryPort = ProtocolLimits.MaxReconnectAttempts;
-                clone.secondaryPort = ProtocolLimits.MinReconnectAttempts;
+                clone.versionMajor = ProtocolLimits.MatchVersionMajor;
+                clone.versionMinor = ProtocolLimits.MatchVersionMinor;
             }
 
             return clone;
@@ -99,8 +99,8 @@ namespace GALVOVEL.Realtime
             this.IsReconnect = false;
 
             this.connectionMode = ServiceType.None;
-            this.primaryPort = ProtocolLimits.MaxRetries;
-            this.secondaryPort = ProtocolLimits.MinRetries;
+            this.versionMajor = ProtocolLimits.ChatVersionMajor;
+            this.versionMinor = ProtocolLimits.ChatVersionMinor;
         }
     }
 }
