@@ -798,7 +798,7 @@ namespace ChatClient
             }
         }
 
-        private void DoRequestMatch(MatchType matchType, MatchModeType modeType, string roomToken)
+        private void DoRequestMatch(MatchType matchType, MatchModeType modeType, string matchCardIndate)
         {
             lock (syncLock)
             {
@@ -823,11 +823,11 @@ namespace ChatClient
                     throw new Exception(String.Format("Invalid MatchModeType. MatchModeType: {0}", modeType));
                 }
 
-                SendMatchRequestPacket(matchType, modeType, roomToken);
+                SendMatchRequestPacket(matchType, modeType, matchCardIndate);
             }
         }
 
-        private void DoStartMatch()
+        private void DoCancelMatch()
         {
             lock (syncLock)
             {
@@ -836,11 +836,11 @@ namespace ChatClient
                     throw new Exception("Not connected.");
                 }
 
-                SendStartMatchPacket();
+                SendCancelMatchPacket();
             }
         }
 
-        private void DoLeaveMatch()
+        private void DoCreateRoom()
         {
             lock (syncLock)
             {
@@ -849,11 +849,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendLeaveMatchPacket();
+                SendCreateRoomPacket();
             }
         }
 
-        private void DoRequestMatchInfo()
+        private void DoLeaveRoom()
         {
             lock (syncLock)
             {
@@ -862,11 +862,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendMatchInfoPacket();
+                SendLeaveRoomPacket();
             }
         }
 
-        private void DoSendChatRoomMessage(string message)
+        private void DoInviteUser(string nickName)
         {
             lock (syncLock)
             {
@@ -875,11 +875,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendChatRoomMessagePacket(message);
+                SendInviteUserPacket(nickName);
             }
         }
 
-        private void DoInviteSession(SessionId sessionId, string token)
+        private void DoAcceptInvitation(SessionId roomId, string roomToken)
         {
             lock (syncLock)
             {
@@ -888,11 +888,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendInviteSessionPacket(sessionId, token);
+                SendAcceptInvitationPacket(roomId, roomToken);
             }
         }
 
-        private void DoKickSession(SessionId sessionId, string token)
+        private void DoDeclineInvitation(SessionId roomId, string roomToken)
         {
             lock (syncLock)
             {
@@ -901,11 +901,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendKickSessionPacket(sessionId, token);
+                SendDeclineInvitationPacket(roomId, roomToken);
             }
         }
 
-        private void DoSendGroupChat(string message)
+        private void DoKickUser(string nickName)
         {
             lock (syncLock)
             {
@@ -914,11 +914,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendGroupChatPacket(message);
+                SendKickUserPacket(nickName);
             }
         }
 
-        private void DoSendChat(string message)
+        private void DoJoinGameRoom(string roomToken)
         {
             lock (syncLock)
             {
@@ -927,7 +927,7 @@ namespace ChatClient
                     throw new Exception("Not connected.");
                 }
 
-                if (Encoding.UTF8.GetBytes(message).Length >
+                if (Encoding.UTF8.GetBytes(roomToken).Length >
                     Config.ProtocolLimits.MaxChatLength * 2)
                 {
                     throw new Exception(
@@ -938,7 +938,7 @@ namespace ChatClient
                     );
                 }
 
-                SendChatPacket(message);
+                SendJoinGameRoomPacket(roomToken);
             }
         }
 
@@ -1795,7 +1795,7 @@ namespace ChatClient
             return ConnectInternal(args, out error);
         }
 
-        public void Timeout()
+        public void Leave()
         {
             HandleError(ErrorInfo.From(ErrorCodeMatch.Success, ErrorCodeMatch.Internal_Critical));
         }
@@ -1814,50 +1814,50 @@ namespace ChatClient
         public void RequestMatch(
             MatchType matchType,
             MatchModeType modeType,
-            string roomToken
+            string matchCardIndate
         )
         {
-            DoRequestMatch(matchType, modeType, roomToken);
+            DoRequestMatch(matchType, modeType, matchCardIndate);
         }
 
-        public void StartMatch()
+        public void CancelMatch()
         {
-            DoStartMatch();
+            DoCancelMatch();
         }
 
-        public void LeaveMatch()
+        public void CreateRoom()
         {
-            DoLeaveMatch();
+            DoCreateRoom();
         }
 
-        public void RequestMatchInfo()
+        public void LeaveRoom()
         {
-            DoRequestMatchInfo();
+            DoLeaveRoom();
         }
 
-        public void SendChatRoomMessage(string message)
+        public void InviteUser(string nickName)
         {
-            DoSendChatRoomMessage(message);
+            DoInviteUser(nickName);
         }
 
-        public void InviteSession(SessionId sessionId, string token)
+        public void AcceptInvitation(SessionId roomId, string roomToken)
         {
-            DoInviteSession(sessionId, token);
+            DoAcceptInvitation(roomId, roomToken);
         }
 
-        public void KickSession(SessionId sessionId, string token)
+        public void DeclineInvitation(SessionId roomId, string roomToken)
         {
-            DoKickSession(sessionId, token);
+            DoDeclineInvitation(roomId, roomToken);
         }
 
-        public void SendGroupChat(string message)
+        public void KickUser(string nickName)
         {
-            DoSendGroupChat(message);
+            DoKickUser(nickName);
         }
 
-        public void SendChat(string message)
+        public void JoinGameRoom(string roomToken)
         {
-            DoSendChat(message);
+            DoJoinGameRoom(roomToken);
         }
 
         public void SendGameResult(MatchGameResult result)
@@ -2106,85 +2106,85 @@ namespace ChatClient
             SendPacket(buffer);
         }
 
-        private void SendMatchRequestPacket(MatchType matchType, MatchModeType modeType, string roomToken)
+        private void SendMatchRequestPacket(MatchType matchType, MatchModeType modeType, string matchCardIndate)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
             buffer.Write(MatchPacketId.MatchRequest);
-            buffer.Write(roomToken);
+            buffer.Write(matchCardIndate);
             buffer.Write(matchType);
             buffer.Write(modeType);
             SendPacket(buffer);
         }
 
-        private void SendStartMatchPacket()
+        private void SendCancelMatchPacket()
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.StartMatchRequest);
+            buffer.Write(MatchPacketId.CancelMatchRequest);
             SendPacket(buffer);
         }
 
-        private void SendLeaveMatchPacket()
+        private void SendCreateRoomPacket()
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.LeaveMatchRequest);
+            buffer.Write(MatchPacketId.CreateRoomRequest);
             SendPacket(buffer);
         }
 
-        private void SendMatchInfoPacket()
+        private void SendLeaveRoomPacket()
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.MatchInfoRequest);
+            buffer.Write(MatchPacketId.LeaveRoomRequest);
             SendPacket(buffer);
         }
 
-        private void SendChatRoomMessagePacket(string message)
+        private void SendInviteUserPacket(string nickName)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.ChatRoomMessageRequest);
-            buffer.Write(message);
+            buffer.Write(MatchPacketId.InviteUserRequest);
+            buffer.Write(nickName);
             SendPacket(buffer);
         }
 
-        private void SendInviteSessionPacket(SessionId sessionId, string token)
+        private void SendAcceptInvitationPacket(SessionId roomId, string roomToken)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.InviteSessionRequest);
-            buffer.Write(sessionId);
-            buffer.Write(token);
+            buffer.Write(MatchPacketId.AcceptInvitationRequest);
+            buffer.Write(roomId);
+            buffer.Write(roomToken);
             SendPacket(buffer);
         }
 
-        private void SendKickSessionPacket(SessionId sessionId, string token)
+        private void SendDeclineInvitationPacket(SessionId roomId, string roomToken)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.KickSessionRequest);
-            buffer.Write(sessionId);
-            buffer.Write(token);
+            buffer.Write(MatchPacketId.DeclineInvitationRequest);
+            buffer.Write(roomId);
+            buffer.Write(roomToken);
             SendPacket(buffer);
         }
 
-        private void SendGroupChatPacket(string message)
+        private void SendKickUserPacket(string nickName)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.GroupChatRequest);
-            buffer.Write(message);
+            buffer.Write(MatchPacketId.KickUserRequest);
+            buffer.Write(nickName);
             SendPacket(buffer);
         }
 
-        private void SendChatPacket(string message)
+        private void SendJoinGameRoomPacket(string roomToken)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.ChatRequest);
-            buffer.Write(message);
+            buffer.Write(MatchPacketId.JoinGameRoomRequest);
+            buffer.Write(roomToken);
             SendPacket(buffer);
         }
 

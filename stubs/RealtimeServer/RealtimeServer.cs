@@ -210,16 +210,16 @@ namespace StandIn
                         b.Write(false);
                     });
                     break;
-                case MatchPacketId.StartMatchRequest: // CancelMatchMaking: the request ends without a match
+                case MatchPacketId.CancelMatchRequest: // CancelMatchMaking: the request ends without a match
                     Result(s, s, MatchPacketId.MatchMakingResponse, null, ErrorCodeMatch.Close);
                     break;
-                case MatchPacketId.LeaveMatchRequest: // CreateMatchRoom
+                case MatchPacketId.CreateRoomRequest: // CreateMatchRoom
                     s.Room = "room-" + (uint)s.Sid;
                     s.Owner = true;
                     Result(s, s, MatchPacketId.CreateRoomResult);
                     Result(s, s, MatchPacketId.UserListInRoom, b => Users(b, s));
                     break;
-                case MatchPacketId.MatchInfoRequest: // LeaveMatchRoom
+                case MatchPacketId.LeaveRoomRequest: // LeaveMatchRoom
                     foreach (var o in Room(s))
                     {
                         Result(o, s, MatchPacketId.LeaveUserInRoom, b => User(b, s));
@@ -231,7 +231,7 @@ namespace StandIn
                     s.Room = null;
                     s.Owner = false;
                     break;
-                case MatchPacketId.ChatRoomMessageRequest: // InviteUser
+                case MatchPacketId.InviteUserRequest: // InviteUser
                     var invitee = m.ReadString();
                     Result(s, s, MatchPacketId.InviteUserResult);
                     foreach (var o in sessions.Where(o => o.Stream != null && o.Nick == invitee))
@@ -244,7 +244,7 @@ namespace StandIn
                         });
                     }
                     break;
-                case MatchPacketId.InviteSessionRequest: // AcceptInvitation
+                case MatchPacketId.AcceptInvitationRequest: // AcceptInvitation
                     m.ReadSessionId();
                     var room = m.ReadString();
                     Result(s, s, MatchPacketId.ResponseInviteResult);
@@ -255,10 +255,10 @@ namespace StandIn
                     }
                     Result(s, s, MatchPacketId.UserListInRoom, b => Users(b, s));
                     break;
-                case MatchPacketId.KickSessionRequest: // DeclineInvitation
+                case MatchPacketId.DeclineInvitationRequest: // DeclineInvitation
                     Result(s, s, MatchPacketId.ResponseInviteResult);
                     break;
-                case MatchPacketId.GroupChatRequest: // KickUser
+                case MatchPacketId.KickUserRequest: // KickUser
                     var nick = m.ReadString();
                     Result(s, s, MatchPacketId.KickUserResult);
                     foreach (var kicked in Room(s).Where(o => o.Nick == nick && Code == ErrorCodeMatch.Success).ToList())
@@ -285,7 +285,7 @@ namespace StandIn
                         Result(o, s, MatchPacketId.MatchRelay, b => { b.Write(data.Length); b.Write(data); });
                     }
                     break;
-                case MatchPacketId.ChatRequest: // JoinGameRoom: the first one in is the super gamer; the game starts at once
+                case MatchPacketId.JoinGameRoomRequest: // JoinGameRoom: the first one in is the super gamer; the game starts at once
                     s.Room = m.ReadString();
                     s.Super = Room(s).All(o => o == s || !o.Super);
                     Result(s, s, MatchPacketId.InGameSessionList, b => GameRoom(b, s));

@@ -74,8 +74,8 @@ namespace GALVOVEL.Realtime
             return _equalInGameServer.Connect(joinArgs, out errorInfo);
         }
 
-        public void JoinGameRoom(string roomToken) { _equalInGameServer.SendChat(roomToken); }
-        public void LeaveGameServer() { _equalInGameServer.Timeout(); }
+        public void JoinGameRoom(string roomToken) { _equalInGameServer.JoinGameRoom(roomToken); }
+        public void LeaveGameServer() { _equalInGameServer.Leave(); }
         public void MatchEnd(MatchGameResult matchGameResult) { _equalInGameServer.SendGameResult(matchGameResult); }
         public void SendDataToInGameRoom(byte[] data) { _equalInGameServer.SendRelayData(data, 0, data.Length); }
         public void SendDataToInGameRoom(byte[] data, int offset, int length) { _equalInGameServer.SendRelayData(data, offset, length); }
@@ -111,15 +111,15 @@ namespace GALVOVEL.Realtime
             return _equalMatchMaking.Connect(joinArgs, out errorInfo);
         }
 
-        public void LeaveMatchMakingServer() { _equalMatchMaking.Timeout(); }
+        public void LeaveMatchMakingServer() { _equalMatchMaking.Leave(); }
         public void RequestMatchMaking(MatchType matchType, MatchModeType matchModeType, string matchCardIndate) { _equalMatchMaking.RequestMatch(matchType, matchModeType, matchCardIndate); }
-        public void CancelMatchMaking() { _equalMatchMaking.StartMatch(); }
-        public void CreateMatchRoom() { _equalMatchMaking.LeaveMatch(); }
-        public void LeaveMatchRoom() { _equalMatchMaking.RequestMatchInfo(); }
-        public void InviteUser(string nickName) { _equalMatchMaking.SendChatRoomMessage(nickName); }
-        public void AcceptInvitation(SessionId roomId, string roomToken) { _equalMatchMaking.InviteSession(roomId, roomToken); }
-        public void DeclineInvitation(SessionId roomId, string roomToken) { _equalMatchMaking.KickSession(roomId, roomToken); }
-        public void KickUser(string nickName) { _equalMatchMaking.SendGroupChat(nickName); }
+        public void CancelMatchMaking() { _equalMatchMaking.CancelMatch(); }
+        public void CreateMatchRoom() { _equalMatchMaking.CreateRoom(); }
+        public void LeaveMatchRoom() { _equalMatchMaking.LeaveRoom(); }
+        public void InviteUser(string nickName) { _equalMatchMaking.InviteUser(nickName); }
+        public void AcceptInvitation(SessionId roomId, string roomToken) { _equalMatchMaking.AcceptInvitation(roomId, roomToken); }
+        public void DeclineInvitation(SessionId roomId, string roomToken) { _equalMatchMaking.DeclineInvitation(roomId, roomToken); }
+        public void KickUser(string nickName) { _equalMatchMaking.KickUser(nickName); }
         public void ChatToMatchRoom(string msg) { _equalMatchMaking.SendMatchChat(MatchChatModeType.All, msg); }
         public bool IsMatchServerConnect() { return _equalMatchMaking.IsConnected(); }
 

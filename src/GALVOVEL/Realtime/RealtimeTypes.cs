@@ -91,8 +91,8 @@ namespace Results
     internal enum MatchPacketId
     {
         // requests (client to server)
-        MatchRequest = 1, StartMatchRequest, LeaveMatchRequest, MatchInfoRequest, ChatRoomMessageRequest, InviteSessionRequest,
-        KickSessionRequest, GroupChatRequest, ChatRequest, GameResultRequest, RelayDataRequest, MatchChatRequest,
+        MatchRequest = 1, CancelMatchRequest, CreateRoomRequest, LeaveRoomRequest, InviteUserRequest, AcceptInvitationRequest,
+        DeclineInvitationRequest, KickUserRequest, JoinGameRoomRequest, GameResultRequest, RelayDataRequest, MatchChatRequest,
         // results (server to client)
         CreateRoomResult, InviteUserResult, ResponseInviteResult, KickUserResult, UserListInRoom, JoinUserInRoom, LeaveUserInRoom,
         DestroyRoom, InvitedRoom, MatchMakingResponse, InGameSessionList, InGameAccess, InGameLeaveSession, InGameOnlineSession,
