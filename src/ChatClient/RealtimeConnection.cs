@@ -94,7 +94,7 @@ namespace ChatClient
 
         public ExceptionEventHandler ExceptionOccurred;
 
-        internal RarsInfo rarsInfo;
+        internal ReconnectInfo reconnectInfo;
 
         private long serverTimestamp = long.MinValue;
         private bool hasServerTime;
@@ -277,7 +277,7 @@ namespace ChatClient
         }
 
 
-        private void SendConnect(ushort versionMajor, ushort versionMinor, AuthClientInfo authInfo, RarsInfo reconnectInfo)
+        private void SendConnect(ushort versionMajor, ushort versionMinor, AuthClientInfo authInfo, ReconnectInfo reconnectInfo)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(Protocol.PacketId.Connect);
@@ -348,9 +348,9 @@ namespace ChatClient
                     if (reconnect)
                     {
                         // reconnect
-                        rarsInfo = new RarsInfo();
-                        rarsInfo.IsReconnect = true;
-                        rarsInfo.OldSessionId = localSession.SessionId;
+                        reconnectInfo = new ReconnectInfo();
+                        reconnectInfo.IsReconnect = true;
+                        reconnectInfo.OldSessionId = localSession.SessionId;
 
                         if (reconnectStartTicks >= Int64.MaxValue)
                         {
@@ -653,10 +653,10 @@ namespace ChatClient
                     throw new Exception("TCP Client is working.");
                 }
 
-                if (rarsInfo == null)
+                if (reconnectInfo == null)
                 {
-                    rarsInfo = new RarsInfo();
-                    rarsInfo.IsReconnect = args.IsReconnect;
+                    reconnectInfo = new ReconnectInfo();
+                    reconnectInfo.IsReconnect = args.IsReconnect;
                 }
             }
 
@@ -1333,12 +1333,12 @@ namespace ChatClient
                 }
             );
 
-            if (rarsInfo == null)
+            if (reconnectInfo == null)
             {
                 return true;
             }
 
-            if (rarsInfo.IsReconnect && IsConnected())
+            if (reconnectInfo.IsReconnect && IsConnected())
             {
                 lock (syncLock)
                 {
@@ -1616,12 +1616,12 @@ namespace ChatClient
                 SyncServerTime(timestamp);
                 SetSequences(receivedSeq, sentSeq);
 
-                if (rarsInfo == null)
+                if (reconnectInfo == null)
                 {
                     return false;
                 }
 
-                if (rarsInfo.IsReconnect)
+                if (reconnectInfo.IsReconnect)
                 {
                     return true;
                 }
@@ -1974,12 +1974,12 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                if (rarsInfo == null)
+                if (reconnectInfo == null)
                 {
                     return false;
                 }
 
-                if (!rarsInfo.IsReconnect)
+                if (!reconnectInfo.IsReconnect)
                 {
                     return false;
                 }
@@ -2088,7 +2088,7 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                rarsInfo = null;
+                reconnectInfo = null;
 
                 reconnectTimer.Reset();
                 reconnectDelayMs = 1000;
@@ -2260,7 +2260,7 @@ namespace ChatClient
                         joinArgs.versionMajor,
                         joinArgs.versionMinor,
                         joinArgs.AuthInfo,
-                        rarsInfo
+                        reconnectInfo
                     );
 
                     BeginReceive();

@@ -419,9 +419,9 @@ namespace Messages2
                 Write((ushort)0);
         }
 
-        public void Write(RarsInfo rarsInfo) {
-            Write(rarsInfo.IsReconnect);
-            Write(rarsInfo.OldSessionId);
+        public void Write(ReconnectInfo reconnectInfo) {
+            Write(reconnectInfo.IsReconnect);
+            Write(reconnectInfo.OldSessionId);
         }
 
         public int GetLength() { return _pos; }

@@ -2,21 +2,21 @@ using System;
 
 namespace GALVOVEL.Realtime
 {
-	public class RarsInfo : ICloneable
+	public class ReconnectInfo : ICloneable
 	{
 		public bool IsReconnect;
 		public SessionId OldSessionId;
 
 		public object Clone()
 		{
-			return new RarsInfo
+			return new ReconnectInfo
 			{
 				IsReconnect = IsReconnect,
 				OldSessionId = OldSessionId
 			};
 		}
 		
-		public RarsInfo()
+		public ReconnectInfo()
 		{
 			IsReconnect = false;
 			OldSessionId = SessionId.None;
