@@ -445,7 +445,7 @@ public class RealtimeTests : HostTest, IDisposable
     [Fact]
     public void ChatClient_JoinsChatsWhispersAndLeavesAChannel()
     {
-        var chat = new ChatClient2();
+        var chat = new ChannelChatClient();
         JoinChannelEventArgs joined = null;
         ChatEventArgs message = null;
         WhisperEventArgs whisper = null;
@@ -483,7 +483,7 @@ public class RealtimeTests : HostTest, IDisposable
         Assert.Equal("kim", chat.GetSessionList(ChannelType.Public).Single().NickName);
         Assert.Null(left);
 
-        chat.LeaveChannel2(ChannelType.Public);
+        chat.Leave(ChannelType.Public);
         Assert.True(Until(() => left != null));
         Assert.Equal(0, chat.GetSessionCount(ChannelType.Public));
     }

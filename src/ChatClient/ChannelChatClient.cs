@@ -6,7 +6,7 @@ using ServiceTypes;
 
 namespace ChatClient
 {
-    class ChatClient2 : ChatClient.RealtimeConnection
+    class ChannelChatClient : ChatClient.RealtimeConnection
     {
         private readonly Dictionary<ChannelId, ChannelState> channels;
         public ChatEventHandler ChatMessageReceived = null;
@@ -15,7 +15,7 @@ namespace ChatClient
         public GlobalChatEventHandler GlobalChatReceived = null;
         public RecentChatLogsEventHandler RecentChatLogsReceived = null;
 
-        public ChatClient2() : base(ServiceType.Chat)
+        public ChannelChatClient() : base(ServiceType.Chat)
         {
             channels = new Dictionary<ChannelId, ChannelState>();
             ChatMessageReceived = null;
@@ -782,7 +782,7 @@ namespace ChatClient
             return true;
         }
 
-        public void LeaveChannel2(ChannelType channelType)
+        public void Leave(ChannelType channelType)
         {
             LeaveChannelCore(channelType);
         }
