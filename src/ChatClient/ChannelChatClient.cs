@@ -66,10 +66,10 @@ namespace ChatClient
 
         bool TryGetChannelStateByType(ChannelType channelType, out ChannelState channelState)
         {
-            ChannelId value = ChannelId.None;
-            if (TryGetChannelId(channelType, out value))
+            ChannelId channelId = ChannelId.None;
+            if (TryGetChannelId(channelType, out channelId))
             {
-                channelState = channels[value];
+                channelState = channels[channelId];
                 return true;
             }
 
@@ -142,7 +142,7 @@ namespace ChatClient
             return false;
         }
 
-        internal override void HandleError(ErrorInfo error, bool raiseEvents = true, bool option = false)
+        internal override void HandleError(ErrorInfo error, bool raiseEvents = true, bool reconnect = false)
         {
             lock (syncLock)
             {
@@ -183,14 +183,14 @@ namespace ChatClient
                 isErrorHandled = true;
                 Disconnect();
                 channels.Clear();
-                if ((ushort)error.Category != 0)
+                if (error.Category != ErrorCodeMatch.Success)
                 {
                     connectFailed = true;
                 }
             }
         }
 
-        internal override void ResetConnection(bool flag = false)
+        internal override void ResetConnection(bool keepSession = false)
         {
             lock (syncLock)
             {
@@ -203,15 +203,14 @@ namespace ChatClient
             lock (syncLock)
             {
                 HandleError(ErrorInfo.From(ErrorCodeMatch.Success, ErrorCodeMatch.Disconnect), false);
-                var value = new LeaveChannelEventArgs()
+                QueueLeaveChannel(new LeaveChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.From(ErrorCodeMatch.Success, ErrorCodeMatch.Disconnect),
                     channelKind = channelType,
                     Session = ReferenceEquals(this.localSession, SessionInfo.None)
 						? SessionInfo.Local
 						: this.localSession
-                };
-                QueueLeaveChannel(value);
+                });
             }
         }
 
@@ -224,22 +223,21 @@ namespace ChatClient
                     throw new Exception("Not connected (0).");
                 }
 
-                ChannelId value;
-                if (TryGetChannelId(channelType, out value))
+                ChannelId channelId;
+                if (TryGetChannelId(channelType, out channelId))
                 {
-                    SendLeavePacket(value);
+                    SendLeavePacket(channelId);
                 }
                 else
                 {
                     if (channels.Count > 0)
                     {
-                        var value2 = new LeaveChannelEventArgs()
+                        QueueLeaveChannel(new LeaveChannelEventArgs()
                         {
                             ErrInfo = ErrorInfo.Success,
                             channelKind = channelType,
                             Session = localSession
-                        };
-                        QueueLeaveChannel(value2);
+                        });
                         return;
                     }
 
@@ -252,10 +250,10 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                ChannelState value;
-                if (TryGetChannelStateByType(channelType, out value))
+                ChannelState channelState;
+                if (TryGetChannelStateByType(channelType, out channelState))
                 {
-                    return value.GetSessionCount();
+                    return channelState.GetSessionCount();
                 }
 
                 return 0;
@@ -266,10 +264,10 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                ChannelState value;
-                if (TryGetChannelStateByType(channelType, out value))
+                ChannelState channelState;
+                if (TryGetChannelStateByType(channelType, out channelState))
                 {
-                    return value.GetSessionList();
+                    return channelState.GetSessionList();
                 }
 
                 return null;
@@ -291,13 +289,13 @@ namespace ChatClient
 						Config.ProtocolLimits.MaxChatLength));
                 }
 
-                ChannelId value;
-                if (!TryGetChannelId(channelType, out value))
+                ChannelId channelId;
+                if (!TryGetChannelId(channelType, out channelId))
                 {
                     throw new Exception("Not connected. (1)");
                 }
 
-                SendChatPacket(message, value);
+                SendChatPacket(message, channelId);
             }
         }
 
@@ -446,13 +444,13 @@ namespace ChatClient
                     return false;
                 }
 
-                SessionInfo value = new SessionInfo(sessionId, nickName, localSession.SessionId != sessionId);
-                AddOrUpdateSession(channelId, value);
+                SessionInfo session = new SessionInfo(sessionId, nickName, localSession.SessionId != sessionId);
+                AddOrUpdateSession(channelId, session);
                 QueueJoinChannel(new JoinChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.Success,
                     channelKind = channelState.GetChannelType(),
-                    Session = value
+                    Session = session
                 });
                 isConnectPending = false;
                 if (connectFailed)
@@ -498,13 +496,12 @@ namespace ChatClient
                 }
             }
 
-            var value = new LeaveChannelEventArgs()
+            QueueLeaveChannel(new LeaveChannelEventArgs()
             {
                 ErrInfo = ErrorInfo.Success,
                 channelKind = channelType,
                 Session = session
-            };
-            QueueLeaveChannel(value);
+            });
             return true;
         }
 
@@ -581,7 +578,7 @@ namespace ChatClient
 
             if (!TryGetChannelState(channelId, out ChannelState channelState))
             {
-                if ((ushort)errorCode != 0)
+                if (errorCode != ErrorCodeMatch.Success)
                 {
                     HandleError(ErrorInfo.From(errorCode, ErrorCodeMatch.InvalidOperation, reason));
                 }
@@ -604,14 +601,13 @@ namespace ChatClient
                 }
             }
 
-            var value = new ChatEventArgs()
+            RaiseChatMessage(new ChatEventArgs()
             {
                 ErrInfo = error,
                 Channel = channelState.GetChannelType(),
                 From = sender,
                 Message = message
-            };
-            RaiseChatMessage(value);
+            });
             return true;
         }
 
@@ -620,12 +616,11 @@ namespace ChatClient
             string subject = packet.ReadString();
             string message = packet.ReadString();
 
-            var value = new NotificationEventArgs()
+            RaiseNotification(new NotificationEventArgs()
             {
                 Subject = subject,
                 Message = message
-            };
-            RaiseNotification(value);
+            });
             return true;
         }
 
@@ -653,15 +648,13 @@ namespace ChatClient
                 error.SocketErrorCode = System.Net.Sockets.SocketError.Success;
             }
 
-            var value = new WhisperEventArgs()
+            RaiseWhisper(new WhisperEventArgs()
             {
                 ErrInfo = error,
                 From = new SessionInfo((SessionId)0u, senderNickName, senderNickName.CompareTo(localSession.NickName) != 0),
                 To = new SessionInfo(SessionId.None, nickName, true),
                 Message = message
-            };
-
-            RaiseWhisper(value);
+            });
 
             return true;
         }
@@ -688,14 +681,12 @@ namespace ChatClient
                 error.SocketErrorCode = System.Net.Sockets.SocketError.Success;
             }
 
-            var value = new GlobalChatEventArgs()
+            RaiseGlobalChat(new GlobalChatEventArgs()
             {
                 ErrInfo = error,
                 From = new SessionInfo((SessionId)0u, senderNickName, senderNickName.CompareTo(localSession.NickName) != 0),
                 Message = message
-            };
-
-            RaiseGlobalChat(value);
+            });
             return true;
         }
 
@@ -737,14 +728,13 @@ namespace ChatClient
                 error.SocketErrorCode = System.Net.Sockets.SocketError.Success;
             }
 
-            var value = new RecentChatLogsEventArgs()
+            RaiseRecentChatLogs(new RecentChatLogsEventArgs()
             {
                 ErrInfo = error,
                 Reason = reason,
                 channelType = channelType,
                 LogInfos = logInfos
-            };
-            RaiseRecentChatLogs(value);
+            });
             return true;
         }
 
@@ -768,8 +758,8 @@ namespace ChatClient
                 return false;
             }
 
-            ChannelState value = channels.FirstOrDefault().Value;
-            if (args.ChannelInDate.Equals(value.GetChannelInDate()))
+            ChannelState joinedChannel = channels.FirstOrDefault().Value;
+            if (args.ChannelInDate.Equals(joinedChannel.GetChannelInDate()))
             {
                 error = ErrorInfo.From(ErrorCodeMatch.AlreadyOnline, ErrorCodeMatch.AlreadyOnline, "Already Online (3)");
                 return false;
