@@ -109,7 +109,7 @@ namespace ChatClient
                 {
                     QueueLeaveChannel(new LeaveChannelEventArgs()
                     {
-                        channelKind = channels[channelId].GetChannelType(),
+                        channelType = channels[channelId].GetChannelType(),
 						Session = existing
                     });
                 }
@@ -154,7 +154,7 @@ namespace ChatClient
 						{
 							ErrInfo = error,
 							Session = SessionInfo.Local,
-							channelKind = null == joinArgs ? ChannelType.None : joinArgs.ChannelType
+							channelType = null == joinArgs ? ChannelType.None : joinArgs.ChannelType
 						});
                     }
                     else if (!(channels.Count > 0)) 
@@ -163,7 +163,7 @@ namespace ChatClient
 						{
 							ErrInfo = error,
 							Session = SessionInfo.Local,
-							channelKind = null == joinArgs ? ChannelType.None : joinArgs.ChannelType
+							channelType = null == joinArgs ? ChannelType.None : joinArgs.ChannelType
 						});
                     }
                     else
@@ -174,7 +174,7 @@ namespace ChatClient
                             {
                                 ErrInfo = error,
                                 Session = localSession,
-                                channelKind = obj.Value.GetChannelType()
+                                channelType = obj.Value.GetChannelType()
                             });
                         }
                     }
@@ -206,7 +206,7 @@ namespace ChatClient
                 QueueLeaveChannel(new LeaveChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.From(ErrorCodeMatch.Success, ErrorCodeMatch.Disconnect),
-                    channelKind = channelType,
+                    channelType = channelType,
                     Session = ReferenceEquals(this.localSession, SessionInfo.None)
 						? SessionInfo.Local
 						: this.localSession
@@ -235,7 +235,7 @@ namespace ChatClient
                         QueueLeaveChannel(new LeaveChannelEventArgs()
                         {
                             ErrInfo = ErrorInfo.Success,
-                            channelKind = channelType,
+                            channelType = channelType,
                             Session = localSession
                         });
                         return;
@@ -420,7 +420,7 @@ namespace ChatClient
             QueueSessionListInChannel(new SessionListInChannelEventArgs()
             {
                 ErrInfo = ErrorInfo.Success,
-                channelKind = channels[channelId].GetChannelType(),
+                channelType = channels[channelId].GetChannelType(),
                 SessionList = channels[channelId].GetSessionList()
             });
             return true;
@@ -449,7 +449,7 @@ namespace ChatClient
                 QueueJoinChannel(new JoinChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.Success,
-                    channelKind = channelState.GetChannelType(),
+                    channelType = channelState.GetChannelType(),
                     Session = session
                 });
                 isConnectPending = false;
@@ -499,7 +499,7 @@ namespace ChatClient
             QueueLeaveChannel(new LeaveChannelEventArgs()
             {
                 ErrInfo = ErrorInfo.Success,
-                channelKind = channelType,
+                channelType = channelType,
                 Session = session
             });
             return true;
@@ -519,7 +519,7 @@ namespace ChatClient
             QueueSessionOnline(new SessionOnlineEventArgs()
             {
                 ErrInfo = ErrorInfo.From(ErrorCodeMatch.Success, ErrorCodeMatch.SessionReconnect, "Session Reconnect"),
-                channelKind = channelType,
+                channelType = channelType,
                 Session = new SessionInfo(sessionId, nickName, sessionId != localSession.SessionId)
             });
             return true;
@@ -539,7 +539,7 @@ namespace ChatClient
             QueueSessionOffline(new SessionOfflineEventArgs()
             {
                 ErrInfo = ErrorInfo.From(ErrorCodeMatch.SessionOffline, "Session Disconnect (1)"),
-                channelKind = channelType,
+                channelType = channelType,
                 Session = new SessionInfo(sessionId, nickName, true)
             });
             return true;

@@ -379,7 +379,7 @@ namespace ChatClient
                             {
                                 ErrInfo = error,
                                 Session = SessionInfo.Local,
-                                channelKind = joinArgs == null
+                                channelType = joinArgs == null
                                     ? ChannelType.None
                                     : joinArgs.ChannelType
                             }
@@ -411,7 +411,7 @@ namespace ChatClient
                                 {
                                     ErrInfo = error,
                                     Session = localSession,
-                                    channelKind = joinArgs.ChannelType
+                                    channelType = joinArgs.ChannelType
                                 }
                             );
                         }

@@ -15,7 +15,7 @@ namespace GALVOVEL.Realtime
         /// <summary>
         /// 채널 타입
         /// </summary>
-        internal ChannelType channelKind;
+        internal ChannelType channelType;
 
         /// <summary>
         /// 채널에 접속한 유저 정보
@@ -28,7 +28,7 @@ namespace GALVOVEL.Realtime
         public JoinChannelEventArgs()
         {
             this.ErrInfo = ErrorInfo.Success;
-            this.channelKind = ChannelType.None;
+            this.channelType = ChannelType.None;
             this.Session = SessionInfo.None;
         }
     }

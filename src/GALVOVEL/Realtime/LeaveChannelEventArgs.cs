@@ -9,7 +9,7 @@ namespace GALVOVEL.Realtime
         /// Error 정보
         /// </summary>
         public ErrorInfo ErrInfo;
-        internal ChannelType channelKind;
+        internal ChannelType channelType;
         /// <summary>
         /// 이탈 유저정보
         /// </summary>
@@ -21,7 +21,7 @@ namespace GALVOVEL.Realtime
         public LeaveChannelEventArgs()
         {
             this.ErrInfo = ErrorInfo.Success;
-            this.channelKind = ChannelType.None;
+            this.channelType = ChannelType.None;
             this.Session = SessionInfo.None;
         }
     }

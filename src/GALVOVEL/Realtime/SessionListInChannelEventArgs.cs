@@ -11,7 +11,7 @@ namespace GALVOVEL.Realtime
         /// Error 정보
         /// </summary>
         public ErrorInfo ErrInfo;
-        internal ChannelType channelKind;
+        internal ChannelType channelType;
         /// <summary>
         /// 유저정보 리스트
         /// </summary>
@@ -23,7 +23,7 @@ namespace GALVOVEL.Realtime
         public SessionListInChannelEventArgs()
         {
             this.ErrInfo = ErrorInfo.Success;
-            this.channelKind = ChannelType.None;
+            this.channelType = ChannelType.None;
             this.SessionList = new List<SessionInfo>();
         }
     }

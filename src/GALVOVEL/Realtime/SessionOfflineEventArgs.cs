@@ -9,7 +9,7 @@ namespace GALVOVEL.Realtime
         /// Error 정보
         /// </summary>
         public ErrorInfo ErrInfo;
-        internal ChannelType channelKind;
+        internal ChannelType channelType;
         /// <summary>
         /// 단절한 유저 정보
         /// </summary>
@@ -21,7 +21,7 @@ namespace GALVOVEL.Realtime
         public SessionOfflineEventArgs()
         {
             this.ErrInfo = ErrorInfo.Success;
-            this.channelKind = ChannelType.None;
+            this.channelType = ChannelType.None;
             this.Session = SessionInfo.None;
         }
     }
