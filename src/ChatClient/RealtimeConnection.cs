@@ -808,16 +808,16 @@ namespace ChatClient
                 }
 
                 if (
-                    (byte)matchType == 0 ||
-                    (byte)matchType > 3
+                    (byte)matchType == (byte)MatchType.Null ||
+                    (byte)matchType > (byte)MatchType.Point
                 )
                 {
                     throw new Exception(String.Format("Invalid MatchType. MatchType: {0}", matchType));
                 }
 
                 if (
-                    (byte)modeType == 0 ||
-                    (byte)modeType > 3
+                    (byte)modeType == (byte)MatchModeType.Null ||
+                    (byte)modeType > (byte)MatchModeType.TeamOnTeam
                 )
                 {
                     throw new Exception(String.Format("Invalid MatchModeType. MatchModeType: {0}", modeType));
@@ -1317,7 +1317,7 @@ namespace ChatClient
                         new SessionInfo(
                             record.m_sessionId,
                             record.m_nickname,
-                            localSession.SessionId == record.m_sessionId ? false : true
+                            localSession.SessionId != record.m_sessionId
                         )
                     );
                 }
@@ -1405,7 +1405,6 @@ namespace ChatClient
             if (code.Equals(ErrorCodeMatch.Success))
             {
                 record = buffer.ReadMatchUserGameRecord();
-                SessionInfo session = FindSession(record.m_sessionId);
                 RemoveSession(record.m_sessionId);
             }
 
