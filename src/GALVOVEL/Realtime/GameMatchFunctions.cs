@@ -45,8 +45,8 @@ namespace GALVOVEL.Realtime
         #endregion
 
         private AuthClientInfo _authInfo;
-        private readonly RealtimeConnection _equalMatchMaking;
-        private readonly RealtimeConnection _equalInGameServer;
+        private readonly RealtimeConnection _matchMakingConnection;
+        private readonly RealtimeConnection _inGameConnection;
 
         #region InGame
 
@@ -70,19 +70,18 @@ namespace GALVOVEL.Realtime
                 IsReconnect = isReconnect
             };
 
-            errorInfo = null;
-            return _equalInGameServer.Connect(joinArgs, out errorInfo);
+            return _inGameConnection.Connect(joinArgs, out errorInfo);
         }
 
-        public void JoinGameRoom(string roomToken) { _equalInGameServer.JoinGameRoom(roomToken); }
-        public void LeaveGameServer() { _equalInGameServer.Leave(); }
-        public void MatchEnd(MatchGameResult matchGameResult) { _equalInGameServer.SendGameResult(matchGameResult); }
-        public void SendDataToInGameRoom(byte[] data) { _equalInGameServer.SendRelayData(data, 0, data.Length); }
-        public void SendDataToInGameRoom(byte[] data, int offset, int length) { _equalInGameServer.SendRelayData(data, offset, length); }
-        public void ChatToGameRoom(MatchChatModeType matchChatModeType, string message) { _equalInGameServer.SendMatchChat(matchChatModeType, message); }
-        public bool IsInGameServerConnect() { return _equalInGameServer.IsConnected(); }
-        public bool IsSuperGamer() { return _equalInGameServer.IsSuperGamer(); }
-        public Latency Latency() { return  _equalInGameServer.GetLatency(); }
+        public void JoinGameRoom(string roomToken) { _inGameConnection.JoinGameRoom(roomToken); }
+        public void LeaveGameServer() { _inGameConnection.Leave(); }
+        public void MatchEnd(MatchGameResult matchGameResult) { _inGameConnection.SendGameResult(matchGameResult); }
+        public void SendDataToInGameRoom(byte[] data) { _inGameConnection.SendRelayData(data, 0, data.Length); }
+        public void SendDataToInGameRoom(byte[] data, int offset, int length) { _inGameConnection.SendRelayData(data, offset, length); }
+        public void ChatToGameRoom(MatchChatModeType matchChatModeType, string message) { _inGameConnection.SendMatchChat(matchChatModeType, message); }
+        public bool IsInGameServerConnect() { return _inGameConnection.IsConnected(); }
+        public bool IsSuperGamer() { return _inGameConnection.IsSuperGamer(); }
+        public Latency Latency() { return  _inGameConnection.GetLatency(); }
 
         #endregion
 
@@ -107,21 +106,20 @@ namespace GALVOVEL.Realtime
                 IsReconnect = false
             };
 
-            errorInfo = null;
-            return _equalMatchMaking.Connect(joinArgs, out errorInfo);
+            return _matchMakingConnection.Connect(joinArgs, out errorInfo);
         }
 
-        public void LeaveMatchMakingServer() { _equalMatchMaking.Leave(); }
-        public void RequestMatchMaking(MatchType matchType, MatchModeType matchModeType, string matchCardIndate) { _equalMatchMaking.RequestMatch(matchType, matchModeType, matchCardIndate); }
-        public void CancelMatchMaking() { _equalMatchMaking.CancelMatch(); }
-        public void CreateMatchRoom() { _equalMatchMaking.CreateRoom(); }
-        public void LeaveMatchRoom() { _equalMatchMaking.LeaveRoom(); }
-        public void InviteUser(string nickName) { _equalMatchMaking.InviteUser(nickName); }
-        public void AcceptInvitation(SessionId roomId, string roomToken) { _equalMatchMaking.AcceptInvitation(roomId, roomToken); }
-        public void DeclineInvitation(SessionId roomId, string roomToken) { _equalMatchMaking.DeclineInvitation(roomId, roomToken); }
-        public void KickUser(string nickName) { _equalMatchMaking.KickUser(nickName); }
-        public void ChatToMatchRoom(string msg) { _equalMatchMaking.SendMatchChat(MatchChatModeType.All, msg); }
-        public bool IsMatchServerConnect() { return _equalMatchMaking.IsConnected(); }
+        public void LeaveMatchMakingServer() { _matchMakingConnection.Leave(); }
+        public void RequestMatchMaking(MatchType matchType, MatchModeType matchModeType, string matchCardIndate) { _matchMakingConnection.RequestMatch(matchType, matchModeType, matchCardIndate); }
+        public void CancelMatchMaking() { _matchMakingConnection.CancelMatch(); }
+        public void CreateMatchRoom() { _matchMakingConnection.CreateRoom(); }
+        public void LeaveMatchRoom() { _matchMakingConnection.LeaveRoom(); }
+        public void InviteUser(string nickName) { _matchMakingConnection.InviteUser(nickName); }
+        public void AcceptInvitation(SessionId roomId, string roomToken) { _matchMakingConnection.AcceptInvitation(roomId, roomToken); }
+        public void DeclineInvitation(SessionId roomId, string roomToken) { _matchMakingConnection.DeclineInvitation(roomId, roomToken); }
+        public void KickUser(string nickName) { _matchMakingConnection.KickUser(nickName); }
+        public void ChatToMatchRoom(string msg) { _matchMakingConnection.SendMatchChat(MatchChatModeType.All, msg); }
+        public bool IsMatchServerConnect() { return _matchMakingConnection.IsConnected(); }
 
         #endregion
 
@@ -153,8 +151,8 @@ namespace GALVOVEL.Realtime
             OnMatchMakingRoomSomeoneInvited = null;
             OnMatchMakingRoomChat = null;
 
-            _equalMatchMaking = new RealtimeConnection(ServiceType.MatchMaking);
-            _equalInGameServer = new RealtimeConnection(ServiceType.MatchInGame);
+            _matchMakingConnection = new RealtimeConnection(ServiceType.MatchMaking);
+            _inGameConnection = new RealtimeConnection(ServiceType.MatchInGame);
             OnException = null;
             _authInfo = new AuthClientInfo
             {
@@ -164,57 +162,57 @@ namespace GALVOVEL.Realtime
                 SDKVersion = Galvovel.settings.sdkVersion
             };
 
-            _equalMatchMaking.JoinChannel += OnJoinMatchMakingServerHandler;
-            _equalMatchMaking.MatchMakingResponse += OnMatchMakingResponseHandler;
-            _equalMatchMaking.LeaveChannel += OnLeaveMatchMakingServerHandler;
+            _matchMakingConnection.JoinChannel += OnJoinMatchMakingServerHandler;
+            _matchMakingConnection.MatchMakingResponse += OnMatchMakingResponseHandler;
+            _matchMakingConnection.LeaveChannel += OnLeaveMatchMakingServerHandler;
 
-            _equalMatchMaking.MatchMakingCreateRoom += OnMatchMakingRoomCreateHandler;
-            _equalMatchMaking.MatchMakingInviteUser += OnMatchMakingRoomInviteHandler;
-            _equalMatchMaking.MatchMakingResponseInvite += OnMatchMakingRoomInviteResponseHandler;
-            _equalMatchMaking.MatchMakingKickUser += OnMatchMakingRoomKickHandler;
-            _equalMatchMaking.MatchMakingUserListInRoom += OnMatchMakingRoomUserListHandler;
-            _equalMatchMaking.MatchMakingJoinUserInRoom += OnMatchMakingRoomJoinHandler;
-            _equalMatchMaking.MatchMakingLeaveUserInRoom += OnMatchMakingRoomLeaveHandler;
-            _equalMatchMaking.MatchMakingDestroyRoom += OnMatchMakingRoomDestoryHandler;
-            _equalMatchMaking.MatchMakingInvitedRoom += OnMatchMakingRoomSomeoneInvitedHandler;
-            _equalMatchMaking.MatchChat += OnMatchMakingRoomChatHandler;
+            _matchMakingConnection.MatchMakingCreateRoom += OnMatchMakingRoomCreateHandler;
+            _matchMakingConnection.MatchMakingInviteUser += OnMatchMakingRoomInviteHandler;
+            _matchMakingConnection.MatchMakingResponseInvite += OnMatchMakingRoomInviteResponseHandler;
+            _matchMakingConnection.MatchMakingKickUser += OnMatchMakingRoomKickHandler;
+            _matchMakingConnection.MatchMakingUserListInRoom += OnMatchMakingRoomUserListHandler;
+            _matchMakingConnection.MatchMakingJoinUserInRoom += OnMatchMakingRoomJoinHandler;
+            _matchMakingConnection.MatchMakingLeaveUserInRoom += OnMatchMakingRoomLeaveHandler;
+            _matchMakingConnection.MatchMakingDestroyRoom += OnMatchMakingRoomDestoryHandler;
+            _matchMakingConnection.MatchMakingInvitedRoom += OnMatchMakingRoomSomeoneInvitedHandler;
+            _matchMakingConnection.MatchChat += OnMatchMakingRoomChatHandler;
 
-            _equalMatchMaking.ExceptionOccurred += OnExceptionHandler;
+            _matchMakingConnection.ExceptionOccurred += OnExceptionHandler;
 
             // In Game Server
 
-            _equalInGameServer.JoinChannel += OnSessionJoinInServerHandler;
-            _equalInGameServer.LeaveChannel += LeaveGameServerHandler;
+            _inGameConnection.JoinChannel += OnSessionJoinInServerHandler;
+            _inGameConnection.LeaveChannel += LeaveGameServerHandler;
 
-            _equalInGameServer.MatchInGameSessionList += OnSessionListInServerHandler;
-            _equalInGameServer.MatchInGameAccess += OnMatchInGameAccessHandler;
-            _equalInGameServer.MatchInGameLeaveSession += OnLeaveInGameServerHandler;
-            _equalInGameServer.MatchInGameOnlineSession += OnSessionOnlineHandler;
-            _equalInGameServer.MatchInGameOfflineSession += OnSessionOfflineHandler;
-            _equalInGameServer.MatchInGameChangeSuperGamer += OnChangeSuperGamerHandler;
-            _equalInGameServer.MatchInGameStart += OnMatchInGameStartHandler;
+            _inGameConnection.MatchInGameSessionList += OnSessionListInServerHandler;
+            _inGameConnection.MatchInGameAccess += OnMatchInGameAccessHandler;
+            _inGameConnection.MatchInGameLeaveSession += OnLeaveInGameServerHandler;
+            _inGameConnection.MatchInGameOnlineSession += OnSessionOnlineHandler;
+            _inGameConnection.MatchInGameOfflineSession += OnSessionOfflineHandler;
+            _inGameConnection.MatchInGameChangeSuperGamer += OnChangeSuperGamerHandler;
+            _inGameConnection.MatchInGameStart += OnMatchInGameStartHandler;
 
-            _equalInGameServer.MatchResult += OnMatchResultHandler;
-            _equalInGameServer.MatchRelay += OnMatchRelayHandler;
-            _equalInGameServer.MatchChat += OnMatchChatHandler;
-            _equalInGameServer.ExceptionOccurred += OnExceptionHandler;
+            _inGameConnection.MatchResult += OnMatchResultHandler;
+            _inGameConnection.MatchRelay += OnMatchRelayHandler;
+            _inGameConnection.MatchChat += OnMatchChatHandler;
+            _inGameConnection.ExceptionOccurred += OnExceptionHandler;
         }
 
         public string GetNickNameBySessionId(SessionId sessionId)
         {
-            return _equalInGameServer.GetSessionNickName(sessionId);
+            return _inGameConnection.GetSessionNickName(sessionId);
         }
 
         public SessionId GetMySessionId()
         {
-            return _equalInGameServer.GetLocalSession().SessionId;
+            return _inGameConnection.GetLocalSession().SessionId;
         }
 
         public int Poll()
         {
             int retval = 0;
-            retval = _equalMatchMaking.Update();
-            retval += _equalInGameServer.Update();
+            retval = _matchMakingConnection.Update();
+            retval += _inGameConnection.Update();
 
             return retval;
         }
