@@ -64,14 +64,13 @@ namespace GALVOVEL.Realtime
 
         internal void MarkSent() {
             _count++;
-            _tempLatency = (long)(DateTime.UtcNow - _start).TotalMilliseconds;
+            _sentAtMs = (long)(DateTime.UtcNow - _start).TotalMilliseconds;
         }
 
         internal void RecordReceive() {
             if (_count <= 0) return;
 
-            long latency = (long)(DateTime.UtcNow - _start).TotalMilliseconds - _tempLatency;
-            NowLatency = latency;
+            NowLatency = (long)(DateTime.UtcNow - _start).TotalMilliseconds - _sentAtMs;
 
             if (NowLatency > MaxLatency) {
                 MaxLatency = NowLatency;
@@ -85,7 +84,7 @@ namespace GALVOVEL.Realtime
         }
 
         private DateTime _start = new DateTime(1970, 1, 1, 0, 0, 0);
-        private long _tempLatency = 0;
+        private long _sentAtMs = 0;
         private int _count = 0;
         private long _total = 0;
     }
