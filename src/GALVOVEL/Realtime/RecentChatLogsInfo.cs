@@ -16,13 +16,13 @@ namespace GALVOVEL.Realtime
 			_message = string.Empty;
 		}
 
-		internal RecentChatLogsInfo(string _nickname, string _message)
+		internal RecentChatLogsInfo(string nickName, string message)
 		{
 			this._nickname = string.Empty;
 			this._message = string.Empty;
 			
-			this.NickName = _nickname;
-			this.Message = _message;
+			this.NickName = nickName;
+			this.Message = message;
 		}
 
 		public override string ToString()
