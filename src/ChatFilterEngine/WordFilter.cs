@@ -38,10 +38,9 @@ namespace ChatFilterEngine
         {
             TrieNode node = Root;
             TrieNode child;
-            string text = word;
-            for (int i = 0; i < text.Length; i++)
+            for (int i = 0; i < word.Length; i++)
             {
-                child = node.FindChild(text[i]);
+                child = node.FindChild(word[i]);
                 if (child == null)
                 {
                     break;
