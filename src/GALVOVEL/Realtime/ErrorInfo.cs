@@ -36,7 +36,7 @@ namespace GALVOVEL.Realtime
         public SocketError SocketErrorCode { get; set; }
 
         /// <summary>
-        /// 에러 유발 원옹
+        /// 에러 유발 원인
         /// </summary>
         public string Reason { get; set; }
 

@@ -3,7 +3,7 @@ using ChatFilterEngine;
 namespace GALVOVEL.Realtime
 {
     /// <summary>
-    /// 채팅 시 필터링 하는 World List 정적 공간
+    /// 채팅 시 필터링 하는 Word List 정적 공간
     /// </summary>
     public class GlobalChatFilter
     {

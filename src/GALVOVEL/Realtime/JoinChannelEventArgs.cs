@@ -1,7 +1,7 @@
 namespace GALVOVEL.Realtime
 {
     /// <summary>
-    /// Channel에 접속하였을 때a 이벤트
+    /// Channel에 접속하였을 때 이벤트
     /// 접속에 성공하였을 시 내 대해 유저정보가 전달됨
     /// 내 유저정보는 SessionInfo.None와 같지 않음
     /// </summary>
