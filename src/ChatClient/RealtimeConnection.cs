@@ -94,7 +94,7 @@ namespace ChatClient
 
         public ExceptionEventHandler ExceptionOccurred;
 
-        internal RarsInfo rarsInfo;
+        internal ReconnectInfo reconnectInfo;
 
         private long serverTimestamp = long.MinValue;
         private bool hasServerTime;
@@ -185,7 +185,7 @@ namespace ChatClient
                         receiveBuffer.GetReadOffset(),
                         receiveBuffer.GetCount()
                     );
-                    if (reader.GetLength() < Config.ProtocolLimits.ThreadCount || reader.GetRemaining() <= 0)
+                    if (reader.GetLength() < Config.ProtocolLimits.LengthPrefixSize || reader.GetRemaining() <= 0)
                     {
                         break;
                     }
@@ -208,7 +208,7 @@ namespace ChatClient
 
                     byte[] body = reader.Read(Convert.ToInt32(size));
                     PacketMessage packet = new PacketMessage(body, 0, body.Length);
-                    packet.Header = packet.Payload.ReadProtocolCode();
+                    packet.Header = packet.Payload.ReadPacketId();
                     packets.Add(packet);
                     receiveBuffer.Consume(reader.GetReadPosition());
                 }
@@ -277,12 +277,12 @@ namespace ChatClient
         }
 
 
-        private void SendConnect(ushort primaryPort, ushort secondaryPort, AuthClientInfo authInfo, RarsInfo reconnectInfo)
+        private void SendConnect(ushort versionMajor, ushort versionMinor, AuthClientInfo authInfo, ReconnectInfo reconnectInfo)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(Protocol.PacketId.Connect);
-            buffer.Write(primaryPort);
-            buffer.Write(secondaryPort);
+            buffer.Write(versionMajor);
+            buffer.Write(versionMinor);
             buffer.Write(authInfo);
             buffer.Write(reconnectInfo);
             buffer.WriteLength();
@@ -348,9 +348,9 @@ namespace ChatClient
                     if (reconnect)
                     {
                         // reconnect
-                        rarsInfo = new RarsInfo();
-                        rarsInfo.IsReconnect = true;
-                        rarsInfo.OldSessionId = localSession.SessionId;
+                        reconnectInfo = new ReconnectInfo();
+                        reconnectInfo.IsReconnect = true;
+                        reconnectInfo.OldSessionId = localSession.SessionId;
 
                         if (reconnectStartTicks >= Int64.MaxValue)
                         {
@@ -379,7 +379,7 @@ namespace ChatClient
                             {
                                 ErrInfo = error,
                                 Session = SessionInfo.Local,
-                                channelKind = joinArgs == null
+                                channelType = joinArgs == null
                                     ? ChannelType.None
                                     : joinArgs.ChannelType
                             }
@@ -411,7 +411,7 @@ namespace ChatClient
                                 {
                                     ErrInfo = error,
                                     Session = localSession,
-                                    channelKind = joinArgs.ChannelType
+                                    channelType = joinArgs.ChannelType
                                 }
                             );
                         }
@@ -653,10 +653,10 @@ namespace ChatClient
                     throw new Exception("TCP Client is working.");
                 }
 
-                if (rarsInfo == null)
+                if (reconnectInfo == null)
                 {
-                    rarsInfo = new RarsInfo();
-                    rarsInfo.IsReconnect = args.IsReconnect;
+                    reconnectInfo = new ReconnectInfo();
+                    reconnectInfo.IsReconnect = args.IsReconnect;
                 }
             }
 
@@ -798,7 +798,7 @@ namespace ChatClient
             }
         }
 
-        private void DoRequestMatch(MatchType matchType, MatchModeType modeType, string roomToken)
+        private void DoRequestMatch(MatchType matchType, MatchModeType modeType, string matchCardIndate)
         {
             lock (syncLock)
             {
@@ -808,26 +808,26 @@ namespace ChatClient
                 }
 
                 if (
-                    (byte)matchType == 0 ||
-                    (byte)matchType > 3
+                    (byte)matchType == (byte)MatchType.Null ||
+                    (byte)matchType > (byte)MatchType.Point
                 )
                 {
                     throw new Exception(String.Format("Invalid MatchType. MatchType: {0}", matchType));
                 }
 
                 if (
-                    (byte)modeType == 0 ||
-                    (byte)modeType > 3
+                    (byte)modeType == (byte)MatchModeType.Null ||
+                    (byte)modeType > (byte)MatchModeType.TeamOnTeam
                 )
                 {
                     throw new Exception(String.Format("Invalid MatchModeType. MatchModeType: {0}", modeType));
                 }
 
-                SendMatchRequestPacket(matchType, modeType, roomToken);
+                SendMatchRequestPacket(matchType, modeType, matchCardIndate);
             }
         }
 
-        private void DoStartMatch()
+        private void DoCancelMatch()
         {
             lock (syncLock)
             {
@@ -836,11 +836,11 @@ namespace ChatClient
                     throw new Exception("Not connected.");
                 }
 
-                SendStartMatchPacket();
+                SendCancelMatchPacket();
             }
         }
 
-        private void DoLeaveMatch()
+        private void DoCreateRoom()
         {
             lock (syncLock)
             {
@@ -849,11 +849,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendLeaveMatchPacket();
+                SendCreateRoomPacket();
             }
         }
 
-        private void DoRequestMatchInfo()
+        private void DoLeaveRoom()
         {
             lock (syncLock)
             {
@@ -862,11 +862,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendMatchInfoPacket();
+                SendLeaveRoomPacket();
             }
         }
 
-        private void DoSendChatRoomMessage(string message)
+        private void DoInviteUser(string nickName)
         {
             lock (syncLock)
             {
@@ -875,11 +875,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendChatRoomMessagePacket(message);
+                SendInviteUserPacket(nickName);
             }
         }
 
-        private void DoInviteSession(SessionId sessionId, string token)
+        private void DoAcceptInvitation(SessionId roomId, string roomToken)
         {
             lock (syncLock)
             {
@@ -888,11 +888,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendInviteSessionPacket(sessionId, token);
+                SendAcceptInvitationPacket(roomId, roomToken);
             }
         }
 
-        private void DoKickSession(SessionId sessionId, string token)
+        private void DoDeclineInvitation(SessionId roomId, string roomToken)
         {
             lock (syncLock)
             {
@@ -901,11 +901,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendKickSessionPacket(sessionId, token);
+                SendDeclineInvitationPacket(roomId, roomToken);
             }
         }
 
-        private void DoSendGroupChat(string message)
+        private void DoKickUser(string nickName)
         {
             lock (syncLock)
             {
@@ -914,11 +914,11 @@ namespace ChatClient
                     throw new Exception("Not connected");
                 }
 
-                SendGroupChatPacket(message);
+                SendKickUserPacket(nickName);
             }
         }
 
-        private void DoSendChat(string message)
+        private void DoJoinGameRoom(string roomToken)
         {
             lock (syncLock)
             {
@@ -927,18 +927,18 @@ namespace ChatClient
                     throw new Exception("Not connected.");
                 }
 
-                if (Encoding.UTF8.GetBytes(message).Length >
-                    Config.ProtocolLimits.LargePoolSize * 2)
+                if (Encoding.UTF8.GetBytes(roomToken).Length >
+                    Config.ProtocolLimits.MaxChatLength * 2)
                 {
                     throw new Exception(
                         String.Format(
                             "Maximum chat size is {0} byte.",
-                            Config.ProtocolLimits.LargePoolSize
+                            Config.ProtocolLimits.MaxChatLength
                         )
                     );
                 }
 
-                SendChatPacket(message);
+                SendJoinGameRoomPacket(roomToken);
             }
         }
 
@@ -971,8 +971,8 @@ namespace ChatClient
                         throw new Exception(
                             String.Format(
                                 "The Size of user data can't exceed {0} Bytes In {1} sec",
-                                Config.ProtocolLimits.HugePoolSize,
-                                Config.ProtocolLimits.HeartbeatIntervalMs / 1000L
+                                Config.ProtocolLimits.MaxRelayBytes,
+                                Config.ProtocolLimits.RelayWindowMs / 1000L
                             )
                         );
                     }
@@ -980,8 +980,8 @@ namespace ChatClient
                     throw new Exception(
                         String.Format(
                             "The Size of user data can't exceed {0} Bytes In {1} sec",
-                            Config.ProtocolLimits.BulkPoolSize,
-                            Config.ProtocolLimits.HeartbeatIntervalMs / 1000L
+                            Config.ProtocolLimits.MaxSuperGamerRelayBytes,
+                            Config.ProtocolLimits.RelayWindowMs / 1000L
                         )
                     );
                 }
@@ -1000,12 +1000,12 @@ namespace ChatClient
                 }
 
                 if (Encoding.UTF8.GetBytes(message).Length >
-                    Config.ProtocolLimits.LargePoolSize * 2)
+                    Config.ProtocolLimits.MaxChatLength * 2)
                 {
                     throw new Exception(
                         String.Format(
                             "Maximum chat size is {0} byte.",
-                            Config.ProtocolLimits.LargePoolSize
+                            Config.ProtocolLimits.MaxChatLength
                         )
                     );
                 }
@@ -1031,7 +1031,7 @@ namespace ChatClient
 
         private bool HandleMatchPacket(SessionId sessionId, MessageBuffer buffer)
         {
-            MatchPacketId packetId = buffer.ReadResultCode();
+            MatchPacketId packetId = buffer.ReadMatchPacketId();
             SessionInfo sender = FindSession(sessionId);
 
             switch (packetId)
@@ -1317,7 +1317,7 @@ namespace ChatClient
                         new SessionInfo(
                             record.m_sessionId,
                             record.m_nickname,
-                            localSession.SessionId == record.m_sessionId ? false : true
+                            localSession.SessionId != record.m_sessionId
                         )
                     );
                 }
@@ -1333,12 +1333,12 @@ namespace ChatClient
                 }
             );
 
-            if (rarsInfo == null)
+            if (reconnectInfo == null)
             {
                 return true;
             }
 
-            if (rarsInfo.IsReconnect && IsConnected())
+            if (reconnectInfo.IsReconnect && IsConnected())
             {
                 lock (syncLock)
                 {
@@ -1405,7 +1405,6 @@ namespace ChatClient
             if (code.Equals(ErrorCodeMatch.Success))
             {
                 record = buffer.ReadMatchUserGameRecord();
-                SessionInfo session = FindSession(record.m_sessionId);
                 RemoveSession(record.m_sessionId);
             }
 
@@ -1616,12 +1615,12 @@ namespace ChatClient
                 SyncServerTime(timestamp);
                 SetSequences(receivedSeq, sentSeq);
 
-                if (rarsInfo == null)
+                if (reconnectInfo == null)
                 {
                     return false;
                 }
 
-                if (rarsInfo.IsReconnect)
+                if (reconnectInfo.IsReconnect)
                 {
                     return true;
                 }
@@ -1716,7 +1715,7 @@ namespace ChatClient
         {
             uint seq = buffer.ReadUInt32();
             SessionId sessionId = buffer.ReadSessionId();
-            PacketKind kind = buffer.ReadStatusCode();
+            PacketKind kind = buffer.ReadPacketKind();
 
             if (seq < lastReceivedSeq)
             {
@@ -1795,7 +1794,7 @@ namespace ChatClient
             return ConnectInternal(args, out error);
         }
 
-        public void Timeout()
+        public void Leave()
         {
             HandleError(ErrorInfo.From(ErrorCodeMatch.Success, ErrorCodeMatch.Internal_Critical));
         }
@@ -1814,50 +1813,50 @@ namespace ChatClient
         public void RequestMatch(
             MatchType matchType,
             MatchModeType modeType,
-            string roomToken
+            string matchCardIndate
         )
         {
-            DoRequestMatch(matchType, modeType, roomToken);
+            DoRequestMatch(matchType, modeType, matchCardIndate);
         }
 
-        public void StartMatch()
+        public void CancelMatch()
         {
-            DoStartMatch();
+            DoCancelMatch();
         }
 
-        public void LeaveMatch()
+        public void CreateRoom()
         {
-            DoLeaveMatch();
+            DoCreateRoom();
         }
 
-        public void RequestMatchInfo()
+        public void LeaveRoom()
         {
-            DoRequestMatchInfo();
+            DoLeaveRoom();
         }
 
-        public void SendChatRoomMessage(string message)
+        public void InviteUser(string nickName)
         {
-            DoSendChatRoomMessage(message);
+            DoInviteUser(nickName);
         }
 
-        public void InviteSession(SessionId sessionId, string token)
+        public void AcceptInvitation(SessionId roomId, string roomToken)
         {
-            DoInviteSession(sessionId, token);
+            DoAcceptInvitation(roomId, roomToken);
         }
 
-        public void KickSession(SessionId sessionId, string token)
+        public void DeclineInvitation(SessionId roomId, string roomToken)
         {
-            DoKickSession(sessionId, token);
+            DoDeclineInvitation(roomId, roomToken);
         }
 
-        public void SendGroupChat(string message)
+        public void KickUser(string nickName)
         {
-            DoSendGroupChat(message);
+            DoKickUser(nickName);
         }
 
-        public void SendChat(string message)
+        public void JoinGameRoom(string roomToken)
         {
-            DoSendChat(message);
+            DoJoinGameRoom(roomToken);
         }
 
         public void SendGameResult(MatchGameResult result)
@@ -1938,7 +1937,7 @@ namespace ChatClient
                     return false;
                 }
 
-                if (ElapsedSinceSync() < Config.ProtocolLimits.ConnectTimeoutMs)
+                if (ElapsedSinceSync() < Config.ProtocolLimits.HeartbeatIntervalMs)
                 {
                     return false;
                 }
@@ -1974,12 +1973,12 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                if (rarsInfo == null)
+                if (reconnectInfo == null)
                 {
                     return false;
                 }
 
-                if (!rarsInfo.IsReconnect)
+                if (!reconnectInfo.IsReconnect)
                 {
                     return false;
                 }
@@ -1988,7 +1987,7 @@ namespace ChatClient
 
                 long now = DateTime.Now.Ticks;
                 if (((now - reconnectStartTicks) / TimeSpan.TicksPerMillisecond) >=
-                    Config.ProtocolLimits.MaxMessageBytes)
+                    Config.ProtocolLimits.ReconnectTimeoutMs)
                 {
                     HandleError(ErrorInfo.From(ErrorCodeMatch.Close, "Fail To Reconnect"));
                     return false;
@@ -2028,7 +2027,7 @@ namespace ChatClient
             {
                 if (reconnectTimer.ElapsedMilliseconds > reconnectDelayMs)
                 {
-                    reconnectDelayMs *= Config.ProtocolLimits.MaxPendingRequests;
+                    reconnectDelayMs *= Config.ProtocolLimits.ReconnectBackoffFactor;
                     reconnectTimer.Stop();
                     reconnectTimer.Reset();
                     return true;
@@ -2088,7 +2087,7 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                rarsInfo = null;
+                reconnectInfo = null;
 
                 reconnectTimer.Reset();
                 reconnectDelayMs = 1000;
@@ -2106,85 +2105,85 @@ namespace ChatClient
             SendPacket(buffer);
         }
 
-        private void SendMatchRequestPacket(MatchType matchType, MatchModeType modeType, string roomToken)
+        private void SendMatchRequestPacket(MatchType matchType, MatchModeType modeType, string matchCardIndate)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
             buffer.Write(MatchPacketId.MatchRequest);
-            buffer.Write(roomToken);
+            buffer.Write(matchCardIndate);
             buffer.Write(matchType);
             buffer.Write(modeType);
             SendPacket(buffer);
         }
 
-        private void SendStartMatchPacket()
+        private void SendCancelMatchPacket()
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.StartMatchRequest);
+            buffer.Write(MatchPacketId.CancelMatchRequest);
             SendPacket(buffer);
         }
 
-        private void SendLeaveMatchPacket()
+        private void SendCreateRoomPacket()
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.LeaveMatchRequest);
+            buffer.Write(MatchPacketId.CreateRoomRequest);
             SendPacket(buffer);
         }
 
-        private void SendMatchInfoPacket()
+        private void SendLeaveRoomPacket()
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.MatchInfoRequest);
+            buffer.Write(MatchPacketId.LeaveRoomRequest);
             SendPacket(buffer);
         }
 
-        private void SendChatRoomMessagePacket(string message)
+        private void SendInviteUserPacket(string nickName)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.ChatRoomMessageRequest);
-            buffer.Write(message);
+            buffer.Write(MatchPacketId.InviteUserRequest);
+            buffer.Write(nickName);
             SendPacket(buffer);
         }
 
-        private void SendInviteSessionPacket(SessionId sessionId, string token)
+        private void SendAcceptInvitationPacket(SessionId roomId, string roomToken)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.InviteSessionRequest);
-            buffer.Write(sessionId);
-            buffer.Write(token);
+            buffer.Write(MatchPacketId.AcceptInvitationRequest);
+            buffer.Write(roomId);
+            buffer.Write(roomToken);
             SendPacket(buffer);
         }
 
-        private void SendKickSessionPacket(SessionId sessionId, string token)
+        private void SendDeclineInvitationPacket(SessionId roomId, string roomToken)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.KickSessionRequest);
-            buffer.Write(sessionId);
-            buffer.Write(token);
+            buffer.Write(MatchPacketId.DeclineInvitationRequest);
+            buffer.Write(roomId);
+            buffer.Write(roomToken);
             SendPacket(buffer);
         }
 
-        private void SendGroupChatPacket(string message)
+        private void SendKickUserPacket(string nickName)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.GroupChatRequest);
-            buffer.Write(message);
+            buffer.Write(MatchPacketId.KickUserRequest);
+            buffer.Write(nickName);
             SendPacket(buffer);
         }
 
-        private void SendChatPacket(string message)
+        private void SendJoinGameRoomPacket(string roomToken)
         {
             MessageBuffer buffer = new MessageBuffer();
             buffer.Write(PacketKind.Match);
-            buffer.Write(MatchPacketId.ChatRequest);
-            buffer.Write(message);
+            buffer.Write(MatchPacketId.JoinGameRoomRequest);
+            buffer.Write(roomToken);
             SendPacket(buffer);
         }
 
@@ -2257,10 +2256,10 @@ namespace ChatClient
                     SetState(ConnectionState.ConnectionState.Open);
 
                     SendConnect(
-                        joinArgs.primaryPort,
-                        joinArgs.secondaryPort,
+                        joinArgs.versionMajor,
+                        joinArgs.versionMinor,
                         joinArgs.AuthInfo,
-                        rarsInfo
+                        reconnectInfo
                     );
 
                     BeginReceive();
@@ -2366,7 +2365,7 @@ namespace ChatClient
             if (elapsedMs >=
                 Config
                     .ProtocolLimits
-                    .HeartbeatIntervalMs)
+                    .RelayWindowMs)
             {
                 relayWindowStartTicks = now;
                 relayBytesInWindow = 0;
@@ -2376,7 +2375,7 @@ namespace ChatClient
 
             if (!isSuperGamer)
             {
-                if (relayBytesInWindow > Config.ProtocolLimits.HugePoolSize)
+                if (relayBytesInWindow > Config.ProtocolLimits.MaxRelayBytes)
                 {
                     relayBytesInWindow -= count;
                     return false;
@@ -2384,7 +2383,7 @@ namespace ChatClient
             }
             else
             {
-                if (relayBytesInWindow > Config.ProtocolLimits.BulkPoolSize)
+                if (relayBytesInWindow > Config.ProtocolLimits.MaxSuperGamerRelayBytes)
                 {
                     relayBytesInWindow -= count;
                     return false;

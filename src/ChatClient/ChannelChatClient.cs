@@ -6,7 +6,7 @@ using ServiceTypes;
 
 namespace ChatClient
 {
-    class ChatClient2 : ChatClient.RealtimeConnection
+    class ChannelChatClient : ChatClient.RealtimeConnection
     {
         private readonly Dictionary<ChannelId, ChannelState> channels;
         public ChatEventHandler ChatMessageReceived = null;
@@ -15,7 +15,7 @@ namespace ChatClient
         public GlobalChatEventHandler GlobalChatReceived = null;
         public RecentChatLogsEventHandler RecentChatLogsReceived = null;
 
-        public ChatClient2() : base(ServiceType.Chat)
+        public ChannelChatClient() : base(ServiceType.Chat)
         {
             channels = new Dictionary<ChannelId, ChannelState>();
             ChatMessageReceived = null;
@@ -66,10 +66,10 @@ namespace ChatClient
 
         bool TryGetChannelStateByType(ChannelType channelType, out ChannelState channelState)
         {
-            ChannelId value = ChannelId.None;
-            if (TryGetChannelId(channelType, out value))
+            ChannelId channelId = ChannelId.None;
+            if (TryGetChannelId(channelType, out channelId))
             {
-                channelState = channels[value];
+                channelState = channels[channelId];
                 return true;
             }
 
@@ -109,7 +109,7 @@ namespace ChatClient
                 {
                     QueueLeaveChannel(new LeaveChannelEventArgs()
                     {
-                        channelKind = channels[channelId].GetChannelType(),
+                        channelType = channels[channelId].GetChannelType(),
 						Session = existing
                     });
                 }
@@ -142,7 +142,7 @@ namespace ChatClient
             return false;
         }
 
-        internal override void HandleError(ErrorInfo error, bool raiseEvents = true, bool option = false)
+        internal override void HandleError(ErrorInfo error, bool raiseEvents = true, bool reconnect = false)
         {
             lock (syncLock)
             {
@@ -154,7 +154,7 @@ namespace ChatClient
 						{
 							ErrInfo = error,
 							Session = SessionInfo.Local,
-							channelKind = null == joinArgs ? ChannelType.None : joinArgs.ChannelType
+							channelType = null == joinArgs ? ChannelType.None : joinArgs.ChannelType
 						});
                     }
                     else if (!(channels.Count > 0)) 
@@ -163,7 +163,7 @@ namespace ChatClient
 						{
 							ErrInfo = error,
 							Session = SessionInfo.Local,
-							channelKind = null == joinArgs ? ChannelType.None : joinArgs.ChannelType
+							channelType = null == joinArgs ? ChannelType.None : joinArgs.ChannelType
 						});
                     }
                     else
@@ -174,7 +174,7 @@ namespace ChatClient
                             {
                                 ErrInfo = error,
                                 Session = localSession,
-                                channelKind = obj.Value.GetChannelType()
+                                channelType = obj.Value.GetChannelType()
                             });
                         }
                     }
@@ -183,14 +183,14 @@ namespace ChatClient
                 isErrorHandled = true;
                 Disconnect();
                 channels.Clear();
-                if ((ushort)error.Category != 0)
+                if (error.Category != ErrorCodeMatch.Success)
                 {
                     connectFailed = true;
                 }
             }
         }
 
-        internal override void ResetConnection(bool flag = false)
+        internal override void ResetConnection(bool keepSession = false)
         {
             lock (syncLock)
             {
@@ -203,15 +203,14 @@ namespace ChatClient
             lock (syncLock)
             {
                 HandleError(ErrorInfo.From(ErrorCodeMatch.Success, ErrorCodeMatch.Disconnect), false);
-                var value = new LeaveChannelEventArgs()
+                QueueLeaveChannel(new LeaveChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.From(ErrorCodeMatch.Success, ErrorCodeMatch.Disconnect),
-                    channelKind = channelType,
+                    channelType = channelType,
                     Session = ReferenceEquals(this.localSession, SessionInfo.None)
 						? SessionInfo.Local
 						: this.localSession
-                };
-                QueueLeaveChannel(value);
+                });
             }
         }
 
@@ -224,22 +223,21 @@ namespace ChatClient
                     throw new Exception("Not connected (0).");
                 }
 
-                ChannelId value;
-                if (TryGetChannelId(channelType, out value))
+                ChannelId channelId;
+                if (TryGetChannelId(channelType, out channelId))
                 {
-                    SendLeavePacket(value);
+                    SendLeavePacket(channelId);
                 }
                 else
                 {
                     if (channels.Count > 0)
                     {
-                        var value2 = new LeaveChannelEventArgs()
+                        QueueLeaveChannel(new LeaveChannelEventArgs()
                         {
                             ErrInfo = ErrorInfo.Success,
-                            channelKind = channelType,
+                            channelType = channelType,
                             Session = localSession
-                        };
-                        QueueLeaveChannel(value2);
+                        });
                         return;
                     }
 
@@ -252,10 +250,10 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                ChannelState value;
-                if (TryGetChannelStateByType(channelType, out value))
+                ChannelState channelState;
+                if (TryGetChannelStateByType(channelType, out channelState))
                 {
-                    return value.GetSessionCount();
+                    return channelState.GetSessionCount();
                 }
 
                 return 0;
@@ -266,10 +264,10 @@ namespace ChatClient
         {
             lock (syncLock)
             {
-                ChannelState value;
-                if (TryGetChannelStateByType(channelType, out value))
+                ChannelState channelState;
+                if (TryGetChannelStateByType(channelType, out channelState))
                 {
-                    return value.GetSessionList();
+                    return channelState.GetSessionList();
                 }
 
                 return null;
@@ -285,19 +283,19 @@ namespace ChatClient
                     throw new Exception("Not connected. (0)");
                 }
 
-                if (System.Text.Encoding.UTF8.GetBytes(message).Length > Config.ProtocolLimits.LargePoolSize * 2)
+                if (System.Text.Encoding.UTF8.GetBytes(message).Length > Config.ProtocolLimits.MaxChatLength * 2)
                 {
                     throw new Exception(string.Format("Maximum chat size is {0} byte.", 
-						Config.ProtocolLimits.LargePoolSize));
+						Config.ProtocolLimits.MaxChatLength));
                 }
 
-                ChannelId value;
-                if (!TryGetChannelId(channelType, out value))
+                ChannelId channelId;
+                if (!TryGetChannelId(channelType, out channelId))
                 {
                     throw new Exception("Not connected. (1)");
                 }
 
-                SendChatPacket(message, value);
+                SendChatPacket(message, channelId);
             }
         }
 
@@ -311,10 +309,10 @@ namespace ChatClient
                 }
 
                 if (System.Text.Encoding.UTF8.GetBytes(message).Length > 
-					Config.ProtocolLimits.SmallPoolSize * 2)
+					Config.ProtocolLimits.MaxWhisperLength * 2)
                 {
                     throw new Exception(string.Format("Maximum chat size is {0} byte.", 
-						Config.ProtocolLimits.SmallPoolSize));
+						Config.ProtocolLimits.MaxWhisperLength));
                 }
 
                 SendWhisperPacket(nickName, message);
@@ -331,10 +329,10 @@ namespace ChatClient
                 }
 
                 if (System.Text.Encoding.UTF8.GetBytes(message).Length > 
-					Config.ProtocolLimits.MediumPoolSize * 2)
+					Config.ProtocolLimits.MaxGlobalChatLength * 2)
                 {
                     throw new Exception(string.Format("Maximum chat size is {0} byte.", 
-						Config.ProtocolLimits.MediumPoolSize));
+						Config.ProtocolLimits.MaxGlobalChatLength));
                 }
 
                 SendGlobalChatPacket(message);
@@ -345,7 +343,7 @@ namespace ChatClient
         {
             uint seq = packet.ReadUInt32();
             var sessionId = packet.ReadSessionId();
-            var kind = packet.ReadStatusCode();
+            var kind = packet.ReadPacketKind();
 
             if (seq < lastReceivedSeq)
             {
@@ -369,7 +367,7 @@ namespace ChatClient
 
         bool HandleInform(SessionId sessionId, Messages2.MessageBuffer packet)
         {
-            var channelKind = packet.ReadMatchState();
+            var channelKind = packet.ReadChannelKind();
 
             switch (channelKind)
             {
@@ -422,7 +420,7 @@ namespace ChatClient
             QueueSessionListInChannel(new SessionListInChannelEventArgs()
             {
                 ErrInfo = ErrorInfo.Success,
-                channelKind = channels[channelId].GetChannelType(),
+                channelType = channels[channelId].GetChannelType(),
                 SessionList = channels[channelId].GetSessionList()
             });
             return true;
@@ -446,13 +444,13 @@ namespace ChatClient
                     return false;
                 }
 
-                SessionInfo value = new SessionInfo(sessionId, nickName, localSession.SessionId != sessionId);
-                AddOrUpdateSession(channelId, value);
+                SessionInfo session = new SessionInfo(sessionId, nickName, localSession.SessionId != sessionId);
+                AddOrUpdateSession(channelId, session);
                 QueueJoinChannel(new JoinChannelEventArgs()
                 {
                     ErrInfo = ErrorInfo.Success,
-                    channelKind = channelState.GetChannelType(),
-                    Session = value
+                    channelType = channelState.GetChannelType(),
+                    Session = session
                 });
                 isConnectPending = false;
                 if (connectFailed)
@@ -498,13 +496,12 @@ namespace ChatClient
                 }
             }
 
-            var value = new LeaveChannelEventArgs()
+            QueueLeaveChannel(new LeaveChannelEventArgs()
             {
                 ErrInfo = ErrorInfo.Success,
-                channelKind = channelType,
+                channelType = channelType,
                 Session = session
-            };
-            QueueLeaveChannel(value);
+            });
             return true;
         }
 
@@ -522,7 +519,7 @@ namespace ChatClient
             QueueSessionOnline(new SessionOnlineEventArgs()
             {
                 ErrInfo = ErrorInfo.From(ErrorCodeMatch.Success, ErrorCodeMatch.SessionReconnect, "Session Reconnect"),
-                channelKind = channelType,
+                channelType = channelType,
                 Session = new SessionInfo(sessionId, nickName, sessionId != localSession.SessionId)
             });
             return true;
@@ -542,7 +539,7 @@ namespace ChatClient
             QueueSessionOffline(new SessionOfflineEventArgs()
             {
                 ErrInfo = ErrorInfo.From(ErrorCodeMatch.SessionOffline, "Session Disconnect (1)"),
-                channelKind = channelType,
+                channelType = channelType,
                 Session = new SessionInfo(sessionId, nickName, true)
             });
             return true;
@@ -581,7 +578,7 @@ namespace ChatClient
 
             if (!TryGetChannelState(channelId, out ChannelState channelState))
             {
-                if ((ushort)errorCode != 0)
+                if (errorCode != ErrorCodeMatch.Success)
                 {
                     HandleError(ErrorInfo.From(errorCode, ErrorCodeMatch.InvalidOperation, reason));
                 }
@@ -604,14 +601,13 @@ namespace ChatClient
                 }
             }
 
-            var value = new ChatEventArgs()
+            RaiseChatMessage(new ChatEventArgs()
             {
                 ErrInfo = error,
                 Channel = channelState.GetChannelType(),
                 From = sender,
                 Message = message
-            };
-            RaiseChatMessage(value);
+            });
             return true;
         }
 
@@ -620,12 +616,11 @@ namespace ChatClient
             string subject = packet.ReadString();
             string message = packet.ReadString();
 
-            var value = new NotificationEventArgs()
+            RaiseNotification(new NotificationEventArgs()
             {
                 Subject = subject,
                 Message = message
-            };
-            RaiseNotification(value);
+            });
             return true;
         }
 
@@ -653,15 +648,13 @@ namespace ChatClient
                 error.SocketErrorCode = System.Net.Sockets.SocketError.Success;
             }
 
-            var value = new WhisperEventArgs()
+            RaiseWhisper(new WhisperEventArgs()
             {
                 ErrInfo = error,
                 From = new SessionInfo((SessionId)0u, senderNickName, senderNickName.CompareTo(localSession.NickName) != 0),
                 To = new SessionInfo(SessionId.None, nickName, true),
                 Message = message
-            };
-
-            RaiseWhisper(value);
+            });
 
             return true;
         }
@@ -688,14 +681,12 @@ namespace ChatClient
                 error.SocketErrorCode = System.Net.Sockets.SocketError.Success;
             }
 
-            var value = new GlobalChatEventArgs()
+            RaiseGlobalChat(new GlobalChatEventArgs()
             {
                 ErrInfo = error,
                 From = new SessionInfo((SessionId)0u, senderNickName, senderNickName.CompareTo(localSession.NickName) != 0),
                 Message = message
-            };
-
-            RaiseGlobalChat(value);
+            });
             return true;
         }
 
@@ -737,14 +728,13 @@ namespace ChatClient
                 error.SocketErrorCode = System.Net.Sockets.SocketError.Success;
             }
 
-            var value = new RecentChatLogsEventArgs()
+            RaiseRecentChatLogs(new RecentChatLogsEventArgs()
             {
                 ErrInfo = error,
                 Reason = reason,
                 channelType = channelType,
                 LogInfos = logInfos
-            };
-            RaiseRecentChatLogs(value);
+            });
             return true;
         }
 
@@ -768,8 +758,8 @@ namespace ChatClient
                 return false;
             }
 
-            ChannelState value = channels.FirstOrDefault().Value;
-            if (args.ChannelInDate.Equals(value.GetChannelInDate()))
+            ChannelState joinedChannel = channels.FirstOrDefault().Value;
+            if (args.ChannelInDate.Equals(joinedChannel.GetChannelInDate()))
             {
                 error = ErrorInfo.From(ErrorCodeMatch.AlreadyOnline, ErrorCodeMatch.AlreadyOnline, "Already Online (3)");
                 return false;
@@ -782,7 +772,7 @@ namespace ChatClient
             return true;
         }
 
-        public void LeaveChannel2(ChannelType channelType)
+        public void Leave(ChannelType channelType)
         {
             LeaveChannelCore(channelType);
         }
