@@ -21,7 +21,7 @@ public class MatchPoll : MonoBehaviour
 
 public class RealtimeTests : HostTest, IDisposable
 {
-    private readonly RealtimeServer realtime = new RealtimeServer(ApiRoutes.ApiEndpoints.RelayPortMin);
+    private readonly RealtimeServer realtime = new RealtimeServer(ApiRoutes.ApiEndpoints.MatchMakingPort);
     private readonly GameObject game = new GameObject();
 
     public RealtimeTests()

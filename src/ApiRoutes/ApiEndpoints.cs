@@ -253,8 +253,8 @@ namespace ApiRoutes
         internal static readonly SessionKey InvokeFunction = new SessionKey(HttpMethod2.POST, RequestFlag.BACKENDSERVER, "/backend-function/base/v1", "Galvovel.Function.InvokeFunction");
 
         // for Match
-        internal static ushort RelayPortMin = 40000;
-        internal static ushort RelayPortMax = 50000;
+        internal static ushort MatchMakingPort = 40000;
+        internal static ushort AlphaMatchMakingPort = 50000;
 
         internal static readonly SessionKey GetMatchResult = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/matchmake/v2/{0}/{1}/{2}/{3}/?limit={4}&offset={5}", "Galvovel.Match.GetMatchResult");
         internal static readonly SessionKey IsGameRoomActivate = new SessionKey(HttpMethod2.GET, RequestFlag.BACKENDSERVER, "/matchmake/v1.1/room", "Galvovel.Match.IsGameRoomActivate");

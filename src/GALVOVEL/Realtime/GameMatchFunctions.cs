@@ -98,7 +98,7 @@ namespace GALVOVEL.Realtime
             TcpClientJoinArgs joinArgs = new TcpClientJoinArgs
             {
                 ServerAddress = ApiEndpoints.MatchMakingHost,
-                ServerPort = ApiEndpoints.Environment.StartsWith("alpha") ? ApiEndpoints.RelayPortMax : ApiEndpoints.RelayPortMin,
+                ServerPort = ApiEndpoints.Environment.StartsWith("alpha") ? ApiEndpoints.AlphaMatchMakingPort : ApiEndpoints.MatchMakingPort,
                 ChannelUUID = string.Empty,
                 AuthInfo = _authInfo.Clone() as AuthClientInfo,
                 ChannelType = ChannelType.Public,
