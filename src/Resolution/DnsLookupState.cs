@@ -4,7 +4,7 @@ namespace Resolution
     {
         public bool isActive;
         public int channelId;
-        public Networking2.DnsResult dnsResult;
+        public System.Net.IPHostEntry dnsResult;
         public int retryCount;
     }
 }

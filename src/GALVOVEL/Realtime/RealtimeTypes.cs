@@ -110,10 +110,3 @@ namespace Lobby
         JoinNew, JoinOther, LeaveOwner, LeaveOther, OnlineOther, Notification, ChatMessage, WhisperMessage, GlobalChatMessage, RecentChatLogs
     }
 }
-
-namespace Networking2
-{
-    internal class DnsResult
-    {
-    }
-}
