@@ -308,7 +308,7 @@ namespace RequestFactories {
 			return returnValue;
 		}
 
-		internal static Messages.ApiRequest CreateRequestWithParams(SessionKey sessionKey, int httpStatusCode, string errorCode, string message) {
+		internal static Messages.ApiRequest CreateErrorRequest(SessionKey sessionKey, int httpStatusCode, string errorCode, string message) {
 			Messages.ApiRequest returnValue = new Messages.ApiRequest(sessionKey, null);
 			returnValue.SetError(httpStatusCode, errorCode, message);
 

@@ -21,7 +21,7 @@ namespace GALVOVEL.Functions
 	      }
 	      catch (Exception e)
 	      {
-		      return RequestFactories.RequestBuilder.CreateRequestWithParams(methodType, 400, "BadRequestException", e.Message);
+		      return RequestFactories.RequestBuilder.CreateErrorRequest(methodType, 400, "BadRequestException", e.Message);
 	      }
       }
 
@@ -74,7 +74,7 @@ namespace GALVOVEL.Functions
 	      }
 	      catch (Exception e)
 	      {
-		      return RequestFactories.RequestBuilder.CreateRequestWithParams(methodType, 400, "BadRequestException", e.Message);
+		      return RequestFactories.RequestBuilder.CreateErrorRequest(methodType, 400, "BadRequestException", e.Message);
 	      }
       }
 

@@ -58,7 +58,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(requestURI, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(requestURI, 400, "BadRequestException", e.Message);
             }
         }
         /// <summary>

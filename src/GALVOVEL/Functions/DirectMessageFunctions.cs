@@ -276,7 +276,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception exception)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", exception.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", exception.Message);
             }
         }
 

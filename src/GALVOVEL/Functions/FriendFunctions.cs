@@ -81,7 +81,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -109,7 +109,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -139,7 +139,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -169,7 +169,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -200,7 +200,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -299,7 +299,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -368,7 +368,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -423,7 +423,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 

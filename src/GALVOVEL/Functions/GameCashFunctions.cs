@@ -133,7 +133,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -187,7 +187,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 

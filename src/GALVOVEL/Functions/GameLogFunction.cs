@@ -49,13 +49,13 @@ namespace GALVOVEL.Functions
                 }
 
                 if (isInvalid)
-                    return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 405, "MethodNotAllowedParameterException", errorMessage);
+                    return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 405, "MethodNotAllowedParameterException", errorMessage);
 
                 return RequestFactories.RequestBuilder.CreateTypedRequest<SortedList>(endpoint, param.GetValue(), new object[] { logType, expirationDays });
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 

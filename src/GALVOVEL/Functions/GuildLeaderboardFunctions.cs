@@ -373,7 +373,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(path, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -523,7 +523,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(path, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -593,7 +593,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(path, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -641,7 +641,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(path, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -679,7 +679,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(path, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -779,7 +779,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(path, 400, "BadRequestException", e.Message);
             }
         }
 

@@ -35,7 +35,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(serverEndPoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(serverEndPoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -86,7 +86,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(serverEndPoint, 400, "BadRequestException", e.Message);
+                return RequestFactories.RequestBuilder.CreateErrorRequest(serverEndPoint, 400, "BadRequestException", e.Message);
             }
         }
 

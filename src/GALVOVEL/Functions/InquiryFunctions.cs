@@ -336,7 +336,7 @@ namespace GALVOVEL.Functions
             }
             catch (System.Exception e)
             {
-                return RequestFactories.RequestBuilder.CreateRequestWithParams(uri, 400,
+                return RequestFactories.RequestBuilder.CreateErrorRequest(uri, 400,
                     "BadRequestException", e.Message);
             }
         }

@@ -46,7 +46,7 @@ namespace GALVOVEL.Functions
 			}
 			catch (Exception e)
 			{
-				return RequestFactories.RequestBuilder.CreateRequestWithParams(methodType, 400, "BadRequestException", e.Message);
+				return RequestFactories.RequestBuilder.CreateErrorRequest(methodType, 400, "BadRequestException", e.Message);
 			}
 		}
 
@@ -101,7 +101,7 @@ namespace GALVOVEL.Functions
 			}
 			catch (Exception e)
 			{
-				return RequestFactories.RequestBuilder.CreateRequestWithParams(methodType, 400, "BadRequestException", e.Message);
+				return RequestFactories.RequestBuilder.CreateErrorRequest(methodType, 400, "BadRequestException", e.Message);
 			}
 		}
 
@@ -139,7 +139,7 @@ namespace GALVOVEL.Functions
 			}
 			catch (Exception e)
 			{
-				return RequestFactories.RequestBuilder.CreateRequestWithParams(methodType, 400, "BadRequestException", e.Message);
+				return RequestFactories.RequestBuilder.CreateErrorRequest(methodType, 400, "BadRequestException", e.Message);
 			}
 		}
 

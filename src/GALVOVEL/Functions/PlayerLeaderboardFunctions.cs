@@ -112,7 +112,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -198,7 +198,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
         
@@ -256,7 +256,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
         
@@ -311,7 +311,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
         

@@ -712,7 +712,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(endpoint, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(endpoint, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -1404,7 +1404,7 @@ namespace GALVOVEL.Functions
 
             if (transactionDatas.Length > 10 || transactionDatas.Length == 0)
             {
-                return RequestBuilder.CreateRequestWithParams(endPoint, 400, "TransactionSizeError",
+                return RequestBuilder.CreateErrorRequest(endPoint, 400, "TransactionSizeError",
                     string.Format("Not Support Transaction Size: {0}", transactionDatas.Length));
             }
 
@@ -1429,7 +1429,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception ex)
                 {
-                    return RequestBuilder.CreateRequestWithParams(endPoint, 400, "TransactionSizeError",
+                    return RequestBuilder.CreateErrorRequest(endPoint, 400, "TransactionSizeError",
                         string.Format(ex.Message, transactionDatas.Length));
                 }
             }
@@ -1547,7 +1547,7 @@ namespace GALVOVEL.Functions
 
             if (transactionDatas.Length > 10 || transactionDatas.Length == 0)
             {
-                return RequestBuilder.CreateRequestWithParams(endPoint, 400, "TransactionSizeError",
+                return RequestBuilder.CreateErrorRequest(endPoint, 400, "TransactionSizeError",
                     string.Format("Not Support Transaction Size: {0}", transactionDatas.Length));
             }
 
@@ -1576,7 +1576,7 @@ namespace GALVOVEL.Functions
 
                         if (TryCompressParams(transactionDatas[i].table, copyParam, out bro) == false)
                         {
-                            return RequestBuilder.CreateRequestWithParams(endPoint, 400, "TransactionDataError",
+                            return RequestBuilder.CreateErrorRequest(endPoint, 400, "TransactionDataError",
                                 bro.Message);
                         }
                         transactionDatas[i].UseJsonData(ref sortedListsList, copyParam);
@@ -1588,7 +1588,7 @@ namespace GALVOVEL.Functions
                 }
                 catch (Exception ex)
                 {
-                    return RequestBuilder.CreateRequestWithParams(endPoint, 400, "TransactionDataError",
+                    return RequestBuilder.CreateErrorRequest(endPoint, 400, "TransactionDataError",
                         ex.Message);
                 }
             }

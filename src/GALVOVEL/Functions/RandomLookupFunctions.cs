@@ -213,7 +213,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(path, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -312,7 +312,7 @@ namespace GALVOVEL.Functions
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(path, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(path, 400, "BadRequestException", e.Message);
             }
         }
 

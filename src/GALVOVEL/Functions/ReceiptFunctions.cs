@@ -47,7 +47,7 @@ namespace GALVOVEL.Functions {
             }
             catch(Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(galvovelProtocol, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(galvovelProtocol, 400, "BadRequestException", e.Message);
             }
         }
         public GalvovelReturnObject ValidateAppStoreReceipt(string token, string receiptDescription)
@@ -123,7 +123,7 @@ namespace GALVOVEL.Functions {
             }
             catch(Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(galvovelProtocol, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(galvovelProtocol, 400, "BadRequestException", e.Message);
             }
         }
 
@@ -144,7 +144,7 @@ namespace GALVOVEL.Functions {
             }
             catch(Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(galvovelProtocol, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(galvovelProtocol, 400, "BadRequestException", e.Message);
             }
         }
         public GalvovelReturnObject ValidateGooglePlayStoreReceipt(string productId, string tokenJson, string receiptDescription)
@@ -186,7 +186,7 @@ namespace GALVOVEL.Functions {
             }
             catch(Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(galvovelProtocol, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(galvovelProtocol, 400, "BadRequestException", e.Message);
             }
         }
         public GalvovelReturnObject ValidateGoogleSubscriptionReceipt(string productId, string tokenJson, string receiptDescription)
@@ -234,7 +234,7 @@ namespace GALVOVEL.Functions {
             }
             catch (Exception e)
             {
-                return RequestBuilder.CreateRequestWithParams(galvovelProtocol, 400, "BadRequestException", e.Message);
+                return RequestBuilder.CreateErrorRequest(galvovelProtocol, 400, "BadRequestException", e.Message);
             }
         }
 

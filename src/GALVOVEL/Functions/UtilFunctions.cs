@@ -70,7 +70,7 @@ namespace GALVOVEL.Functions {
             }
             else
             {
-                return RequestBuilder.CreateRequestWithParams(ApiRoutes.ApiEndpoints.GetServerVersionStatus,
+                return RequestBuilder.CreateErrorRequest(ApiRoutes.ApiEndpoints.GetServerVersionStatus,
                     400, "ClientException", "Not Supported OS");
             }
 

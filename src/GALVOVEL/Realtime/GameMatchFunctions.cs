@@ -355,7 +355,7 @@ namespace GALVOVEL.Realtime
             }
             catch (Exception err)
             {
-                return RequestBuilder.CreateRequestWithParams(ApiEndpoints.GetMatchResult, 400, "BadRequestException", err.Message);
+                return RequestBuilder.CreateErrorRequest(ApiEndpoints.GetMatchResult, 400, "BadRequestException", err.Message);
             }
         }
 
